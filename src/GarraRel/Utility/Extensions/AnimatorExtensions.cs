@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace GarraRel.Utility.Extensions
+{
+    public static class AnimatorExtensions
+    {
+        /// <summary>
+        /// Parameter names are cached per Animator on the first query and reused for every later
+        /// query on that Animator.
+        /// </summary>
+        private static readonly Dictionary<Animator, HashSet<string>> s_AnimatorTriggerNames = new Dictionary<Animator, HashSet<string>>();
+
+        public static bool HasTrigger(this Animator aAnimator, string aName)
+        {
+            if (aAnimator == null)
+            {
+                return false;
+            }
+
+            HashSet<string> triggerNames;
+            if (!s_AnimatorTriggerNames.TryGetValue(aAnimator, out triggerNames))
+            {
+                triggerNames = new HashSet<string>();
+                for (int i = 0; i < aAnimator.parameterCount; i++)
+                {
+                    triggerNames.Add(aAnimator.GetParameter(i).name);
+                }
+                s_AnimatorTriggerNames.Add(aAnimator, triggerNames);
+            }
+
+            return triggerNames.Contains(aName);
+        }
+    }
+}

@@ -1,0 +1,193 @@
+using System;
+using System.Collections;
+using TMPro;
+using ToolkitAudio;
+using ToolkitUI.ScreenManagement;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GenericPopup : PopupScreen
+{
+    public override GamePopup PopupType { get; } = GamePopup.Generic;
+
+    [SerializeField]
+    private TextMeshProUGUI Title;
+
+    [SerializeField]
+    private TextMeshProUGUI TextContent;
+
+    [SerializeField]
+    private Button BtnNo;
+    [SerializeField]
+    private TextMeshProUGUI NoText;
+
+    [SerializeField]
+    private Button BtnYes;
+    [SerializeField]
+    private TextMeshProUGUI YesText;
+
+    [SerializeField]
+    private Button BtnBack;
+    [SerializeField]
+    private GameObject PNLPopupGO;
+
+    private Action<bool> callback;
+
+    public string Text { get { return TextContent.text; } }
+
+    private bool campaignPopup = false;
+    private bool dontEraseCurrentCampaignString = false;
+
+    private bool doNotHide = false;
+    public bool DoNotHide { get { return doNotHide; } }
+
+    private bool forceEraseCurrentCampaignString = false;
+
+    /// <summary>
+    /// The text and buttons variable can be overidden when the popup is shown
+    /// </summary>
+
+    protected override void OnInit(object parameter)
+    {
+        object[] array = (object[])parameter;
+
+        PNLPopupGO.SetActive(true);
+        // Index 9 of the parameter array must hold a boxed float input delay, or the cast throws.
+        StartCoroutine(DelaiStartInput((float)array[9]));
+
+        // Passes this popup instead of the original parameter array to the base initialiser.
+        base.OnInit(this);
+
+
+    }
+    protected override bool OnApplicationBack()
+    {
+        // The device back action counts as answering No, so the callback receives false.
+        OnNoClicked();
+        return true;
+    }
+
+    private void OnDestroy()
+    {
+        // The campaign confirm key is kept only when a campaign popup was confirmed with Yes,
+        // unless erasing is forced.
+        if ((campaignPopup && !dontEraseCurrentCampaignString) || forceEraseCurrentCampaignString)
+            GameManager.Instance.CurrentCampaignConfirmPopupLocKey = string.Empty;
+    }
+
+    /// <summary>
+    /// To avoid system clicks or accidental click from the user at the start of the popup, do not allow the buttons to be used during a short while.
+    /// </summary>
+    /// <param name="delay"></param>
+    /// <returns></returns>
+    public IEnumerator DelaiStartInput(float delay)
+    {
+        // Back is locked too, so no button can close the popup before the delay ends.
+        BtnNo.interactable=false;
+        BtnYes.interactable=false;
+        BtnBack.interactable = false ;
+
+        yield return new WaitForSecondsRealtime(delay);
+
+        BtnNo.interactable = true; 
+        BtnYes.interactable = true; 
+        BtnBack.interactable = true; 
+    }
+    public void OnYesClicked()
+    {
+        // Set before hiding so OnDestroy keeps the campaign confirm key after a Yes.
+        dontEraseCurrentCampaignString = true;
+
+        // The popup is hidden before the callback runs, so the callback may open another popup.
+        MonoSingleton<ToolkitUI.ScreenManagement.ScreenManager>.Instance.HideInstant(EScreen.GenericPopup);
+        if(callback==null)
+        {
+        }
+        else
+        {
+            callback(true);
+        }
+        MonoSingleton<SoundManager>.Instance.Play("General_UI_Sfx_Select_Valid");
+    }
+
+    public void OnNoClicked()
+    {
+        MonoSingleton<ToolkitUI.ScreenManagement.ScreenManager>.Instance.HideInstant(EScreen.GenericPopup);
+        if(callback==null)
+        {
+        }
+        else
+        {
+            callback(false);
+        }
+        MonoSingleton<SoundManager>.Instance.Play("General_UI_Sfx_Cancel");
+    }
+
+    /// <param name="parameter">(string:Title,string:Text,Action&lt;bool&gt;:callback,bool:YesItem,bool:NoItem,string:YesItemString,string:NoItemString,bool:BackAllowed,bool:Title exist?, float:InputDelay)</param>
+    public void SetGenericPopupData(object parameter)
+    {
+        // Indices 0 to 8 are optional by array length, but indices 10 to 12 are read
+        // unconditionally, so callers must pass at least 13 entries.
+        object[] array = (object[])parameter;
+
+        if (Title != null && array.Length > 0)
+        {
+            Title.text = (string)array[0];
+        }
+        if (TextContent != null && array.Length > 1)
+        {
+            TextContent.text = (string)array[1];
+        }
+
+        // A null callback keeps any callback set earlier on this instance.
+        if (array.Length > 2 && array[2] != null)
+        {
+            callback = (Action<bool>)array[2];
+        }
+
+        if (array.Length > 3)
+        {
+            BtnYes.gameObject.SetActive((bool)array[3]);
+        }
+
+        if (array.Length > 4)
+        {
+            BtnNo.gameObject.SetActive((bool)array[4]);
+        }
+
+        // Labels are written only for buttons left active, so the show flags at indices 3 and 4
+        // must be applied first.
+        if (BtnYes.gameObject.activeSelf && array.Length > 5)
+        {
+            // The placeholder "??" is replaced by the literal "OK" label.
+            if ((string)array[5] == "??")
+            {
+                YesText.text = "OK";
+            }
+            else
+            {
+                YesText.text = (string)array[5];
+            }
+        }
+        if (BtnNo.gameObject.activeSelf && array.Length > 6)
+        {
+            NoText.text = (string)array[6];
+        }
+
+        if (array.Length > 7)
+        {
+            BtnBack.gameObject.SetActive((bool)array[7]);
+        }
+
+        if (array.Length > 8)
+        {
+            Title.gameObject.SetActive((bool)array[8]);
+        }
+
+        campaignPopup = (bool)array[10];
+
+        doNotHide = (bool)array[11];
+
+        forceEraseCurrentCampaignString = (bool)array[12];
+    }
+}

@@ -1,0 +1,7 @@
+public class HotSpotInfoPopup : PopupScreen
+{
+    /// <summary>
+    /// Only identifies the popup type; behaviour comes from PopupScreen.
+    /// </summary>
+    public override GamePopup PopupType { get { return GamePopup.HotSpotInfo; } }
+}

@@ -1,0 +1,24 @@
+using System;
+using UnityEngine;
+
+namespace I2.Loc
+{
+    [Serializable]
+    public class EventCallback
+    {
+        public MonoBehaviour Target;
+        public string MethodName = string.Empty;
+
+        public void Execute(UnityEngine.Object Sender = null)
+        {
+            // Nothing is sent outside play mode, or when the target or method name is missing.
+            if (HasCallback() && Application.isPlaying)
+                Target.gameObject.SendMessage(MethodName, Sender, SendMessageOptions.DontRequireReceiver);
+        }
+
+        public bool HasCallback()
+        {
+            return Target != null && !string.IsNullOrEmpty(MethodName);
+        }
+    }
+}
