@@ -1,4 +1,3 @@
-using ToolkitUI.Core.Localization;
 
 /// <summary>
 /// Battle state is held in observable properties so views can react when a value changes.

@@ -91,7 +91,7 @@ public class FleetSelectionScreen : MenuScreen
 		{
 			// Any network state other than offline single player is treated as the multiplayer
 			// variant of this screen.
-			return (MonoSingleton<GameManager>.Instance.Battle.NetworkState.Value != EBattleNetworkState.OfflineSinglePlayer) ? GameScreen.MultiplayerSelectFleet : GameScreen.SelectFleet;
+			return (MonoSingleton<GameManager>.Instance.Battle.NetworkState.Value != ENetworkGameState.OfflineSinglePlayer) ? GameScreen.MultiplayerSelectFleet : GameScreen.SelectFleet;
 		}
 	}
 	private IEnumerator Start()
@@ -138,7 +138,7 @@ public class FleetSelectionScreen : MenuScreen
 			MonoSingleton<GameManager>.Instance.Players[MonoSingleton<GameManager>.Instance.PlayerId].Fleet.OnFleetInformationChanged += Fleet_OnFleetInformationChanged;
 		}
 		// Offline, the second player picking a fleet gets no back panel.
-		if ((int)MonoSingleton<GameManager>.Instance.PlayerId == 1 && MonoSingleton<GameManager>.Instance.Battle.NetworkState.Value == EBattleNetworkState.OfflineSinglePlayer)
+		if ((int)MonoSingleton<GameManager>.Instance.PlayerId == 1 && MonoSingleton<GameManager>.Instance.Battle.NetworkState.Value == ENetworkGameState.OfflineSinglePlayer)
 		{
 			PanelBack.SetActive(false);
 		}

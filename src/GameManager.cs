@@ -5,11 +5,7 @@ using System.Linq;
 
 using Core;
 
-using PelnoraCommon;
-using PelnoraCommon.HotSpotAPI;
-
 using I2.Loc;
-using ToolkitCore;
 using ToolkitEvent;
 using ToolkitUI;
 using ToolkitUI.ScreenManagement;
@@ -929,7 +925,7 @@ public class GameManager : MonoSingleton<GameManager>
 							shipInfo.Type,
 							new Vector2(shipInfo.Y, shipInfo.X),
 							shipInfo.Direction,
-							force: false,
+							enemy: false,
 							(Battle.TurnState != ETurnState.PlaceShip && Battle.TurnState != ETurnState.CampaignPlaceShip)
 							|| MonoSingleton<PlacementGridManager>.Instance.OnReadyReceived
 						);
@@ -984,10 +980,10 @@ public class GameManager : MonoSingleton<GameManager>
 	}
 
 	/// <summary>
-	/// Handler for PlayLink PlaylinkMessageRessourceUpdate message
+	/// Handler for PlayLink PlayLinkMessageRessourceUpdate message
 	/// </summary>
 	/// <param name="message">Message</param>
-	private IEnumerator OnRessourceUpdateMessage(PlaylinkMessageRessourceUpdate message)
+	private IEnumerator OnRessourceUpdateMessage(PlayLinkMessageRessourceUpdate message)
 	{
 		if (Battle.BattleType == EBattle.Campaign)
 		{

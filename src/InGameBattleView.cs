@@ -200,7 +200,7 @@ public class InGameBattleView : MonoBehaviour
                 m_EndTurnSlider.transform.parent.gameObject.SetActive(false);
                 // Classic mode targets one cell per shot.
                 activeCells.MaxToggleCount = 1;
-                classicAction = MonoSingleton<GameManager>.Instance.CommanderActions[EGameSubMode.Classic];
+                classicAction = MonoSingleton<GameManager>.Instance.CommanderActions[(int)EGameSubMode.Classic];
             }
             else
             {

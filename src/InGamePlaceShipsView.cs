@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ToolkitEvent;
 using UnityEngine;
 using UnityEngine.UI;
-using ScreenManagement;
+using ToolkitUI.ScreenManagement;
 using TMPro;
 using I2.Loc;
 using ToolkitAudio;
@@ -122,7 +122,7 @@ public class InGamePlaceShipsView : MonoBehaviour
         // they stay locked.
         yield return new WaitForSeconds(3);
         
-        if (GameManager.Instance.Battle.BattleType == (byte)EBattle.Campaign && GameManager.Instance.IsTutorial && GameManager.Instance.MissionIndex != 2)
+        if (GameManager.Instance.Battle.BattleType == EBattle.Campaign && GameManager.Instance.IsTutorial && GameManager.Instance.MissionIndex != 2)
             yield break;
         
         Randomizebutton.interactable = true;
@@ -144,7 +144,7 @@ public class InGamePlaceShipsView : MonoBehaviour
             PanelCanvasGroup.blocksRaycasts = false;
             PanelCanvasGroup.interactable = false;
 
-            if (GameManager.Instance.Battle.BattleType != (byte)EBattle.Campaign)
+            if (GameManager.Instance.Battle.BattleType != EBattle.Campaign)
             {
                 CloseDoorsForRandomization();
             }
@@ -203,11 +203,11 @@ public class InGamePlaceShipsView : MonoBehaviour
         bool disableCancelButton = false;
         // Against a local CPU the opponent is not waited for; otherwise battle starts only if both
         // are ready and it has not already been triggered.
-        if ((GameManager.Instance.Battle.VsMode.Value == (byte)EVsMode.Cpu && GameManager.Instance.Battle.NetworkState.Value == ENetworkGameState.None) || (MonoSingleton<PlacementGridManager>.Instance.BothPlayersReady() && !MonoSingleton<PlacementGridManager>.Instance.OnReadyReceived))
+        if ((GameManager.Instance.Battle.VsMode.Value == EVsMode.Cpu && GameManager.Instance.Battle.NetworkState.Value == ENetworkGameState.None) || (MonoSingleton<PlacementGridManager>.Instance.BothPlayersReady() && !MonoSingleton<PlacementGridManager>.Instance.OnReadyReceived))
         {
             disableCancelButton = true;
             
-            if (GameManager.Instance.Battle.BattleType != (byte)EBattle.Campaign)
+            if (GameManager.Instance.Battle.BattleType != EBattle.Campaign)
             {
                 CloseDoorsForRandomization();
             }

@@ -117,10 +117,10 @@ public class MainMenuScreen : MenuScreen
                 LocalizationManager.GetTermTranslation(TITLE_TEXT_LOC_KEY),
                 LocalizationManager.GetTermTranslation(CONTENT_TEXT_LOC_KEY),
                 OnAppQuitCallback,
-                hasBackButton: true,
-                hasConfirmButton: true,
-                confirmText: LocalizationManager.GetTermTranslation(CONFIRM_TEXT_LOC_KEY),
-                cancelText: LocalizationManager.GetTermTranslation(CANCEL_TEXT_LOC_KEY),
+                isNoBtnNeeded: true,
+                isYesBtnNeeded: true,
+                btnYesText: LocalizationManager.GetTermTranslation(CONFIRM_TEXT_LOC_KEY),
+                btnNoText: LocalizationManager.GetTermTranslation(CANCEL_TEXT_LOC_KEY),
                 delay: 0.5f);
         }
         return true;

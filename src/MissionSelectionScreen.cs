@@ -9,7 +9,6 @@ using ToolkitUI.ScreenManagement;
 using UnityEngine;
 using UnityEngine.UI;
 using ToolkitUI.Types;
-using ToolkitUtils;
 
 public class MissionSelectionScreen : MenuScreen
 {

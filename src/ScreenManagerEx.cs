@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using I2.Loc;
 
 using ToolkitUI.ScreenManagement;
-using ToolkitUtility;
 
 /// <summary>
 /// Helper tool related to the <code>ScreenManager</code>.
@@ -275,7 +274,7 @@ public static class ScreenManagerEx
                                 {
                                     // Campaign and VS battles pass the income from the message to
                                     // the popup; other modes show it without a parameter.
-                                    if (GameManager.Instance.Battle.BattleType == ToolkitCore.Database.EBattle.Campaign || GameManager.Instance.Battle.GameMode == ToolkitCore.Database.EGameMode.VS)
+                                    if (GameManager.Instance.Battle.BattleType == EBattle.Campaign || GameManager.Instance.Battle.GameMode == EGameMode.VS)
                                         screenManager.ShowWithParameter(EScreen.YourTurnPopup, message.Income);
                                     else
                                         screenManager.Show((EScreen)popupType);
@@ -288,7 +287,7 @@ public static class ScreenManagerEx
                                 if (GameManager.Instance.Battle.PlayerTurn.Value == EPlayerTurn.Player1)
                                 {
                                     // In a Remote game the turn is checked only against Player1.
-                                    if (GameManager.Instance.Battle.BattleType == ToolkitCore.Database.EBattle.Campaign || GameManager.Instance.Battle.GameMode == ToolkitCore.Database.EGameMode.VS)
+                                    if (GameManager.Instance.Battle.BattleType == EBattle.Campaign || GameManager.Instance.Battle.GameMode == EGameMode.VS)
                                         screenManager.ShowWithParameter(EScreen.YourTurnPopup, message.Income);
                                     else
                                         screenManager.Show((EScreen)popupType);

@@ -23,7 +23,7 @@ public class SetLogoByRegion : MonoBehaviour
             case "English":
 
                 // English is split into two regions by the GameManager flag.
-                CurrentRegion = MonoSingleton<GameManager>.Instance.IsSOLROLIA ? ERegion.England : ERegion.UnitedStates;
+                CurrentRegion = MonoSingleton<GameManager>.Instance.IsSCEE ? ERegion.UnitedKingdom : ERegion.UnitedStates;
 
                 break;
             case "French":

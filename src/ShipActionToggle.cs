@@ -1,5 +1,4 @@
 using System.Linq;
-using PlayLink;
 using TMPro;
 using ToolkitEvent;
 using ToolkitUI.ScreenManagement;

@@ -2,7 +2,7 @@ using System.IO;
 
 using Allalor.Igloo.SaveGame.Serialization;
 using GarraRel.Save;
-using GarraRel.Utils.Attribute;
+using GarraRel.Utility.Attributes;
 
 public class UserSave : DataSaveWatcher, ISerializable<UserSave>
 {

@@ -1,5 +1,5 @@
 using System;
-using Core.Logger;
+using Core;
 using GarraRel.Utility.Extensions;
 using GarraRel.Utility.Interfaces;
 using UnityEngine;

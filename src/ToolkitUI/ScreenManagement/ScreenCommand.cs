@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Core.Logger;
+using Core;
 
 namespace ToolkitUI.ScreenManagement
 {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Allalor.Igloo.SaveGame.Exceptions;
 using Allalor.Igloo.SaveGame.IO;
 using Allalor.Igloo.SaveGame.Security;
 using Allalor.Igloo.SaveGame.Serialization;

@@ -1,0 +1,40 @@
+/// <summary>
+/// Screens and popups of the app. The screen map holds one entry for every value.
+/// </summary>
+public enum EScreen
+{
+    Title,
+    Loading,
+    Syncing,
+    MainMenu,
+    LocalOnlineMenu,
+    GameModeMenu,
+    MultiplayerSelectPublicPrivate,
+    Options,
+    Profile,
+    EditProfile,
+    Settings,
+    Credit,
+    Statistics,
+    Leaderboards,
+    Rewards,
+    FleetSelection,
+    InGame,
+    GameResult,
+    WaitingScreen,
+    ConnectedDevicesHud,
+    GenericPopup,
+    HelpPopup,
+    PausePopup,
+    SettingsPopup,
+    YourTurnPopup,
+    DifficultyPopup,
+    HotSpotInfo,
+    UseControllerPopup,
+    DoNotDisplayOnPlayLink,
+    InGameConfirm,
+    CampaignConfirm,
+    UplayRegister,
+    UplayWelcomeBack,
+    InfoPopup
+}

@@ -1,0 +1,268 @@
+// Stand-in for the game console's side of PlayLink: not the game. It listens on loopback, answers the
+// discovery probe, prints what the app sends (decoded with the app's own message classes) and sends
+// what a user types: `send TYPE {json}`, `drop`, `wait SECONDS`, `quit`. It holds no game rules.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using System.Threading;
+using UnityEngine.Networking;
+
+public static class ConsoleStandIn
+{
+    /// <summary>Message classes that the app also sends under other types than their attribute's.</summary>
+    private static readonly Dictionary<PlayLinkMessageType, Type[]> s_AlsoSentAs = new Dictionary<PlayLinkMessageType, Type[]>
+    {
+        { PlayLinkMessageType.MenuSelection, new[] { typeof(PlayLinkMessageMenuSelection), typeof(PlayLinkMessageInput) } },
+        { PlayLinkMessageType.MenuSelected, new[] { typeof(PlayLinkMessageMenuSelection) } },
+        { PlayLinkMessageType.MenuUpdateRequest, new[] { typeof(PlayLinkMessageMenuSelection) } },
+        { PlayLinkMessageType.PlayerInputPress, new[] { typeof(PlayLinkMessageInput) } },
+        { PlayLinkMessageType.RequestNewGameMode, new[] { typeof(PlayLinkMessageInput) } },
+        { PlayLinkMessageType.SHIP_POS_DIR, new[] { typeof(PlayLinkMessageShipPosition) } },
+        { PlayLinkMessageType.EndTurn, new[] { typeof(PlayLinkMessageShipPosition) } },
+        { PlayLinkMessageType.PlacementShipOnGrid, new[] { typeof(PlayLinkMessageShipPosition) } },
+        { PlayLinkMessageType.UpdateShipPosition, new[] { typeof(PlayLinkMessageShipPosition) } },
+        { PlayLinkMessageType.UpdateFleetSelection, new[] { typeof(PlayLinkMessageFleetSelection) } },
+        { PlayLinkMessageType.UseAbility, new[] { typeof(PlayLinkMessageTarget) } },
+    };
+
+    private static readonly Dictionary<PlayLinkMessageType, Type> s_Classes = new Dictionary<PlayLinkMessageType, Type>();
+    private static readonly JsonSerializerOptions s_Json = new JsonSerializerOptions
+    {
+        IncludeFields = true,
+        PreferredObjectCreationHandling = JsonObjectCreationHandling.Populate,
+        Converters = { new JsonStringEnumConverter() },
+    };
+    private static readonly object s_Lock = new object();
+    private static TcpClient s_Client;
+    private static uint s_NextMessageId = 1;
+
+    public static int Main(string[] args)
+    {
+        foreach (Type type in typeof(PlayLinkMessage).Assembly.GetTypes())
+        {
+            PlayLinkMessageAttribute attribute = type.GetCustomAttribute<PlayLinkMessageAttribute>();
+            if (attribute != null && typeof(PlayLinkMessage).IsAssignableFrom(type))
+                s_Classes[attribute.MessageType] = type;
+        }
+
+        string name = Environment.GetEnvironmentVariable("PLAYLINK_CONSOLE_NAME") ?? "Console";
+        IPAddress address = IPAddress.Parse(Environment.GetEnvironmentVariable("PLAYLINK_CONSOLE_ADDRESS") ?? "127.0.0.1");
+        int port = TitleScreen.TCP_PORT;
+
+        TcpListener listener = new TcpListener(address, port);
+        listener.Start();
+        new Thread(() => Accept(listener)) { IsBackground = true }.Start();
+        new Thread(() => AnswerDiscovery(address, port, name)) { IsBackground = true }.Start();
+        Print("listening on {0}:{1} as {2}", address, port, name);
+
+        string line;
+        while ((line = System.Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+                continue;
+            string[] parts = line.Split(new[] { ' ' }, 2);
+            try
+            {
+                switch (parts[0])
+                {
+                    case "send": Send(parts.Length > 1 ? parts[1] : string.Empty); break;
+                    case "drop": Drop(); break;
+                    case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture))); break;
+                    case "quit": Drop(); return 0;
+                    default: Print("unknown command: {0}", line); break;
+                }
+            }
+            catch (Exception e)
+            {
+                Print("error: {0}", e.Message);
+            }
+        }
+        Drop();
+        return 0;
+    }
+
+    private static void Print(string format, params object[] args)
+    {
+        lock (s_Lock)
+        {
+            System.Console.WriteLine(format, args);
+        }
+    }
+
+    private static void AnswerDiscovery(IPAddress address, int port, string name)
+    {
+        using (UdpClient udp = new UdpClient(new IPEndPoint(address, port)))
+        {
+            while (true)
+            {
+                IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
+                udp.Receive(ref from);
+                byte[] answer = Encoding.UTF8.GetBytes(name);
+                udp.Send(answer, answer.Length, from);
+                Print("discovery probe from {0}", from);
+            }
+        }
+    }
+
+    private static void Accept(TcpListener listener)
+    {
+        while (true)
+        {
+            TcpClient client = listener.AcceptTcpClient();
+            client.NoDelay = true;
+            Drop();
+            s_Client = client;
+            Print("app connected from {0}", client.Client.RemoteEndPoint);
+            new Thread(() => Receive(client)) { IsBackground = true }.Start();
+        }
+    }
+
+    private static void Drop()
+    {
+        TcpClient client = s_Client;
+        s_Client = null;
+        if (client != null)
+        {
+            client.Close();
+            Print("link dropped");
+        }
+    }
+
+    /// <summary>Reads the app's messages: a type byte, a UInt32 id, then the body of that type.</summary>
+    private static void Receive(TcpClient client)
+    {
+        List<byte> pending = new List<byte>();
+        byte[] buffer = new byte[65536];
+        try
+        {
+            NetworkStream stream = client.GetStream();
+            int read;
+            while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
+            {
+                pending.AddRange(buffer.Take(read));
+                while (pending.Count > 0 && TryDecode(pending)) { }
+            }
+        }
+        catch (Exception)
+        {
+        }
+        if (s_Client == client)
+        {
+            s_Client = null;
+            Print("app disconnected");
+        }
+    }
+
+    /// <summary>
+    /// Decodes one message from the front of the pending bytes and removes it. A class sent under
+    /// several types is tried in turn; the one that uses up the bytes exactly, or else the first valid
+    /// one, is taken. Returns false while the message is incomplete.
+    /// </summary>
+    private static bool TryDecode(List<byte> pending)
+    {
+        byte[] bytes = pending.ToArray();
+        if (bytes.Length < 5)
+            return false;
+        PlayLinkMessageType type = (PlayLinkMessageType)bytes[0];
+        uint id = BitConverter.ToUInt32(bytes, 1);
+        byte[] body = bytes.Skip(5).ToArray();
+
+        List<Type> candidates = new List<Type>();
+        if (s_AlsoSentAs.ContainsKey(type))
+            candidates.AddRange(s_AlsoSentAs[type]);
+        if (s_Classes.ContainsKey(type) && !candidates.Contains(s_Classes[type]))
+            candidates.Add(s_Classes[type]);
+
+        if (candidates.Count == 0)
+        {
+            Print("app> {0} #{1}{2}", type, id, body.Length > 0 ? " (" + body.Length + " more bytes)" : string.Empty);
+            pending.RemoveRange(0, body.Length > 0 && Enum.IsDefined(typeof(PlayLinkMessageType), type) && type != PlayLinkMessageType.NetworkTest ? bytes.Length : 5);
+            return true;
+        }
+
+        PlayLinkMessage best = null;
+        int bestLength = -1;
+        bool incomplete = false;
+        foreach (Type candidate in candidates)
+        {
+            NetworkReader reader = new NetworkReader(body);
+            try
+            {
+                PlayLinkMessage message = (PlayLinkMessage)candidate.GetMethod("Deserialize").Invoke(null, new object[] { reader });
+                int length = (int)reader.Position;
+                if (length == body.Length)
+                {
+                    best = message;
+                    bestLength = length;
+                    break;
+                }
+                if (best == null && message.IsValidMessage())
+                {
+                    best = message;
+                    bestLength = length;
+                }
+            }
+            catch (TargetInvocationException)
+            {
+                incomplete = true;
+            }
+        }
+        if (best == null)
+        {
+            if (incomplete)
+                return false;
+            Print("app> {0} #{1} (undecodable)", type, id);
+            pending.Clear();
+            return true;
+        }
+        Print("app> {0} #{1} {2} {3}", type, id, best.GetType().Name, JsonSerializer.Serialize(best, best.GetType(), s_Json));
+        pending.RemoveRange(0, 5 + bestLength);
+        return true;
+    }
+
+    /// <summary>
+    /// `send TYPE {json}`: the json holds the message's properties; a "MessageBehind" value goes in the
+    /// frame's latency field. Frame: UInt32 length of what follows, type byte, UInt32 id, Int32 messages
+    /// behind, body.
+    /// </summary>
+    private static void Send(string text)
+    {
+        string[] parts = text.Split(new[] { ' ' }, 2);
+        PlayLinkMessageType type = (PlayLinkMessageType)Enum.Parse(typeof(PlayLinkMessageType), parts[0]);
+        string json = parts.Length > 1 ? parts[1] : "{}";
+
+        NetworkWriter body = new NetworkWriter();
+        uint behind = 0;
+        if (s_Classes.ContainsKey(type))
+        {
+            PlayLinkMessage message = (PlayLinkMessage)JsonSerializer.Deserialize(json, s_Classes[type], s_Json);
+            message.Serialize(body);
+            behind = message.MessageBehind;
+        }
+        byte[] payload = body.ToArray();
+
+        NetworkWriter frame = new NetworkWriter();
+        frame.Write((uint)(1 + 4 + 4 + payload.Length));
+        frame.Write((byte)type);
+        frame.Write(s_NextMessageId++);
+        frame.Write((int)behind);
+        byte[] head = frame.ToArray();
+
+        TcpClient client = s_Client;
+        if (client == null)
+        {
+            Print("no app connected");
+            return;
+        }
+        NetworkStream stream = client.GetStream();
+        stream.Write(head.Concat(payload).ToArray(), 0, head.Length + payload.Length);
+        Print("sent {0}", type);
+    }
+}

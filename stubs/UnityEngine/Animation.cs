@@ -1,0 +1,72 @@
+// Stands in for Unity's animation types (UnityEngine.Animator, AnimatorStateInfo,
+// StateMachineBehaviour, AnimationEvent). The Animator keeps its parameter values and the state it
+// was told to play; no clip runs, so no state machine callback or animation event fires.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class AnimatorControllerParameter
+    {
+        public string name { get; set; }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal int mShortNameHash;
+
+        public int shortNameHash { get { return mShortNameHash; } }
+    }
+
+    public class AnimationEvent { }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+    }
+
+    public sealed class Animator : Behaviour
+    {
+        [SerializeField] RuntimeAnimatorController m_Controller;
+        [SerializeField] float m_Speed = 1f;
+
+        [NonSerialized] readonly List<AnimatorControllerParameter> mParameters = new List<AnimatorControllerParameter>();
+        [NonSerialized] readonly Dictionary<string, object> mValues = new Dictionary<string, object>();
+        [NonSerialized] readonly Dictionary<int, float> mLayerWeights = new Dictionary<int, float>();
+        [NonSerialized] AnimatorStateInfo mState;
+
+        public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; } }
+        public float speed { get { return m_Speed; } set { m_Speed = value; } }
+
+        public int parameterCount { get { return mParameters.Count; } }
+        public AnimatorControllerParameter GetParameter(int index) { return mParameters[index]; }
+
+        /// <summary>There is no controller to declare parameters: each one exists once it is set.</summary>
+        void SetValue(string name, object value)
+        {
+            if (!mValues.ContainsKey(name))
+                mParameters.Add(new AnimatorControllerParameter { name = name });
+            mValues[name] = value;
+        }
+
+        T GetValue<T>(string name)
+        {
+            object value;
+            return mValues.TryGetValue(name, out value) && value is T ? (T)value : default(T);
+        }
+
+        public void SetInteger(string name, int value) { SetValue(name, value); }
+        public int GetInteger(string name) { return GetValue<int>(name); }
+        public void SetBool(string name, bool value) { SetValue(name, value); }
+        public bool GetBool(string name) { return GetValue<bool>(name); }
+
+        /// <summary>A trigger stays set until a transition would consume it; none runs here.</summary>
+        public void SetTrigger(string name) { SetValue(name, true); }
+
+        public void SetLayerWeight(int layerIndex, float weight) { mLayerWeights[layerIndex] = weight; }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return mState; }
+
+        public void Play(int stateNameHash, int layer, float normalizedTime) { mState.mShortNameHash = stateNameHash; }
+    }
+}
