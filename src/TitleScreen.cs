@@ -453,8 +453,6 @@ public class TitleScreen : MenuScreen
         // The wait uses real time, so changes to timeScale do not stretch the 30 s search.
         yield return new WaitForSecondsRealtime(MAX_SEARCH_TIMEOUT);
         MonoSingleton<PlayLinkManager>.Instance.StopDiscovery();
-        // The discovery handler is removed once the search times out, and OnInit adds it again.
-        PlayLinkManager.OnNewServerDiscovered -= AddNewServer;
         SetState(TitleScreenState.ConnectionNoResult);
     }
     /// <summary>
