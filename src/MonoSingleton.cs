@@ -62,6 +62,7 @@ public class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T>
         if (!mIsInitialized)
         {
             mIsInitialized = true;
+            Debug.Log(string.Format("[MonoSingleton] {0} created", typeof(T).Name));
             Init();
         }
     }

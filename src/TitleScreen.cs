@@ -182,13 +182,14 @@ public class TitleScreen : MenuScreen
     void Update()
     {
         // Every frame, all popups except the generic one are hidden, and so is the whole HUD
-        // layer.
+        // layer. A popup still being created has no id yet (it would read as Title), so it is
+        // left until its Init.
         List<BaseScreen> allPopups = MonoSingleton<ScreenManager>.Instance.GetAllScreenFromLayer(EScreenLayers.Popup);
         if (allPopups.Count > 0)
         {
             for (int i = 0; i < allPopups.Count; i++)
             {
-                if (allPopups[i].ScreenId != EScreen.GenericPopup)
+                if (((IBaseScreen)allPopups[i]).IsInitialized && allPopups[i].ScreenId != EScreen.GenericPopup)
                     MonoSingleton<ScreenManager>.Instance.HideInstant(allPopups[i].ScreenId);
             }
         }

@@ -15,6 +15,57 @@ using UnityEngine.Networking;
 
 public static class ConsoleStandIn
 {
+    public static int Main(string[] args)
+    {
+        string name = Environment.GetEnvironmentVariable("PLAYLINK_CONSOLE_NAME") ?? "Console";
+        IPAddress address = IPAddress.Parse(Environment.GetEnvironmentVariable("PLAYLINK_CONSOLE_ADDRESS") ?? "127.0.0.1");
+        ConsoleLink link = new ConsoleLink(address, TitleScreen.TCP_PORT, name, Print);
+        Print(string.Format("listening on {0}:{1} as {2}", address, TitleScreen.TCP_PORT, name));
+
+        string line;
+        while ((line = System.Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+                continue;
+            string[] parts = line.Split(new[] { ' ' }, 2);
+            try
+            {
+                switch (parts[0])
+                {
+                    case "send": link.Send(parts.Length > 1 ? parts[1] : string.Empty); break;
+                    case "drop": link.Drop(); break;
+                    case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture))); break;
+                    case "quit": link.Drop(); return 0;
+                    default: Print("unknown command: " + line); break;
+                }
+            }
+            catch (Exception e)
+            {
+                Print("error: " + e.Message);
+            }
+        }
+        link.Drop();
+        return 0;
+    }
+
+    private static readonly object s_Lock = new object();
+
+    private static void Print(string text)
+    {
+        lock (s_Lock)
+        {
+            System.Console.WriteLine(text);
+        }
+    }
+}
+
+/// <summary>
+/// The console's end of the link: accepts the app, decodes what it sends and sends framed messages.
+/// Each line it has to tell (a decoded message, a connection change) goes to the log callback.
+/// </summary>
+public class ConsoleLink
+{
     /// <summary>Message classes that the app also sends under other types than their attribute's.</summary>
     private static readonly Dictionary<PlayLinkMessageType, Type[]> s_AlsoSentAs = new Dictionary<PlayLinkMessageType, Type[]>
     {
@@ -38,12 +89,14 @@ public static class ConsoleStandIn
         PreferredObjectCreationHandling = JsonObjectCreationHandling.Populate,
         Converters = { new JsonStringEnumConverter() },
     };
-    private static readonly object s_Lock = new object();
-    private static TcpClient s_Client;
-    private static uint s_NextMessageId = 1;
+    private readonly Action<string> m_Log;
+    private readonly TcpListener m_Listener;
+    private TcpClient m_Client;
+    private uint m_NextMessageId = 1;
 
-    public static int Main(string[] args)
+    public ConsoleLink(IPAddress address, int port, string name, Action<string> log)
     {
+        m_Log = log;
         foreach (Type type in typeof(PlayLinkMessage).Assembly.GetTypes())
         {
             PlayLinkMessageAttribute attribute = type.GetCustomAttribute<PlayLinkMessageAttribute>();
@@ -51,52 +104,27 @@ public static class ConsoleStandIn
                 s_Classes[attribute.MessageType] = type;
         }
 
-        string name = Environment.GetEnvironmentVariable("PLAYLINK_CONSOLE_NAME") ?? "Console";
-        IPAddress address = IPAddress.Parse(Environment.GetEnvironmentVariable("PLAYLINK_CONSOLE_ADDRESS") ?? "127.0.0.1");
-        int port = TitleScreen.TCP_PORT;
-
-        TcpListener listener = new TcpListener(address, port);
-        listener.Start();
-        new Thread(() => Accept(listener)) { IsBackground = true }.Start();
-        new Thread(() => AnswerDiscovery(address, port, name)) { IsBackground = true }.Start();
-        Print("listening on {0}:{1} as {2}", address, port, name);
-
-        string line;
-        while ((line = System.Console.ReadLine()) != null)
-        {
-            line = line.Trim();
-            if (line.Length == 0 || line.StartsWith("#"))
-                continue;
-            string[] parts = line.Split(new[] { ' ' }, 2);
-            try
-            {
-                switch (parts[0])
-                {
-                    case "send": Send(parts.Length > 1 ? parts[1] : string.Empty); break;
-                    case "drop": Drop(); break;
-                    case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture))); break;
-                    case "quit": Drop(); return 0;
-                    default: Print("unknown command: {0}", line); break;
-                }
-            }
-            catch (Exception e)
-            {
-                Print("error: {0}", e.Message);
-            }
-        }
-        Drop();
-        return 0;
+        m_Listener = new TcpListener(address, port);
+        m_Listener.Start();
+        Port = ((IPEndPoint)m_Listener.LocalEndpoint).Port;
+        new Thread(() => Accept(m_Listener)) { IsBackground = true }.Start();
+        if (name != null)
+            new Thread(() => AnswerDiscovery(address, Port, name)) { IsBackground = true }.Start();
     }
 
-    private static void Print(string format, params object[] args)
+    public int Port { get; private set; }
+
+    /// <summary>Raised on the reading thread for each message decoded from the app (null body: none).</summary>
+    public event Action<PlayLinkMessageType, PlayLinkMessage> Received;
+
+    public bool IsConnected { get { return m_Client != null; } }
+
+    private void Print(string format, params object[] args)
     {
-        lock (s_Lock)
-        {
-            System.Console.WriteLine(format, args);
-        }
+        m_Log(string.Format(format, args));
     }
 
-    private static void AnswerDiscovery(IPAddress address, int port, string name)
+    private void AnswerDiscovery(IPAddress address, int port, string name)
     {
         using (UdpClient udp = new UdpClient(new IPEndPoint(address, port)))
         {
@@ -111,23 +139,23 @@ public static class ConsoleStandIn
         }
     }
 
-    private static void Accept(TcpListener listener)
+    private void Accept(TcpListener listener)
     {
         while (true)
         {
             TcpClient client = listener.AcceptTcpClient();
             client.NoDelay = true;
             Drop();
-            s_Client = client;
+            m_Client = client;
             Print("app connected from {0}", client.Client.RemoteEndPoint);
             new Thread(() => Receive(client)) { IsBackground = true }.Start();
         }
     }
 
-    private static void Drop()
+    public void Drop()
     {
-        TcpClient client = s_Client;
-        s_Client = null;
+        TcpClient client = m_Client;
+        m_Client = null;
         if (client != null)
         {
             client.Close();
@@ -136,7 +164,7 @@ public static class ConsoleStandIn
     }
 
     /// <summary>Reads the app's messages: a type byte, a UInt32 id, then the body of that type.</summary>
-    private static void Receive(TcpClient client)
+    private void Receive(TcpClient client)
     {
         List<byte> pending = new List<byte>();
         byte[] buffer = new byte[65536];
@@ -153,9 +181,9 @@ public static class ConsoleStandIn
         catch (Exception)
         {
         }
-        if (s_Client == client)
+        if (m_Client == client)
         {
-            s_Client = null;
+            m_Client = null;
             Print("app disconnected");
         }
     }
@@ -165,7 +193,7 @@ public static class ConsoleStandIn
     /// several types is tried in turn; the one that uses up the bytes exactly, or else the first valid
     /// one, is taken. Returns false while the message is incomplete.
     /// </summary>
-    private static bool TryDecode(List<byte> pending)
+    private bool TryDecode(List<byte> pending)
     {
         byte[] bytes = pending.ToArray();
         if (bytes.Length < 5)
@@ -183,6 +211,7 @@ public static class ConsoleStandIn
         if (candidates.Count == 0)
         {
             Print("app> {0} #{1}{2}", type, id, body.Length > 0 ? " (" + body.Length + " more bytes)" : string.Empty);
+            Received?.Invoke(type, null);
             pending.RemoveRange(0, body.Length > 0 && Enum.IsDefined(typeof(PlayLinkMessageType), type) && type != PlayLinkMessageType.NetworkTest ? bytes.Length : 5);
             return true;
         }
@@ -224,6 +253,7 @@ public static class ConsoleStandIn
         }
         Print("app> {0} #{1} {2} {3}", type, id, best.GetType().Name, JsonSerializer.Serialize(best, best.GetType(), s_Json));
         pending.RemoveRange(0, 5 + bestLength);
+        Received?.Invoke(type, best);
         return true;
     }
 
@@ -232,7 +262,7 @@ public static class ConsoleStandIn
     /// frame's latency field. Frame: UInt32 length of what follows, type byte, UInt32 id, Int32 messages
     /// behind, body.
     /// </summary>
-    private static void Send(string text)
+    public void Send(string text)
     {
         string[] parts = text.Split(new[] { ' ' }, 2);
         PlayLinkMessageType type = (PlayLinkMessageType)Enum.Parse(typeof(PlayLinkMessageType), parts[0]);
@@ -251,11 +281,11 @@ public static class ConsoleStandIn
         NetworkWriter frame = new NetworkWriter();
         frame.Write((uint)(1 + 4 + 4 + payload.Length));
         frame.Write((byte)type);
-        frame.Write(s_NextMessageId++);
+        frame.Write(m_NextMessageId++);
         frame.Write((int)behind);
         byte[] head = frame.ToArray();
 
-        TcpClient client = s_Client;
+        TcpClient client = m_Client;
         if (client == null)
         {
             Print("no app connected");

@@ -1,6 +1,7 @@
 // Stands in for Unity's player loop (not a Unity API): runs frames of Start, Update, coroutines,
 // LateUpdate, end-of-frame coroutines and deferred destruction, and keeps the scene's objects.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 
@@ -13,6 +14,7 @@ namespace UnityEngine
         static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> sDestroyQueue = new List<KeyValuePair<Object, float>>();
         static List<Action> sNextFrame = new List<Action>();
+        static readonly ConcurrentQueue<Action> sPosted = new ConcurrentQueue<Action>();
 
         /// <summary>Set by Application.Quit; the host ends its loop when it sees it.</summary>
         public static bool QuitRequested { get; internal set; }
@@ -29,6 +31,9 @@ namespace UnityEngine
 
             List<Action> deferred = sNextFrame;
             sNextFrame = new List<Action>();
+            Action posted;
+            while (sPosted.TryDequeue(out posted))
+                deferred.Add(posted);
             foreach (Action action in deferred)
             {
                 try
@@ -89,6 +94,7 @@ namespace UnityEngine
             sCoroutines.Clear();
             sDestroyQueue.Clear();
             sNextFrame.Clear();
+            sPosted.Clear();
             QuitRequested = false;
             Time.Reset();
             Input.Reset();
@@ -96,6 +102,7 @@ namespace UnityEngine
             Application.Reset();
             PlayerPrefs.Reset();
             Resources.Reset();
+            Host.SpokenWords = null;
             I2.Loc.LocalizationManager.Reset();
         }
 
@@ -159,6 +166,9 @@ namespace UnityEngine
 
         /// <summary>Runs an engine-side completion (video prepared, ...) at the start of the next frame.</summary>
         internal static void RunNextFrame(Action action) { sNextFrame.Add(action); }
+
+        /// <summary>From any thread (a plug-in's callback): runs the action on the main thread, at the start of a frame.</summary>
+        internal static void Post(Action action) { sPosted.Enqueue(action); }
 
         internal static void QueueDestroy(Object obj, float when)
         {

@@ -17,9 +17,9 @@ namespace UnityEngine
 
         /// <summary>
         /// Builds the asset stored under a Resources path (without extension), or returns null when
-        /// there is none. Set by the asset loader; while unset nothing loads.
+        /// there is none: by default the JSON files under the output's Resources folder.
         /// </summary>
-        internal static Func<string, Object> Loader;
+        internal static Func<string, Object> Loader = AssetLoader.Load;
 
         /// <summary>The asset at path; for a Component type, that component on the loaded prefab.</summary>
         public static T Load<T>(string path) where T : Object
@@ -39,6 +39,10 @@ namespace UnityEngine
         /// <summary>Nothing is held beyond what the loaded assets share, so there is nothing to free.</summary>
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 
-        internal static void Reset() { sLoaded.Clear(); }
+        internal static void Reset()
+        {
+            sLoaded.Clear();
+            AssetLoader.Reset();
+        }
     }
 }
