@@ -81,7 +81,7 @@ namespace UnityEngine
         }
 
         /// <summary>Runs one command; false for quit.</summary>
-        static bool Execute(string line, TextWriter output)
+        public static bool Execute(string line, TextWriter output)
         {
             string[] parts = line.Split(new[] { ' ' }, 2);
             string argument = parts.Length > 1 ? parts[1].Trim() : string.Empty;

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Boots the app as the example does (the Boot prefab from Resources, then frames on real time) and
+/// drives it with the host's typed commands; a console stand-in link plays the console's side.
+/// </summary>
+public sealed class App : IDisposable
+{
+    public ConsoleLink Console { get; private set; }
+    public ConcurrentQueue<(PlayLinkMessageType Type, PlayLinkMessage Message)> Sent { get; } = new ConcurrentQueue<(PlayLinkMessageType, PlayLinkMessage)>();
+    public string DataPath { get; private set; }
+
+    /// <summary>Boots on a fresh data folder, or on the given one to keep a saved profile.</summary>
+    public App(string dataPath = null)
+    {
+        EngineLoop.Reset();
+        // A process boots the app once; the Managers' registry is static, so it is emptied first.
+        foreach (FieldInfo field in typeof(Core.Managers).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+        {
+            if (field.IsLiteral)
+                continue;
+            if (field.FieldType.IsValueType || field.FieldType == typeof(Core.Managers))
+                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+            else
+                field.FieldType.GetMethod("Clear").Invoke(field.GetValue(null), null);
+        }
+        DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "playlink-tests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot"));
+        Assert.True(RunUntil(() => Show().Contains("Title(Clone)")));
+    }
+
+    public void Dispose()
+    {
+        Console?.Drop();
+        EngineLoop.Reset();
+    }
+
+    /// <summary>Runs one typed command as the host does and returns what it printed.</summary>
+    public string Do(string command)
+    {
+        StringWriter output = new StringWriter();
+        Host.Execute(command, output);
+        return output.ToString();
+    }
+
+    public string Show() { return Do("show"); }
+
+    public bool RunUntil(Func<bool> condition, float seconds = 5f)
+    {
+        DateTime end = DateTime.Now.AddSeconds(seconds);
+        while (!condition())
+        {
+            if (DateTime.Now > end)
+                return false;
+            EngineLoop.RunFor(0.05f);
+        }
+        return true;
+    }
+
+    /// <summary>Starts the console stand-in's link on a loopback address of its own and points discovery at it.</summary>
+    public void StartConsole()
+    {
+        IPAddress address = new IPAddress(new byte[] { 127, 0, (byte)System.Random.Shared.Next(1, 255), (byte)System.Random.Shared.Next(2, 255) });
+        Environment.SetEnvironmentVariable("PLAYLINK_DISCOVERY_ADDRESS", address.ToString());
+        Environment.SetEnvironmentVariable("PLAYLINK_DISCOVERY_PORT", null);
+        Console = new ConsoleLink(address, TitleScreen.TCP_PORT, "TestConsole", line => { });
+        Console.Received += (type, message) => Sent.Enqueue((type, message));
+    }
+
+    /// <summary>Searches and connects as a user does from the Title screen.</summary>
+    public void Connect()
+    {
+        if (Console == null)
+            StartConsole();
+        Do("tap StartButton");
+        Do("tap SearchButton");
+        Assert.True(RunUntil(() => Show().Contains("TestConsole")));
+        Do("tap ConnectButton");
+        Assert.True(RunUntil(() => Console.IsConnected && Received(PlayLinkMessageType.VersionValidation) != null));
+    }
+
+    /// <summary>Sends as the console would: `TYPE {json}`, then lets the app read it.</summary>
+    public void Send(string typeAndJson)
+    {
+        Console.Send(typeAndJson);
+        EngineLoop.RunFor(0.3f);
+    }
+
+    /// <summary>The last message of that type the app sent, or null.</summary>
+    public PlayLinkMessage Received(PlayLinkMessageType type)
+    {
+        return Sent.Where(m => m.Type == type).Select(m => m.Message ?? new PlayLinkMessageConsummation()).LastOrDefault();
+    }
+
+    public T Received<T>(PlayLinkMessageType type) where T : PlayLinkMessage
+    {
+        Assert.True(RunUntil(() => Received(type) is T), "the app sent no " + type);
+        return (T)Received(type);
+    }
+}
