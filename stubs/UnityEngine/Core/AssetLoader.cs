@@ -3,7 +3,8 @@
 // ScriptableObject asset, and builds the object they describe. A loaded prefab is an asset object:
 // it never wakes; its clones do.
 //
-// Prefab: {"name", "active", "components": [{"type": T, field: value, ...}], "children": [...]}.
+// Prefab: {"name", "active", "components": [{"type": T, field: value, ...}], "children": [...]}; a child
+// may be "@Path", a copy of that prefab file built in place.
 // Asset:  {"type": T, field: value, ...} (a ScriptableObject).
 // Values: numbers, strings, bools, enums (name or number), nested [Serializable] classes as objects,
 // arrays and lists as arrays, "#A/B" (object at that path from the prefab root, or its component of
@@ -188,8 +189,10 @@ namespace UnityEngine
                 {
                     if (child.ValueKind == JsonValueKind.Object)
                         BuildNode(context, child, "GameObject", go.transform, pending, path);
+                    else if (child.ValueKind == JsonValueKind.String && child.GetString().StartsWith("@", StringComparison.Ordinal) && Load(child.GetString().Substring(1)) is GameObject nested)
+                        Cloner.CloneNested(nested, go.transform);
                     else
-                        Error(context, key + ".children[" + index + "]", "expected an object");
+                        Error(context, key + ".children[" + index + "]", "expected an object or \"@Path\" of a prefab file");
                     index++;
                 }
             }

@@ -65,6 +65,19 @@ namespace UnityEngine
             return original is GameObject ? clone : (Object)map[original];
         }
 
+        /// <summary>Copies a prefab asset under a node of another prefab asset (a nested prefab file).</summary>
+        internal static GameObject CloneNested(GameObject source, Transform parent)
+        {
+            Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+            List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
+            GameObject clone = CloneTree(source, map, pairs);
+            foreach (KeyValuePair<Component, Component> pair in pairs)
+                CopyFields(pair.Key, pair.Value, map, 0);
+            clone.transform.mParent = parent;
+            parent.mChildren.Add(clone.transform);
+            return clone;
+        }
+
         /// <summary>Builds the copy of the tree without running any callback; it is not in the scene yet.</summary>
         static GameObject CloneTree(GameObject source, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)
         {
