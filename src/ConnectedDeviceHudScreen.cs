@@ -57,6 +57,7 @@ public class ConnectedDeviceHudScreen : BaseScreen
         // Unsubscribed in OnDestroy, not on hide, so it stays attached while the screen object
         // lives.
         PlayLinkManager.OnDisconnected += PlayLinkManager_OnDisconnected;
+        GameManager.OnPlayerInfoReceived += GameManager_OnPlayerInfoReceived;
         OnPlayerInfoReceived();
     }
 
@@ -71,6 +72,7 @@ public class ConnectedDeviceHudScreen : BaseScreen
         MonoSingleton<EventManager>.Instance.RemoveListener<bool>(EGlobalEvent.OnOnlineMenu, OnOnlineMenu);
         MonoSingleton<EventManager>.Instance.RemoveListener<bool>(EGlobalEvent.OnCredits, OnCredits);
         PlayLinkManager.OnDisconnected -= PlayLinkManager_OnDisconnected;
+        GameManager.OnPlayerInfoReceived -= GameManager_OnPlayerInfoReceived;
     }
 
     #region Button Callbacks
@@ -106,6 +108,14 @@ public class ConnectedDeviceHudScreen : BaseScreen
     #endregion
 
     #region PlayerData
+    /// <summary>
+    /// A player's info changed: the shown avatar and name are read again.
+    /// </summary>
+    void GameManager_OnPlayerInfoReceived(int playerId)
+    {
+        OnPlayerInfoReceived();
+    }
+
     void OnPlayerInfoReceived()
     {
         Player player = MonoSingleton<GameManager>.Instance.LocalPlayer;

@@ -105,6 +105,7 @@ public class FleetSelectionScreen : MenuScreen
 		StatsPanel.SetActive(MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.ClashAtSea);
 		MonoSingleton<GameManager>.Instance.OtherPlayer.HasConfirmedFleet.OnValueChanged += HasConfirmedFleet_OnValueChanged;
 		UpdateStats(MonoSingleton<GameManager>.Instance.FleetStats);
+		Fleet_OnFleetInformationChanged(MonoSingleton<GameManager>.Instance.CurrentFleet);
 		UpdateLockedElements();
 		// The back button stays non-interactable for the first second after the screen starts.
 		yield return new WaitForSeconds(1f);
@@ -143,7 +144,7 @@ public class FleetSelectionScreen : MenuScreen
 			PanelBack.SetActive(false);
 		}
 		StartCoroutine(WaitAndChangeVideo());
-		indexInMenu = MonoSingleton<GameManager>.Instance.CurrentFleet.FleetIndex;
+		indexInMenu = (MonoSingleton<GameManager>.Instance.CurrentFleet.FleetIndex < 2) ? MonoSingleton<GameManager>.Instance.CurrentFleet.FleetIndex : (MonoSingleton<GameManager>.Instance.CurrentFleet.FleetIndex + 1);
 		m_ConfirmSlider.OnDraggedToCompletion += ConfirmSlider_OnDraggedToCompletion;
 		m_ConfirmSlider.onPointerDown += M_ConfirmSlider_onPointerDown;
 		m_ConfirmSlider.onPointerUp += M_ConfirmSlider_onPointerUp;

@@ -533,9 +533,16 @@ public class GameManager : MonoSingleton<GameManager>
 		if (screen.ScreenId == EScreen.InGame)
 		{
 			ENetworkGameState netState = Battle.NetworkState.Value;
+			EBattle battleType = Battle.BattleType.Value;
+			EGameMode gameMode = Battle.GameMode.Value;
 			// A fresh Battle is made whenever the in-game screen hides. The handler must be
 			// attached again because the old subscription belongs to the discarded instance.
+			// The game state that closed the battle was applied to the old instance, so its
+			// network state, battle type and mode are kept for the result screen that follows.
 			Battle = new Battle();
+			Battle.NetworkState.Value = netState;
+			Battle.BattleType.Value = battleType;
+			Battle.GameMode.Value = gameMode;
 			Battle.NetworkState.OnValueChanged += IsNetworkGame_OnValueChanged;
 		}
 	}

@@ -133,8 +133,9 @@ public class InGameBattleView : MonoBehaviour
         });
 
         // Picks the ability toggle group by the local player's index among the child ToggleGroups,
-        // so the hierarchy must hold at least PlayerId + 1 groups, in player order.
-        abilitiesToggleGroup = GetComponentsInChildren<ToggleGroup>()[MonoSingleton<GameManager>.Instance.PlayerId];
+        // so the hierarchy must hold at least PlayerId + 1 groups, in player order. The view is
+        // already hidden here, so inactive groups are included.
+        abilitiesToggleGroup = GetComponentsInChildren<ToggleGroup>(true)[MonoSingleton<GameManager>.Instance.PlayerId];
         // Swaps the serialized views and ship panels so that m_Player1View and m_Player1ShipPanel
         // always belong to the local player. GetPlayerViewById and OnShipSunk rely on this
         // local/opponent meaning.

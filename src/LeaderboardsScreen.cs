@@ -133,12 +133,11 @@ public class LeaderboardsScreen : MenuScreen
             indexer++;
         }
 
-        // Entries.Count is used as a child index, which only exists while rows destroyed by
-        // CleanRows are still children; Destroy takes effect at the end of the frame, so
-        // childCount still includes the old rows here.
-        if (ChangingView && RowParent.childCount > 0 && RowParent.childCount > message.Entries.Count)
+        // After a view change the first new row is selected. Rows destroyed by CleanRows are still
+        // children until the end of the frame, so the new rows start after them.
+        if (ChangingView && message.Entries.Count > 0 && RowParent.childCount > message.Entries.Count)
         {
-            RowParent.GetChild(message.Entries.Count).GetComponent<Toggle>().isOn = true;
+            RowParent.GetChild(RowParent.childCount - message.Entries.Count).GetComponent<Toggle>().isOn = true;
         }
         else
         {

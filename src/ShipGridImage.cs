@@ -380,6 +380,9 @@ public class ShipGridImage : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
         isDragging = false;
         if (shipPlaced)
         {
+            // A drop on another ship or a blocked cell puts the ship back where the drag began.
+            if (!Valid)
+                ResetPosition();
             MonoSingleton<EventManager>.Instance.DispatchAsync(EGlobalEvent.OnShipDrag, false);
             MonoSingleton<EventManager>.Instance.DispatchAsync(EGlobalEvent.OnPlayLinkUpdateShipPosition, type);
         }
@@ -414,6 +417,8 @@ public class ShipGridImage : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
         transform.position = lastPosition;
         transform.rotation = lastRotation;
         direction = lastDirection;
+        currentXGridIndex = lastXGridIndex;
+        currentYGridIndex = lastYGridIndex;
     }
 
     protected virtual void SnapToGrid(bool dispatchPlayLink = true)

@@ -32,6 +32,14 @@ public sealed class App : IDisposable
             else
                 field.FieldType.GetMethod("Clear").Invoke(field.GetValue(null), null);
         }
+        // Static events still hold the previous boot's destroyed objects; a new process has none.
+        foreach (Type type in typeof(PlayLinkManager).Assembly.GetTypes())
+        {
+            if (type.ContainsGenericParameters)
+                continue;
+            foreach (EventInfo e in type.GetEvents(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                type.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, null);
+        }
         DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "playlink-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
         UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot"));
@@ -83,7 +91,8 @@ public sealed class App : IDisposable
             StartConsole();
         Do("tap StartButton");
         Do("tap SearchButton");
-        Assert.True(RunUntil(() => Show().Contains("TestConsole")));
+        // Connect is locked for a few seconds after an earlier attempt on the same Title screen.
+        Assert.True(RunUntil(() => Show().Contains("TestConsole") && Show().Contains("ConnectButton  [button]"), 8f));
         Do("tap ConnectButton");
         Assert.True(RunUntil(() => Console.IsConnected && Received(PlayLinkMessageType.VersionValidation) != null));
     }

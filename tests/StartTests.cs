@@ -17,7 +17,7 @@ public class StartTests
             app.Do("back");
             string popup = app.Show();
             Assert.Contains("GenericPopup(Clone)", popup);
-            Assert.Contains("Popup_Exit_App_Title", popup);
+            Assert.Contains(I2.Loc.LocalizationManager.GetTermTranslation("Popup_Exit_App_Title"), popup);
             app.Do("tap YesButton");
             Assert.True(app.RunUntil(() => EngineLoop.QuitRequested));
         }

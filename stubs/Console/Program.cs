@@ -191,7 +191,8 @@ public class ConsoleLink
     /// <summary>
     /// Decodes one message from the front of the pending bytes and removes it. A class sent under
     /// several types is tried in turn; the one that uses up the bytes exactly, or else the first valid
-    /// one, is taken. Returns false while the message is incomplete.
+    /// one, or else the first one read without error (a class with no validity check of its own, such as
+    /// the consummation, is never valid), is taken. Returns false while the message is incomplete.
     /// </summary>
     private bool TryDecode(List<byte> pending)
     {
@@ -210,15 +211,19 @@ public class ConsoleLink
 
         if (candidates.Count == 0)
         {
-            Print("app> {0} #{1}{2}", type, id, body.Length > 0 ? " (" + body.Length + " more bytes)" : string.Empty);
+            // A NetworkTest has no body: the bytes after it are the next message.
+            int used = body.Length > 0 && Enum.IsDefined(typeof(PlayLinkMessageType), type) && type != PlayLinkMessageType.NetworkTest ? bytes.Length : 5;
+            Print("app> {0} #{1}{2}", type, id, used > 5 ? " (" + (used - 5) + " more bytes)" : string.Empty);
             Received?.Invoke(type, null);
-            pending.RemoveRange(0, body.Length > 0 && Enum.IsDefined(typeof(PlayLinkMessageType), type) && type != PlayLinkMessageType.NetworkTest ? bytes.Length : 5);
+            pending.RemoveRange(0, used);
             return true;
         }
 
         PlayLinkMessage best = null;
         int bestLength = -1;
         bool incomplete = false;
+        PlayLinkMessage read = null;
+        int readLength = -1;
         foreach (Type candidate in candidates)
         {
             NetworkReader reader = new NetworkReader(body);
@@ -237,11 +242,21 @@ public class ConsoleLink
                     best = message;
                     bestLength = length;
                 }
+                if (read == null)
+                {
+                    read = message;
+                    readLength = length;
+                }
             }
             catch (TargetInvocationException)
             {
                 incomplete = true;
             }
+        }
+        if (best == null && !incomplete && read != null)
+        {
+            best = read;
+            bestLength = readLength;
         }
         if (best == null)
         {

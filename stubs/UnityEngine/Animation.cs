@@ -25,7 +25,7 @@ namespace UnityEngine
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
-    public sealed class Animator : Behaviour
+    public sealed partial class Animator : Behaviour
     {
         [SerializeField] RuntimeAnimatorController m_Controller;
         [SerializeField] float m_Speed = 1f;
@@ -47,6 +47,7 @@ namespace UnityEngine
             if (!mValues.ContainsKey(name))
                 mParameters.Add(new AnimatorControllerParameter { name = name });
             mValues[name] = value;
+            OnParameterSet(name, value);
         }
 
         T GetValue<T>(string name)
@@ -61,9 +62,20 @@ namespace UnityEngine
         public bool GetBool(string name) { return GetValue<bool>(name); }
 
         /// <summary>A trigger stays set until a transition would consume it; none runs here.</summary>
-        public void SetTrigger(string name) { SetValue(name, true); }
+        public void SetTrigger(string name) { mTriggers.Add(name); SetValue(name, true); }
 
         public void SetLayerWeight(int layerIndex, float weight) { mLayerWeights[layerIndex] = weight; }
+
+        /// <summary>The layers above the base one that are weighted in (their look is showing), in order.</summary>
+        internal List<int> ShownLayers()
+        {
+            List<int> layers = new List<int>();
+            foreach (KeyValuePair<int, float> layer in mLayerWeights)
+                if (layer.Key > 0 && layer.Value > 0f)
+                    layers.Add(layer.Key);
+            layers.Sort();
+            return layers;
+        }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return mState; }
 

@@ -1,7 +1,9 @@
 // Stands in for Unity's audio (UnityEngine.AudioSource, AudioClip, AudioListener and
-// UnityEngine.Audio mixers): they keep what plays and at what levels; no sound is made.
+// UnityEngine.Audio mixers): they keep what plays and at what levels; no sound is made. Each clip
+// started is also noted (with its volume and mixer group) for the host's "show".
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine.Audio;
 
 namespace UnityEngine
@@ -31,6 +33,9 @@ namespace UnityEngine
         [NonSerialized] float mPlayedTime;
         [NonSerialized] float mStartTime;
 
+        /// <summary>The clips started since the host last showed them: name, volume and mixer group.</summary>
+        internal static readonly List<string> Played = new List<string>();
+
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
         public AudioMixerGroup outputAudioMixerGroup { get { return m_OutputAudioMixerGroup; } set { m_OutputAudioMixerGroup = value; } }
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
@@ -53,6 +58,9 @@ namespace UnityEngine
 
         public void Play()
         {
+            if (m_Clip != null)
+                Played.Add(m_Clip.name + " (volume " + m_Volume.ToString("0.##", CultureInfo.InvariantCulture)
+                    + (m_OutputAudioMixerGroup != null ? ", " + m_OutputAudioMixerGroup.name : string.Empty) + ")");
             mPlaying = true;
             mPaused = false;
             mPlayedTime = 0f;

@@ -17,7 +17,7 @@ namespace UnityEngine
         static readonly Dictionary<string, AndroidPlugin> sPlugins = new Dictionary<string, AndroidPlugin>
         {
             { "PS4Discovery", new DiscoveryPlugin() },
-            // The speech plug-in (VoiceManager's "TestPlugin") goes here; it hears Host.SpokenWords.
+            { "TestPlugin", new SpeechPlugin() },
         };
 
         internal static object Call(string className, string methodName, object[] args)

@@ -10,7 +10,8 @@
 // arrays and lists as arrays, "#A/B" (object at that path from the prefab root, or its component of
 // the field's type; "#" = the root), "@Path" (another Resources file), a plain string for an art
 // field (a blank placeholder of that name), null. Events take persistent listeners:
-// ["Type.Method", "Type.Method(arg)"], Type a component on this object or an ancestor.
+// ["Type.Method", "Type.Method(arg)"], Type a component on this object or an ancestor. A script's
+// field named "type" is written "m_type" (the component's own "type" names its class).
 // A single Component or GameObject reference of a script that the file leaves out gets a blank
 // child object named after the field, carrying a component of the field's type.
 using System;
@@ -275,6 +276,9 @@ namespace UnityEngine
                     continue;
                 string memberKey = key + "." + property.Name;
                 FieldInfo field = FindField(type, property.Name);
+                // A script's field named like a reserved key ("type") is written "m_type".
+                if (field == null && property.Name.StartsWith("m_", StringComparison.Ordinal) && Array.IndexOf(reserved, property.Name.Substring(2)) >= 0)
+                    field = FindField(type, property.Name.Substring(2));
                 if (field != null)
                 {
                     bool ok;

@@ -1,5 +1,6 @@
-// Stands in for Unity's player loop (not a Unity API): runs frames of Start, Update, coroutines,
-// LateUpdate, end-of-frame coroutines and deferred destruction, and keeps the scene's objects.
+// Stands in for Unity's player loop (not a Unity API): runs frames of layout, Start, the 2D physics
+// step, Update, coroutines, LateUpdate, end-of-frame coroutines and deferred destruction, and keeps
+// the scene's objects.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -24,6 +25,8 @@ namespace UnityEngine
         {
             Time.BeginFrame();
             Input.BeginFrame();
+            // Layout Unity builds before drawing the previous frame.
+            UI.LayoutGroup.LayoutAll();
 
             foreach (MonoBehaviour b in sBehaviours.ToArray())
                 if (!b.mStarted && Live(b) && b.isActiveAndEnabled)
@@ -45,6 +48,8 @@ namespace UnityEngine
                     Debug.LogException(e);
                 }
             }
+
+            Physics2D.Step();
 
             foreach (MonoBehaviour b in sBehaviours.ToArray())
                 if (b.mStarted && Live(b) && b.isActiveAndEnabled)
@@ -97,12 +102,14 @@ namespace UnityEngine
             sPosted.Clear();
             QuitRequested = false;
             Time.Reset();
+            Physics2D.Reset();
             Input.Reset();
             Screen.Reset();
             Application.Reset();
             PlayerPrefs.Reset();
             Resources.Reset();
             Host.SpokenWords = null;
+            AudioSource.Played.Clear();
             I2.Loc.LocalizationManager.Reset();
         }
 

@@ -5,11 +5,13 @@
 //   drag NAME TO        drag from NAME onto the object TO
 //   back                the phone's back key (Escape)
 //   wait SECONDS        let the app run
-//   show                print the screen as a person would read it
+//   show                print the screen as a person would read it (and hear it: the sounds
+//                       started since the last show, the videos playing; a grid layout: a line a row)
 //   say WORDS           what the speech plug-in will hear next
 //   quit                end (as does the end of the input, once the commands before it are done)
-// NAME matches an object's name with or without "(Clone)"; when several active objects match, the
-// one on top (last in hierarchy order) is used.
+// NAME matches an object's name with or without "(Clone)"; NAME[N] is the N-th (from 0) of the
+// children so named under one parent. When several active objects match, the one on top (last in
+// hierarchy order) is used.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -30,6 +32,7 @@ namespace UnityEngine
         const float SettleSeconds = 0.6f;
         const int FrameMilliseconds = 16;
         const int DragSteps = 10;
+        const int RestSteps = 3;
 
         /// <summary>The words the speech plug-in stand-in recognizes next (set by "say").</summary>
         public static string SpokenWords { get; set; }
@@ -182,12 +185,23 @@ namespace UnityEngine
             Transform t = go.transform;
             for (int i = parts.Length - 1; i >= 0; i--)
             {
-                if (t == null || (t.gameObject.name != parts[i] && t.gameObject.name != parts[i] + "(Clone)"))
+                string part = parts[i];
+                int index = -1;
+                int bracket = part.LastIndexOf('[');
+                if (bracket > 0 && part.EndsWith("]", StringComparison.Ordinal) && int.TryParse(part.Substring(bracket + 1, part.Length - bracket - 2), NumberStyles.None, CultureInfo.InvariantCulture, out index))
+                    part = part.Substring(0, bracket);
+                else
+                    index = -1;
+                if (t == null || !NameIs(t.gameObject, part))
+                    return false;
+                if (index >= 0 && (t.mParent == null || t.mParent.mChildren.FindAll(c => NameIs(c.gameObject, part)).IndexOf(t) != index))
                     return false;
                 t = t.mParent;
             }
             return true;
         }
+
+        static bool NameIs(GameObject go, string name) { return go.name == name || go.name == name + "(Clone)"; }
 
         static string PathOf(GameObject go)
         {
@@ -329,6 +343,10 @@ namespace UnityEngine
                 Send<IDragHandler>(dragged, h => h.OnDrag(data));
                 Step();
             }
+            // The finger rests on the target a moment (a few frames) before it lifts.
+            data = Finger(over, to, TouchPhase.Stationary);
+            for (int i = 0; i < RestSteps; i++)
+                Step();
 
             data = Finger(target, to, TouchPhase.Ended);
             Send<IPointerUpHandler>(pressed, h => h.OnPointerUp(data));
@@ -412,6 +430,18 @@ namespace UnityEngine
             }
             if (top.Count > 0)
                 output.WriteLine("screens on top: " + string.Join("; ", top));
+            if (AudioSource.Played.Count > 0)
+                output.WriteLine("sound: " + string.Join("; ", AudioSource.Played));
+            AudioSource.Played.Clear();
+            List<string> videos = new List<string>();
+            foreach (Object o in EngineLoop.SceneObjects(typeof(Video.VideoPlayer)))
+            {
+                Video.VideoPlayer player = (Video.VideoPlayer)o;
+                if (player.clip != null && player.isActiveAndEnabled)
+                    videos.Add(player.clip.name + (player.isPlaying ? " (playing)" : " (not playing)"));
+            }
+            if (videos.Count > 0)
+                output.WriteLine("video: " + string.Join("; ", videos));
 
             List<string> lines = new List<string>();
             foreach (GameObject root in new List<GameObject>(EngineLoop.Roots))
@@ -430,9 +460,37 @@ namespace UnityEngine
             string state = State(go);
             if (state.Length > 0 || lines.Count > at)
                 lines.Insert(at, new string(' ', depth * 2) + go.name + (state.Length > 0 ? "  " + state : string.Empty));
+            GridLayoutGroup grid = go.GetComponent<GridLayoutGroup>();
+            if (grid != null && Receives(grid) && go.transform.childCount > 0)
+                lines.InsertRange(at + 1, GridRows(go, grid.constraintCount, new string(' ', depth * 2 + 2)));
         }
 
-        /// <summary>What a person sees of the object: its text, field, button, toggle or slider.</summary>
+        /// <summary>
+        /// A grid layout's cells, one line a row: '#' for a cell showing something over it (an
+        /// active child), '.' for an empty one.
+        /// </summary>
+        static List<string> GridRows(GameObject go, int columns, string indent)
+        {
+            List<string> rows = new List<string>();
+            StringBuilder row = new StringBuilder();
+            int index = 0;
+            foreach (Transform cell in go.transform.mChildren)
+            {
+                if (!cell.gameObject.activeSelf)
+                    continue;
+                row.Append(index % columns == 0 ? string.Empty : " ").Append(cell.mChildren.Exists(c => c.gameObject.activeSelf) ? '#' : '.');
+                if (++index % columns == 0)
+                {
+                    rows.Add(indent + "row " + (index / columns - 1) + ": " + row);
+                    row.Clear();
+                }
+            }
+            if (row.Length > 0)
+                rows.Add(indent + "row " + index / columns + ": " + row);
+            return rows;
+        }
+
+        /// <summary>What a person sees of the object: its text, field, button, toggle, slider, grid, image or the animator layers weighted in.</summary>
         static string State(GameObject go)
         {
             List<string> parts = new List<string>();
@@ -456,7 +514,20 @@ namespace UnityEngine
                     parts.Add("[slider " + ((Slider)c).value.ToString(CultureInfo.InvariantCulture) + Interactable((Selectable)c) + "]");
                 else if (c is Button)
                     parts.Add("[button" + Interactable((Selectable)c) + "]");
+                else if (c is GridLayoutGroup)
+                    parts.Add("[grid]");
+                else if (c is Image && ((Image)c).sprite != null)
+                    parts.Add("[image " + ((Image)c).sprite.name + (((Image)c).color == Color.red ? ", red" : ((Image)c).color == Color.green ? ", green" : string.Empty) + "]");
+                else if (c is RawImage && ((RawImage)c).texture != null)
+                    parts.Add("[image " + ((RawImage)c).texture.name + "]");
+                else if (c is Animator && (((Animator)c).ShownLayers().Count > 0 || ((Animator)c).ShownValues().Count > 0))
+                    parts.Add("[animator" + (((Animator)c).ShownLayers().Count > 0 ? " layer " + string.Join(", ", ((Animator)c).ShownLayers()) : string.Empty)
+                        + (((Animator)c).ShownValues().Count > 0 ? " " + string.Join(" ", ((Animator)c).ShownValues()) : string.Empty) + "]");
             }
+            // A graphic scaled across (a bar) shows how far it reaches.
+            Graphic graphic = go.GetComponent<Graphic>();
+            if (graphic != null && Receives(graphic) && go.transform.localScale.x != 1f)
+                parts.Add("[width " + go.transform.localScale.x.ToString(CultureInfo.InvariantCulture) + "]");
             return string.Join(" ", parts);
         }
 

@@ -34,6 +34,47 @@ namespace UnityEngine
             return method == null ? null : Invoke(target, method, null);
         }
 
+        /// <summary>
+        /// Sends a message with one argument (OnTriggerEnter2D(Collider2D) and the like) to every
+        /// script on an active object that has it, enabled or not, as Unity does.
+        /// </summary>
+        internal static void SendToObject(GameObject go, string name, object argument)
+        {
+            if (go.mDestroyed || !go.activeInHierarchy)
+                return;
+            foreach (Component c in go.mComponents.ToArray())
+            {
+                MonoBehaviour behaviour = c as MonoBehaviour;
+                if (behaviour == null || behaviour.mDestroyed || !behaviour.mAwoken)
+                    continue;
+                MethodInfo method = Find(behaviour.GetType(), name, typeof(MonoBehaviour), argument.GetType());
+                if (method != null)
+                    Invoke(behaviour, method, new[] { argument });
+            }
+        }
+
+        /// <summary>The most derived instance method of that name taking one argument of the given type, below stopAt.</summary>
+        static MethodInfo Find(Type type, string name, Type stopAt, Type argumentType)
+        {
+            MethodInfo method;
+            string key = name + "(" + argumentType.FullName + ")";
+            if (sCache.TryGetValue((type, key), out method))
+                return method;
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (Type t = type; t != null && t != stopAt && method == null; t = t.BaseType)
+                foreach (MethodInfo candidate in t.GetMethods(flags))
+                {
+                    ParameterInfo[] parameters = candidate.GetParameters();
+                    if (candidate.Name == name && parameters.Length == 1 && parameters[0].ParameterType.IsAssignableFrom(argumentType))
+                    {
+                        method = candidate;
+                        break;
+                    }
+                }
+            sCache[(type, key)] = method;
+            return method;
+        }
+
         internal static object Invoke(object target, MethodInfo method, object[] args)
         {
             try

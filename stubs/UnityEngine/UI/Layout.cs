@@ -1,10 +1,29 @@
 // Stands in for Unity's UI layout and scrolling components (UnityEngine.UI.LayoutGroup,
-// GridLayoutGroup, ScrollRect): settings only, no layout is computed and nothing scrolls by itself.
+// GridLayoutGroup, ScrollRect): a grid layout places its active children in cells, row by row from
+// the upper left, at the start of each frame (Unity builds layout before drawing); nothing scrolls
+// by itself.
+using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public abstract class LayoutGroup : UIBehaviour { }
+    public abstract class LayoutGroup : UIBehaviour
+    {
+        static readonly List<LayoutGroup> sAll = new List<LayoutGroup>();
+
+        protected LayoutGroup() { sAll.Add(this); }
+
+        /// <summary>Places the children of every enabled group on an active object.</summary>
+        internal static void LayoutAll()
+        {
+            sAll.RemoveAll(g => g.mDestroyed);
+            foreach (LayoutGroup group in sAll.ToArray())
+                if (group.isActiveAndEnabled)
+                    group.SetLayout();
+        }
+
+        internal virtual void SetLayout() { }
+    }
 
     public class GridLayoutGroup : LayoutGroup
     {
@@ -13,6 +32,27 @@ namespace UnityEngine.UI
 
         public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
         public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Mathf.Max(1, value); } }
+
+        /// <summary>
+        /// constraintCount columns (a fixed column count), no padding or spacing: each active child
+        /// takes the cell's size and sits at its centre.
+        /// </summary>
+        internal override void SetLayout()
+        {
+            Rect area = ((RectTransform)transform).rect;
+            int index = 0;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf)
+                    continue;
+                int row = index / m_ConstraintCount;
+                int column = index % m_ConstraintCount;
+                RectTransform cell = (RectTransform)child;
+                cell.sizeDelta = m_CellSize;
+                cell.localPosition = new Vector3(area.x + (column + cell.pivot.x) * m_CellSize.x, area.y + area.height - (row + 1f - cell.pivot.y) * m_CellSize.y, cell.localPosition.z);
+                index++;
+            }
+        }
     }
 
     public class ScrollRect : UIBehaviour

@@ -1,10 +1,12 @@
-// Stands in for Unity's UnityEngine.UI.Slider: a clamped value and its change event.
+// Stands in for Unity's UnityEngine.UI.Slider: a clamped value and its change event; a press or a
+// drag sets the value from the pointer's place along the slider's own rectangle, left to right.
 using System;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Slider : Selectable
+    public class Slider : Selectable, IDragHandler
     {
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
@@ -21,6 +23,36 @@ namespace UnityEngine.UI
         {
             get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
             set { Set(value, true); }
+        }
+
+        bool MayDrag(PointerEventData eventData)
+        {
+            return IsActive() && IsInteractable() && eventData.button == PointerEventData.InputButton.Left;
+        }
+
+        public override void OnPointerDown(PointerEventData eventData)
+        {
+            if (!MayDrag(eventData))
+                return;
+            base.OnPointerDown(eventData);
+            UpdateDrag(eventData);
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (!MayDrag(eventData))
+                return;
+            UpdateDrag(eventData);
+        }
+
+        void UpdateDrag(PointerEventData eventData)
+        {
+            RectTransform area = (RectTransform)transform;
+            Vector3 local = area.InverseTransformPoint(new Vector3(eventData.position.x, eventData.position.y, 0f));
+            Rect rect = area.rect;
+            if (rect.width <= 0f)
+                return;
+            Set(Mathf.Lerp(m_MinValue, m_MaxValue, Mathf.Clamp01((local.x - rect.x) / rect.width)), true);
         }
 
         protected virtual void Set(float input, bool sendCallback)

@@ -273,10 +273,10 @@ namespace Allalor.Igloo.SaveGame
 		/// <exception cref="Serialization.SerializationException">Exception occurred in the delegate method call.</exception>
 		private void InternalSave(Action<StorageFile, BinaryWriter> aWriteMethod, string aWriteMethodName)
 		{
-			// The file's parent folder lies below FullPathDir, so creating FullPathDir alone may
-			// not make the folder the file is written into.
-			if (!IO.Directory.Exists(this.FullPathDir))
-				IO.Directory.CreateDirectory(this.FullPathDir);
+			// The file is written into FullPath, so that folder (with any missing parents) is made
+			// first.
+			if (!IO.Directory.Exists(this.FullPath))
+				IO.Directory.CreateDirectory(this.FullPath);
 
 			// The size delegate is only an initial capacity hint; the stream grows if more is
 			// written, for example 1024 bytes when no delegate is set.

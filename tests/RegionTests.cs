@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Allalor.Igloo.SaveGame.Security;
+using Allalor.Igloo.SaveGame.Serialization;
+using GarraRel.Save;
+using UnityEngine;
+using Xunit;
+
+public class RegionTests
+{
+    /// <summary>
+    /// Links, gets the region and a "room full" disconnection, then goes back to the first panel of
+    /// the Title screen shown anew.
+    /// </summary>
+    static void RegionThenRoomFull(App app, string region, string title, string text, string logo)
+    {
+        app.Connect();
+        app.Send("Connection {\"PlayerId\":0}");
+        app.Send("Region {\"Region\":\"" + region + "\"}");
+        app.Send("Connection {\"PlayerId\":0,\"HasDisconnected\":true,\"Reason\":\"Full\"}");
+        app.Console.Drop();
+        Assert.True(app.RunUntil(() => app.Show().Contains("Title  \"" + title + "\"")));
+        Assert.Contains("Text  \"" + text + "\"", app.Show());
+        app.Do("tap BackButton");
+        string shown = app.Show();
+        Assert.True(shown.Contains("Logo  [image " + logo + "]"), shown);
+    }
+
+    [Fact]
+    public void RegionFranceSwitchesTextsAndLogoAndDefaultSwitchesBack()
+    {
+        using (App app = new App())
+        {
+            RegionThenRoomFull(app, "France", "Partie complète", "Deux joueurs sont déjà connectés à la console.", "Logo_France");
+            RegionThenRoomFull(app, "Default", "Game full", "Two players are already connected to the console.", "Logo_UnitedStates");
+        }
+    }
+
+    [Fact]
+    public void MenuTapPlaysItsSoundAndTitlePlaysTheMainMenuVideo()
+    {
+        using (App app = new App())
+        {
+            Assert.True(app.RunUntil(() => app.Show().Contains("video: VIDEO_Menus (playing)")));
+            app.Do("tap StartButton");
+            string screen = app.Show();
+            Assert.Contains("sound: General_UI_Sfx_Select_Valid (volume 1, Sfx)", screen);
+            Assert.DoesNotContain("sound:", app.Show());
+        }
+    }
+
+    static List<PlayLinkMessageShootAtGridCell> Shots(App app)
+    {
+        return app.Sent.Where(m => m.Type == PlayLinkMessageType.ShootAtGridCell).Select(m => (PlayLinkMessageShootAtGridCell)m.Message).ToList();
+    }
+
+    static void Say(App app, string words)
+    {
+        app.Do("say " + words);
+        MonoSingleton<VoiceManager>.Instance.ActivateVoice();
+        EngineLoop.RunFor(0.5f);
+    }
+
+    [Fact]
+    public void VoiceFireSendsTheSpokenCellAndNothingForOtherWords()
+    {
+        using (App app = new App())
+        {
+            app.Connect();
+            Say(app, "C6");
+            Assert.True(app.RunUntil(() => Shots(app).Count == 1));
+            Assert.Equal(5, Shots(app)[0].X);
+            Assert.Equal(2, Shots(app)[0].Y);
+            Say(app, "hello");
+            EngineLoop.RunFor(0.5f);
+            Assert.Single(Shots(app));
+        }
+    }
+
+    [Fact]
+    public void VoiceParserTakesLettersAToJAndNumbers1To10()
+    {
+        using (App app = new App())
+        {
+            app.Connect();
+            foreach (string words in new[] { "K1", "A0", "A11", "j10", "a-1" })
+                Say(app, words);
+            Assert.True(app.RunUntil(() => Shots(app).Count == 2));
+            EngineLoop.RunFor(0.5f);
+            Assert.Equal(new[] { (9, 9), (0, 0) }, Shots(app).Select(s => (s.X, s.Y)));
+        }
+    }
+
+    static string SaveFile(App app) { return Path.Combine(app.DataPath, "Save", "GameData.foo"); }
+
+    [Fact]
+    public void SaveManagerSavesLoadsResetsAndReplacesAnUnreadableFile()
+    {
+        using (App app = new App())
+        {
+            SaveManager saves = MonoSingleton<SaveManager>.Instance;
+            List<UserSave> loaded = new List<UserSave>();
+            MonoSingleton<ToolkitEvent.EventManager>.Instance.AddListener<UserSave>(EGlobalEvent.OnSaveGameLoad, loaded.Add);
+            string file = SaveFile(app);
+
+            // On a clean device there is no file yet: Load starts a fresh save and writes it.
+            saves.Load();
+            Assert.Single(loaded);
+            saves.Save();
+            byte[] saved = File.ReadAllBytes(file);
+            Assert.Equal(0, BitConverter.ToInt32(saved, 1));
+
+            saves.Load();
+            Assert.Equal(2, loaded.Count);
+            Assert.Same(loaded[1], saves.SaveGame);
+
+            File.WriteAllBytes(file, new byte[] { 0, 0 });
+            saves.Reset();
+            Assert.Equal(saved, File.ReadAllBytes(file));
+            Assert.Equal(3, loaded.Count);
+
+            File.WriteAllBytes(file, saved.Take(saved.Length - 3).ToArray());
+            saves.Load();
+            Assert.Equal(4, loaded.Count);
+            Assert.Equal(saved, File.ReadAllBytes(file));
+
+            using (FileStream stream = new FileStream(file, FileMode.Create))
+                SecureFile.WriteSecureFile(true, "another passkey", saved, 1, saved.Length - 1, stream);
+            saves.Load();
+            Assert.Equal(5, loaded.Count);
+            Assert.Equal(saved, File.ReadAllBytes(file));
+        }
+    }
+
+    [Fact]
+    public void SaveFileHoldsTheLayoutVersionThenTheVersionedUserSave()
+    {
+        using (App app = new App())
+        {
+            MonoSingleton<SaveManager>.Instance.Load();
+            using (BinaryReader reader = new BinaryReader(File.OpenRead(SaveFile(app))))
+            {
+                Assert.Equal(0, reader.ReadByte());
+                Assert.Equal(0, reader.ReadInt32());
+                Assert.Equal(typeof(UserSave).AssemblyQualifiedName, reader.ReadString());
+                Assert.Equal(new UserSave().CurVersion, reader.ReadInt32());
+                Assert.Equal(reader.BaseStream.Length, reader.BaseStream.Position);
+            }
+        }
+    }
+
+    /// <summary>Save data in its second layout: the first held only the name.</summary>
+    public class Profile : ISerializable<Profile>
+    {
+        public string Name;
+        public int Wins = -1;
+
+        public int CurVersion { get { return 2; } }
+
+        public Profile ReadBinary(BinaryReader aBinReader, int aVersion)
+        {
+            Name = aBinReader.ReadString();
+            if (aVersion >= 2)
+                Wins = aBinReader.ReadInt32();
+            return this;
+        }
+
+        public void WriteBinary(BinaryWriter aBinWriter)
+        {
+            aBinWriter.Write(Name);
+            aBinWriter.Write(Wins);
+        }
+    }
+
+    [Fact]
+    public void SerializationReadsAnOlderLayoutWithItsStoredVersion()
+    {
+        MemoryStream stream = new MemoryStream();
+        BinaryWriter writer = new BinaryWriter(stream);
+        writer.Write(typeof(Profile).AssemblyQualifiedName);
+        writer.Write(1);
+        writer.Write("Ann");
+        SerializerClass<Profile>.Write(writer, new Profile { Name = "Bob", Wins = 4 });
+
+        stream.Position = 0;
+        BinaryReader reader = new BinaryReader(stream);
+        Profile older, current;
+        SerializerClass<Profile>.Read(reader, out older);
+        SerializerClass<Profile>.Read(reader, out current);
+        Assert.Equal(("Ann", -1), (older.Name, older.Wins));
+        Assert.Equal(("Bob", 4), (current.Name, current.Wins));
+        Assert.Equal(stream.Length, stream.Position);
+    }
+}
