@@ -109,6 +109,11 @@ public class PlayLinkMessageGridState : PlayLinkMessage
 				});
 			}
 		}
+		// Cells past the incoming count belong to an earlier message and are dropped.
+		if (cachedMessage.GridCells.Count > gridCount)
+		{
+			cachedMessage.GridCells.RemoveRange(gridCount, cachedMessage.GridCells.Count - gridCount);
+		}
 
 		cachedMessage.GridCheckSum = reader.ReadInt32();
 	}

@@ -1,6 +1,7 @@
 // Stands in for Unity's animation types (UnityEngine.Animator, AnimatorStateInfo,
 // StateMachineBehaviour, AnimationEvent). The Animator keeps its parameter values and the state it
-// was told to play; no clip runs, so no state machine callback or animation event fires.
+// was told to play; no clip runs, so no state machine callback fires (the events a clip calls on
+// its object are stood in for in AnimatorClipEvents.cs).
 using System;
 using System.Collections.Generic;
 
