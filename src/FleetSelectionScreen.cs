@@ -424,7 +424,7 @@ public class FleetSelectionScreen : MenuScreen
 		for (int i = 0; i < m_SkinSelectionToggles.Length; i++)
 		{
 			// Assumes FleetSkins has at least as many entries as there are toggles.
-			m_SkinSelectionToggles[i].GetComponentInChildren<Image>().sprite = skinData.FleetSkins[i].SelectionIcon;
+			m_SkinSelectionToggles[i].GetComponentInChildren<Image>(true).sprite = skinData.FleetSkins[i].SelectionIcon;
 			m_SkinSelectionToggles[i].isOn = (i == SkinIndex);
 		}
 		m_DisableSendingStateChange = false;

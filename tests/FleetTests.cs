@@ -8,11 +8,10 @@ using Xunit;
 public class FleetTests
 {
     const string Strings = "\"PanelTypeName\":\"\",\"InfoPopupLocKey\":\"\",\"ConfirmBtnText\":\"\",\"Ressources\":[{},{}]";
-    // Outside ship placement, so a ready status change counts as a fleet confirmation.
-    const string SelectFleet = "GameState {\"Screen\":\"SelectFleet\",\"NetworkState\":\"OfflineSinglePlayer\",\"GameMode\":\"ClashAtSea\",\"TurnState\":\"ReadyToFire\"," + Strings + "}";
-
     /// <summary>Boots with a saved profile, links as player 0, then (after what comes before) opens the fleet selection.</summary>
-    static App Opened(params string[] before)
+    static App Opened(params string[] before) { return OpenedVs("VsPlayer", before); }
+
+    static App OpenedVs(string vsMode, params string[] before)
     {
         string dataPath = Path.Combine(Path.GetTempPath(), "playlink-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dataPath);
@@ -23,7 +22,8 @@ public class FleetTests
         app.Received<PlayLinkMessagePlayerInfo>(PlayLinkMessageType.PlayerInfo);
         foreach (string message in before)
             app.Send(message);
-        app.Send(SelectFleet);
+        // Outside ship placement, so a ready status change counts as a fleet confirmation.
+        app.Send("GameState {\"Screen\":\"SelectFleet\",\"NetworkState\":\"OfflineSinglePlayer\",\"GameMode\":\"ClashAtSea\",\"VsMode\":\"" + vsMode + "\",\"TurnState\":\"ReadyToFire\"," + Strings + "}");
         Assert.True(app.RunUntil(() => app.Show().Contains("FleetSelection(Clone)")));
         return app;
     }
@@ -92,7 +92,7 @@ public class FleetTests
     [Fact]
     public void ConsoleSelectionShowsFleetSkinAndStats()
     {
-        using (App app = Opened())
+        using (App app = OpenedVs("Cpu"))
         {
             app.Send(Fleet(2, 1, ",\"RateOfFire\":7,\"Power\":5,\"Accuracy\":3"));
             string show = app.Show();
@@ -110,6 +110,8 @@ public class FleetTests
     {
         using (App app = Opened())
         {
+            Assert.Equal(1, Page(app, true));
+            Assert.Equal(1, Page(app, true, expectRandom: true));
             app.Send(Fleet(-1, 0));
             Assert.True(app.RunUntil(() => (Image(app) ?? "").StartsWith("RandomFleet_", StringComparison.Ordinal)));
             string show = app.Show();
@@ -122,7 +124,7 @@ public class FleetTests
             Assert.Contains(Name("Pirate"), show);
             Assert.Contains("FleetImage  [image Pirate_Skin0_FleetSelectionTexture]", show);
             Assert.Contains("BackButton  [button]", show);
-            Assert.Contains("RightArrow  [button]", show);
+            Assert.Contains("CancelButton  [button]", show);
         }
     }
 
@@ -191,6 +193,19 @@ public class FleetTests
                 Assert.Equal(unlocked, seen.Contains("RandomFleet_Pirate"));
                 app.Send(Fleet(unlocked ? 1 : 2, 0));
             }
+        }
+    }
+
+    [Fact]
+    public void AgainstAPlayerAFleetChangeFromTheConsoleResetsTheSkin()
+    {
+        using (App app = Opened())
+        {
+            app.Send(Fleet(2, 1));
+            string show = app.Show();
+            Assert.Contains(Name("Tech"), show);
+            Assert.Contains("FleetImage  [image Tech_Skin0_FleetSelectionTexture]", show);
+            Assert.Matches("Skin0  \\[toggle on\\]", show);
         }
     }
 
