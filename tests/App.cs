@@ -52,6 +52,22 @@ public sealed class App : IDisposable
         EngineLoop.Reset();
     }
 
+    /// <summary>
+    /// Boots on a data folder holding a saved profile (Ann, avatar 0), connects and takes the given
+    /// player id; returns once the app has sent its profile.
+    /// </summary>
+    public static App Linked(int playerId = 0)
+    {
+        string dataPath = Path.Combine(Path.GetTempPath(), "playlink-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dataPath);
+        File.WriteAllText(Path.Combine(dataPath, "PlayerPrefs.json"), "{\"Ints\":{\"AvatarIndex\":0},\"Strings\":{\"PlayerName\":\"Ann\"}}");
+        App app = new App(dataPath);
+        app.Connect();
+        app.Send("Connection {\"PlayerId\":" + playerId + "}");
+        app.Received<PlayLinkMessagePlayerInfo>(PlayLinkMessageType.PlayerInfo);
+        return app;
+    }
+
     /// <summary>Runs one typed command as the host does and returns what it printed.</summary>
     public string Do(string command)
     {

@@ -16,13 +16,7 @@ public class BattleTests
     /// <summary>Boots, links as player 0 and opens the battle on player 1's turn; waits until a grid shows.</summary>
     static App Battle(string mode, string fields = "")
     {
-        string data = Path.Combine(Path.GetTempPath(), "playlink-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(data);
-        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"Ints\":{\"AvatarIndex\":0},\"Strings\":{\"PlayerName\":\"Ann\"}}");
-        App app = new App(data);
-        app.Connect();
-        app.Send("Connection {\"PlayerId\":0}");
-        app.Received<PlayLinkMessagePlayerInfo>(PlayLinkMessageType.PlayerInfo);
+        App app = App.Linked();
         app.Send(GameState(mode, "Player1", fields));
         Assert.True(app.RunUntil(() => app.Show().Contains("row 9:"), 8f), app.Show());
         return app;

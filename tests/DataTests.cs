@@ -12,19 +12,6 @@ public class DataTests
     const string Strings = "\"PanelTypeName\":\"\",\"InfoPopupLocKey\":\"\",\"ConfirmBtnText\":\"\",\"Ressources\":[{},{}]";
     const string Irrelevant = "Menu_StatsScreen_Irrelevant";
 
-    /// <summary>Boots with a saved profile, links the console and takes player id 0.</summary>
-    static App Linked()
-    {
-        string dataPath = Path.Combine(Path.GetTempPath(), "playlink-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dataPath);
-        File.WriteAllText(Path.Combine(dataPath, "PlayerPrefs.json"), "{\"Ints\":{\"AvatarIndex\":0},\"Strings\":{\"PlayerName\":\"Ann\"}}");
-        App app = new App(dataPath);
-        app.Connect();
-        app.Send("Connection {\"PlayerId\":0}");
-        app.Received<PlayLinkMessagePlayerInfo>(PlayLinkMessageType.PlayerInfo);
-        return app;
-    }
-
     /// <summary>The console opens a generic menu screen; the screen's prefab is named after its ScreenMap key.</summary>
     static void Open(App app, string genericScreen)
     {
@@ -103,7 +90,7 @@ public class DataTests
     [Fact]
     public void StatisticsAskForTheDataShowTheCountersAndTheMostUsedFleetAndPageThroughModes()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             Open(app, "Statistics");
             Assert.Equal(EDataRequestType.Statistics, app.Received<PlayLinkMessageRequestData>(PlayLinkMessageType.RequestData).DataType);
@@ -132,7 +119,7 @@ public class DataTests
     [Fact]
     public void StatisticsZeroOrLessShowsTheIrrelevantTextAndTheCampaignScoreIsOutOf30()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             Open(app, "Statistics");
             app.Received<PlayLinkMessageRequestData>(PlayLinkMessageType.RequestData);
@@ -160,7 +147,7 @@ public class DataTests
     [Fact]
     public void LeaderboardsListTheRowsSelectTheFirstSendTheChosenRowAndTheViewInputs()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             Open(app, "Leaderboards");
             Assert.Equal(EDataRequestType.Leaderboards, app.Received<PlayLinkMessageRequestData>(PlayLinkMessageType.RequestData).DataType);
@@ -209,7 +196,7 @@ public class DataTests
     [Fact]
     public void LeaderboardRowsWhenAShorterListArrives()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             Open(app, "Leaderboards");
             app.Received<PlayLinkMessageRequestData>(PlayLinkMessageType.RequestData);
@@ -232,7 +219,7 @@ public class DataTests
     [Fact]
     public void RewardsShowTheLockedOnesAndAPickSendsItsIndex()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             Open(app, "Rewards");
             // Before the console says what is unlocked, every reward looks locked.
@@ -266,7 +253,7 @@ public class DataTests
     [Fact]
     public void SettingsAskForTheValuesShowThemAndSendEachMove()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             Open(app, "Settings");
             Sent(app, PlayLinkMessageType.MenuUpdateRequest, 1);
@@ -295,7 +282,7 @@ public class DataTests
     [Fact]
     public void SettingsPopupControlsShowTheValuesAndSendTheMovesForThePopup()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             app.Send("GameState {\"Screen\":\"MainMenu\",\"Popup\":\"PauseSettings\"," + Strings + "}");
             Sent(app, PlayLinkMessageType.MenuUpdateRequest, 1);

@@ -13,13 +13,7 @@ public class FleetTests
 
     static App OpenedVs(string vsMode, params string[] before)
     {
-        string dataPath = Path.Combine(Path.GetTempPath(), "playlink-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dataPath);
-        File.WriteAllText(Path.Combine(dataPath, "PlayerPrefs.json"), "{\"Ints\":{\"AvatarIndex\":0},\"Strings\":{\"PlayerName\":\"Ann\"}}");
-        App app = new App(dataPath);
-        app.Connect();
-        app.Send("Connection {\"PlayerId\":0}");
-        app.Received<PlayLinkMessagePlayerInfo>(PlayLinkMessageType.PlayerInfo);
+        App app = App.Linked();
         foreach (string message in before)
             app.Send(message);
         // Outside ship placement, so a ready status change counts as a fleet confirmation.

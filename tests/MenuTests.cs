@@ -13,19 +13,6 @@ public class MenuTests
 {
     const string Strings = "\"InfoPopupLocKey\":\"\",\"ConfirmBtnText\":\"\",\"Ressources\":[{},{}]";
 
-    /// <summary>Boots with a saved profile (Ann), links the console and takes the given player id.</summary>
-    static App Linked(int playerId = 0)
-    {
-        string dataPath = Path.Combine(Path.GetTempPath(), "playlink-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dataPath);
-        File.WriteAllText(Path.Combine(dataPath, "PlayerPrefs.json"), "{\"Ints\":{\"AvatarIndex\":0},\"Strings\":{\"PlayerName\":\"Ann\"}}");
-        App app = new App(dataPath);
-        app.Connect();
-        app.Send("Connection {\"PlayerId\":" + playerId + "}");
-        app.Received<PlayLinkMessagePlayerInfo>(PlayLinkMessageType.PlayerInfo);
-        return app;
-    }
-
     /// <summary>Sends a GameState with the given fields (the loc key and button text empty unless given).</summary>
     static void State(App app, string fields)
     {
@@ -66,7 +53,7 @@ public class MenuTests
     [Fact]
     public void MainMenuShowsWithTheHudItsEntriesSendTheirIndexAndBackOpensTheQuitPopup()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             State(app, "\"Screen\":\"MainMenu\",\"PanelTypeName\":\"\",\"PlayerCount\":1");
             Shows(app, "0 - Screen: MainMenu(Clone)");
@@ -88,7 +75,7 @@ public class MenuTests
     [Fact]
     public void SimpleMenusShowAndTheirButtonsSendTheirScreenAndIndex()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             (string Generic, string Screen, string Tap, int Index)[] menus =
             {
@@ -114,7 +101,7 @@ public class MenuTests
     [Fact]
     public void GameModeMenuOpensTheNamedPanelAndTheCampaignPanelLocksHighlightsAndConfirmsMissions()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             Generic(app, "Play", "CouchVersusPanel");
             Shows(app, "ClashAtSeaButton");
@@ -153,7 +140,7 @@ public class MenuTests
     [Fact]
     public void OnlineSearchPanelFollowsTheStatusAndShowsTheOpponent()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             Generic(app, "MultiplayerSelectPublicPrivate");
             Shows(app, "0 - Screen: MultiplayerSelectPublicPrivate(Clone)");
@@ -174,7 +161,7 @@ public class MenuTests
     [Fact]
     public void PopupsOpenWithTheirTextAnswerAndCloseWithoutAPopup()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             const string Menu = "\"Screen\":\"MainMenu\",\"PanelTypeName\":\"\",\"PlayerCount\":1,";
             State(app, Menu + "\"Popup\":\"Difficulty\"");
@@ -212,7 +199,7 @@ public class MenuTests
     [Fact]
     public void LocalPlayerTwoWaitsAndEditsTheProfileFromTheWaitingScreen()
     {
-        using (App app = Linked(1))
+        using (App app = App.Linked(1))
         {
             const string Waiting = "\"Screen\":\"MainMenu\",\"PanelTypeName\":\"\",\"PlayerCount\":2,\"NetworkState\":\"Done\"";
             State(app, Waiting);
@@ -237,7 +224,7 @@ public class MenuTests
     [Fact]
     public void HudFollowsThePlayerInfoOfTheLocalPlayer()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             // Online the console's copy of this device's own player is applied.
             State(app, "\"Screen\":\"MainMenu\",\"PanelTypeName\":\"\",\"PlayerCount\":1,\"NetworkState\":\"Remote\"");
@@ -250,7 +237,7 @@ public class MenuTests
     [Fact]
     public void UnmappedScreenKeepsTheScreenButStillHandlesThePopup()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             State(app, "\"Screen\":\"MainMenu\",\"PanelTypeName\":\"\",\"PlayerCount\":1");
             Shows(app, "0 - Screen: MainMenu(Clone)");
@@ -263,7 +250,7 @@ public class MenuTests
     [Fact]
     public void ExistingScreenIsKeptAndAScreenBeingCreatedIsNotShownTwice()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             State(app, "\"Screen\":\"MainMenu\",\"PanelTypeName\":\"\",\"PlayerCount\":1");
             Shows(app, "0 - Screen: MainMenu(Clone)");

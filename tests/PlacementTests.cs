@@ -13,12 +13,7 @@ public class PlacementTests
     /// <summary>Boots, connects as player 0 and opens couch placement; waits until the controls unlock.</summary>
     static App Placement()
     {
-        string data = Path.Combine(Path.GetTempPath(), "playlink-tests", System.Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(data);
-        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"Ints\":{\"AvatarIndex\":0},\"Strings\":{\"PlayerName\":\"Ann\"}}");
-        App app = new App(data);
-        app.Connect();
-        app.Send("Connection {\"PlayerId\":0}");
+        App app = App.Linked();
         app.Send("FleetSelection {\"PlayerId\":0,\"FleetIndex\":0,\"SkinIndex\":0}");
         app.Send("FleetSelection {\"PlayerId\":1,\"FleetIndex\":0,\"SkinIndex\":0}");
         app.Send(GameState("PlaceShip"));

@@ -11,19 +11,6 @@ public class ResultTests
     const string Strings = "\"PanelTypeName\":\"\",\"InfoPopupLocKey\":\"\",\"ConfirmBtnText\":\"\",\"Ressources\":[{},{}]";
     const string Campaign37 = "\"BattleType\":\"Campaign\",\"CurrentMissionIndex\":37,";
 
-    /// <summary>Boots with a saved profile (Ann), links the console and takes player id 0.</summary>
-    static App Linked()
-    {
-        string dataPath = Path.Combine(Path.GetTempPath(), "playlink-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dataPath);
-        File.WriteAllText(Path.Combine(dataPath, "PlayerPrefs.json"), "{\"Ints\":{\"AvatarIndex\":0},\"Strings\":{\"PlayerName\":\"Ann\"}}");
-        App app = new App(dataPath);
-        app.Connect();
-        app.Send("Connection {\"PlayerId\":0}");
-        app.Received<PlayLinkMessagePlayerInfo>(PlayLinkMessageType.PlayerInfo);
-        return app;
-    }
-
     static void State(App app, string fields)
     {
         app.Send("GameState {" + fields + Strings + "}");
@@ -48,7 +35,7 @@ public class ResultTests
     [Fact]
     public void ResultStatsFillBothColumnsAndTheButtonsSendTheMenuIndex()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             app.Send("PlayerInfo {\"PlayerId\":1,\"PlayerName\":\"Bob\",\"OnlineID\":\"\"}");
             app.Send("ResultStats {\"PlayerId\":0,\"Side\":\"k_Player1\",\"HasWon\":true,\"ShipsDestroyed\":5,\"RemainingShips\":3,\"HitQuantity\":17,\"MissQuantity\":4,\"Accuracy\":0.875}");
@@ -85,7 +72,7 @@ public class ResultTests
     [Fact]
     public void ResultStatsOfAnInvalidPlayerIdAreIgnored()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             app.Send("ResultStats {\"PlayerId\":-1,\"Side\":\"k_Player1\",\"HasWon\":true,\"ShipsDestroyed\":4}");
             OpenResults(app);
@@ -98,7 +85,7 @@ public class ResultTests
     [Fact]
     public void CampaignFinaleAfterTheLastBattleShowsVictoryThenCredits()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             // The battle's screen closes when the results open; the campaign is still known then.
             State(app, "\"Screen\":\"CouchBattle\"," + Campaign37);
@@ -127,7 +114,7 @@ public class ResultTests
     [Fact]
     public void CampaignMissionIndexIsOffsetByEightOutsideTheTutorial()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             // 29 sent outside the tutorial is mission 21: no finale.
             OpenResults(app, "\"BattleType\":\"Campaign\",\"CurrentMissionIndex\":29,");
@@ -145,7 +132,7 @@ public class ResultTests
     [Fact]
     public void BackToTheMenuANewBattleStartsWithFreshGridsAndNoOldShips()
     {
-        using (App app = Linked())
+        using (App app = App.Linked())
         {
             GameManager game = GameManager.Instance;
             State(app, "\"Screen\":\"CouchPlacement\",\"TurnState\":\"PlaceShip\",\"P1GridChecksum\":7,");
