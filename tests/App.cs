@@ -40,11 +40,16 @@ public sealed class App : IDisposable
             foreach (EventInfo e in type.GetEvents(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 type.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, null);
         }
-        DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "playlink-tests", Guid.NewGuid().ToString("N"));
+        DataPath = dataPath ?? FreshDataPath();
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
         UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot"));
         Assert.True(RunUntil(() => Show().Contains("Title(Clone)")));
     }
+
+    /// <summary>The fields every GameState needs besides those a test sets: empty strings and two resource entries.</summary>
+    public const string GameStateStrings = "\"PanelTypeName\":\"\",\"InfoPopupLocKey\":\"\",\"ConfirmBtnText\":\"\",\"Ressources\":[{},{}]";
+
+    static string FreshDataPath() { return Path.Combine(Path.GetTempPath(), "playlink-tests", Guid.NewGuid().ToString("N")); }
 
     public void Dispose()
     {
@@ -58,7 +63,7 @@ public sealed class App : IDisposable
     /// </summary>
     public static App Linked(int playerId = 0)
     {
-        string dataPath = Path.Combine(Path.GetTempPath(), "playlink-tests", Guid.NewGuid().ToString("N"));
+        string dataPath = FreshDataPath();
         Directory.CreateDirectory(dataPath);
         File.WriteAllText(Path.Combine(dataPath, "PlayerPrefs.json"), "{\"Ints\":{\"AvatarIndex\":0},\"Strings\":{\"PlayerName\":\"Ann\"}}");
         App app = new App(dataPath);

@@ -9,7 +9,7 @@ using Xunit;
 
 public class DataTests
 {
-    const string Strings = "\"PanelTypeName\":\"\",\"InfoPopupLocKey\":\"\",\"ConfirmBtnText\":\"\",\"Ressources\":[{},{}]";
+    const string Strings = App.GameStateStrings;
     const string Irrelevant = "Menu_StatsScreen_Irrelevant";
 
     /// <summary>The console opens a generic menu screen; the screen's prefab is named after its ScreenMap key.</summary>

@@ -7,7 +7,7 @@ using Xunit;
 
 public class FleetTests
 {
-    const string Strings = "\"PanelTypeName\":\"\",\"InfoPopupLocKey\":\"\",\"ConfirmBtnText\":\"\",\"Ressources\":[{},{}]";
+    const string Strings = App.GameStateStrings;
     /// <summary>Boots with a saved profile, links as player 0, then (after what comes before) opens the fleet selection.</summary>
     static App Opened(params string[] before) { return OpenedVs("VsPlayer", before); }
 

@@ -8,7 +8,7 @@ using Xunit;
 
 public class ResultTests
 {
-    const string Strings = "\"PanelTypeName\":\"\",\"InfoPopupLocKey\":\"\",\"ConfirmBtnText\":\"\",\"Ressources\":[{},{}]";
+    const string Strings = App.GameStateStrings;
     const string Campaign37 = "\"BattleType\":\"Campaign\",\"CurrentMissionIndex\":37,";
 
     static void State(App app, string fields)
