@@ -83,6 +83,23 @@ public sealed class App : IDisposable
 
     public string Show() { return Do("show"); }
 
+    /// <summary>Runs the action and returns what the app logged on standard error meanwhile.</summary>
+    public static string Logged(Action action)
+    {
+        StringWriter errors = new StringWriter();
+        TextWriter stderr = System.Console.Error;
+        System.Console.SetError(errors);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            System.Console.SetError(stderr);
+        }
+        return errors.ToString();
+    }
+
     public bool RunUntil(Func<bool> condition, float seconds = 5f)
     {
         DateTime end = DateTime.Now.AddSeconds(seconds);
@@ -95,10 +112,13 @@ public sealed class App : IDisposable
         return true;
     }
 
-    /// <summary>Starts the console stand-in's link on a loopback address of its own and points discovery at it.</summary>
+    static int s_Links;
+
+    /// <summary>Starts the console stand-in's link on a loopback address no other link of this run has and points discovery at it.</summary>
     public void StartConsole()
     {
-        IPAddress address = new IPAddress(new byte[] { 127, 0, (byte)System.Random.Shared.Next(1, 255), (byte)System.Random.Shared.Next(2, 255) });
+        int link = Interlocked.Increment(ref s_Links);
+        IPAddress address = new IPAddress(new byte[] { 127, 0, (byte)(1 + link / 250), (byte)(2 + link % 250) });
         Environment.SetEnvironmentVariable("PLAYLINK_DISCOVERY_ADDRESS", address.ToString());
         Environment.SetEnvironmentVariable("PLAYLINK_DISCOVERY_PORT", null);
         Console = new ConsoleLink(address, TitleScreen.TCP_PORT, "TestConsole", line => { });

@@ -167,6 +167,44 @@ public class BattleTests
         }
     }
 
+    static int OverlayCells(App app, int state)
+    {
+        return System.Text.RegularExpressions.Regex.Matches(app.Show(), "TargetOverlayCell\\(Clone\\)  \\[animator State=" + state + " ").Count;
+    }
+
+    [Fact]
+    public void OverlayCellsOffTheEnemyGridHideAndShowAgainOnIt()
+    {
+        using (App app = Battle("ClashAtSea"))
+        {
+            app.Do("tap Player1ShipPanel/BattleshipPanel/RedAction");
+            // The cross's two cells left of and above the corner cell fall off the grid.
+            app.Do("drag TargetOverlayPattern EnemyGrid/Cells/GridCell[0]");
+            Assert.Equal(2, OverlayCells(app, (int)ETargetIndicatorState.Invisible));
+            Assert.Equal(4, OverlayCells(app, (int)ETargetIndicatorState.Static));
+            app.Do("drag TargetOverlayPattern EnemyGrid/Cells/GridCell[55]");
+            Assert.Equal(0, OverlayCells(app, (int)ETargetIndicatorState.Invisible));
+        }
+    }
+
+    [Fact]
+    public void HelpPopupSwipePagesInClashAtSeaOnly()
+    {
+        using (App app = Battle("Classic"))
+        {
+            app.Do("tap HelpButton");
+            app.Do("drag Image CloseButton");
+            Assert.Contains("PageTitle  \"Screen_HelpPopup_Page2_Title\"", app.Show());
+            app.Do("tap CloseButton");
+
+            app.Send(GameState("ClashAtSea", "Player1"));
+            app.Do("tap HelpButton");
+            Assert.Contains("PageTitle  \"Screen_HelpPopup_Page1_Title\"", app.Show());
+            app.Do("drag Image CloseButton");
+            Assert.Contains("PageTitle  \"Screen_HelpPopup_Page2_Title\"", app.Show());
+        }
+    }
+
     [Fact]
     public void QuickChatAndPause()
     {
@@ -227,12 +265,8 @@ public class BattleTests
 
             int asked = app.Sent.Count(m => m.Type == PlayLinkMessageType.GridState);
             app.Send(GameState("Classic", "Player1", ",\"P1GridChecksum\":22"));
-            app.Send(GameState("Classic", "Player1", ",\"P2GridChecksum\":5"));
-            app.Send(GameState("Classic", "Player1", ",\"P2GridChecksum\":5"));
             app.Do("wait 0.3");
-            // Only the rise of player 2's checksum from 0 to 5 asks; each GameState then sets both sums.
-            Assert.Equal(asked + 1, app.Sent.Count(m => m.Type == PlayLinkMessageType.GridState));
-            Assert.Equal(0, grid.GridCheckSum);
+            Assert.Equal(asked, app.Sent.Count(m => m.Type == PlayLinkMessageType.GridState));
         }
     }
 

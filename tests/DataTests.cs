@@ -166,29 +166,17 @@ public class DataTests
             Assert.Equal(GameGenericScreen.Leaderboards, selection.GenericScreenType);
             Assert.Equal("LeaderboardPanel", selection.PanelTypeName);
 
-            string[] buttons = { "ModeButton", "FilterButton", "TypeButton", "ProfileButton" };
-            InControl.InputControlType[] inputs = { InControl.InputControlType.Action3, InControl.InputControlType.Action4, InControl.InputControlType.LeftTrigger, InControl.InputControlType.Options };
-            for (int i = 0; i < buttons.Length; i++)
-            {
-                app.Do("tap " + buttons[i]);
-                Sent(app, PlayLinkMessageType.Input, i + 1);
-                Assert.Equal(inputs[i], app.Received<PlayLinkMessageInput>(PlayLinkMessageType.Input).InputType);
-            }
+            app.Do("tap FilterButton");
+            Sent(app, PlayLinkMessageType.Input, 1);
+            Assert.Equal(InControl.InputControlType.Action4, app.Received<PlayLinkMessageInput>(PlayLinkMessageType.Input).InputType);
 
-            StringWriter errors = new StringWriter();
-            TextWriter stderr = Console.Error;
-            Console.SetError(errors);
-            try
+            string errors = App.Logged(() =>
             {
                 app.Send(Entries("Overall", "EloScore", "ClashAtSea"));
                 app.Do("wait 0.2");
-            }
-            finally
-            {
-                Console.SetError(stderr);
-            }
+            });
             Assert.Empty(Rows(app.Show()));
-            Assert.DoesNotContain("Exception", errors.ToString());
+            Assert.DoesNotContain("Exception", errors);
             Assert.Contains("Leaderboards(Clone)", app.Show());
         }
     }

@@ -191,6 +191,25 @@ public class FleetTests
     }
 
     [Fact]
+    public void ASwipeFromTheSwipeAreaPagesAndAShortOrOutsideOneDoesNot()
+    {
+        using (App app = Opened())
+        {
+            app.Sent.Clear();
+            app.Do("drag SwipeArea FleetName");
+            app.Do("drag Skin0 RightArrow");
+            Assert.DoesNotContain(app.Sent, m => m.Type == PlayLinkMessageType.UpdateFleetSelection);
+
+            app.Do("drag SwipeArea RightArrow");
+            Assert.Equal(1, app.Received<PlayLinkMessageFleetSelection>(PlayLinkMessageType.UpdateFleetSelection).FleetIndex);
+            app.Send(Fleet(1, 0));
+            app.Sent.Clear();
+            app.Do("drag SwipeArea LeftArrow");
+            Assert.Equal(0, app.Received<PlayLinkMessageFleetSelection>(PlayLinkMessageType.UpdateFleetSelection).FleetIndex);
+        }
+    }
+
+    [Fact]
     public void AgainstAPlayerAFleetChangeFromTheConsoleResetsTheSkin()
     {
         using (App app = Opened())
@@ -208,7 +227,8 @@ public class FleetTests
     {
         using (App app = Opened())
         {
-            app.Send("FleetSelection {\"PlayerId\":-1,\"FleetIndex\":2,\"SkinIndex\":1,\"RateOfFire\":7,\"Power\":5,\"Accuracy\":3}");
+            string log = App.Logged(() => app.Send("FleetSelection {\"PlayerId\":-1,\"FleetIndex\":2,\"SkinIndex\":1,\"RateOfFire\":7,\"Power\":5,\"Accuracy\":3}"));
+            Assert.Contains("Invalid player ID: -1", log);
             string show = app.Show();
             Assert.Contains(Name("Classic"), show);
             Assert.DoesNotContain("[width", show);

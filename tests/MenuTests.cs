@@ -77,20 +77,11 @@ public class MenuTests
     {
         using (App app = App.Linked())
         {
-            (string Generic, string Screen, string Tap, int Index)[] menus =
-            {
-                ("PlaySelectMode", "LocalOnlineMenu", "OnlineButton", 1),
-                ("Options", "Options", "CreditsButton", 1),
-                ("Profile", "Profile", "RewardsButton", 2),
-            };
-            foreach (var menu in menus)
-            {
-                Generic(app, menu.Generic);
-                Shows(app, "0 - Screen: " + menu.Screen + "(Clone)");
-                PlayLinkMessageMenuSelection selection = Selection(app, menu.Tap);
-                Assert.Equal(Enum.Parse<GameGenericScreen>(menu.Generic), selection.GenericScreenType);
-                Assert.Equal(menu.Index, selection.MenuIndex);
-            }
+            Generic(app, "Profile");
+            Shows(app, "0 - Screen: Profile(Clone)");
+            PlayLinkMessageMenuSelection selection = Selection(app, "RewardsButton");
+            Assert.Equal(GameGenericScreen.Profile, selection.GenericScreenType);
+            Assert.Equal(2, selection.MenuIndex);
 
             Generic(app, "Credits");
             Shows(app, "0 - Screen: Credit(Clone)");

@@ -74,7 +74,8 @@ public class ResultTests
     {
         using (App app = App.Linked())
         {
-            app.Send("ResultStats {\"PlayerId\":-1,\"Side\":\"k_Player1\",\"HasWon\":true,\"ShipsDestroyed\":4}");
+            string log = App.Logged(() => app.Send("ResultStats {\"PlayerId\":-1,\"Side\":\"k_Player1\",\"HasWon\":true,\"ShipsDestroyed\":4}"));
+            Assert.Contains("Invalid player ID: -1", log);
             OpenResults(app);
             string show = app.Show();
             Assert.DoesNotContain("Winner", show);

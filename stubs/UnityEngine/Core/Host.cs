@@ -359,7 +359,7 @@ namespace UnityEngine
             Lift();
 
             if (ReferenceEquals(dragged, null))
-                output.WriteLine("nothing on " + argument.Substring(0, space).Trim() + " can be dragged");
+                output.WriteLine("nothing on " + argument.Substring(0, space).Trim() + " takes a drag: the finger only swiped");
         }
 
         // ---- Typing ----

@@ -1,8 +1,8 @@
 // Stands in for Unity's 2D physics (UnityEngine.Physics2D, Collider2D, BoxCollider2D,
 // CapsuleCollider2D, Rigidbody2D, ContactFilter2D): colliders are boxes in world space (a capsule
 // counts as its box); each frame, before Update, overlapping pairs raise OnTriggerEnter2D,
-// OnTriggerStay2D and OnTriggerExit2D as Unity's physics step does. Nothing moves by itself; of the
-// queries only Collider2D.OverlapCollider finds anything yet.
+// OnTriggerStay2D and OnTriggerExit2D as Unity's physics step does. Nothing moves by itself; the
+// queries answer from the same boxes.
 using System;
 using System.Collections.Generic;
 
@@ -105,11 +105,32 @@ namespace UnityEngine
         /// <summary>The trigger pairs touching at the last step.</summary>
         static HashSet<(Collider2D, Collider2D)> sTouching = new HashSet<(Collider2D, Collider2D)>();
 
-        public static bool IsTouching(Collider2D collider1, Collider2D collider2) { return false; }
+        /// <summary>Both colliders are live and their boxes overlap or touch.</summary>
+        public static bool IsTouching(Collider2D collider1, Collider2D collider2)
+        {
+            return collider1.isActiveAndEnabled && collider2.isActiveAndEnabled && Overlap(collider1, collider2, true);
+        }
 
-        public static Collider2D OverlapPoint(Vector2 point) { return null; }
+        /// <summary>The live collider whose box holds the point; of several, the one with the lowest z, then the last made.</summary>
+        public static Collider2D OverlapPoint(Vector2 point)
+        {
+            Collider2D found = null;
+            foreach (Collider2D c in Live())
+            {
+                Bounds box = c.bounds;
+                if (Math.Abs(point.x - box.center.x) <= box.extents.x && Math.Abs(point.y - box.center.y) <= box.extents.y &&
+                    (found == null || box.center.z <= found.bounds.center.z))
+                    found = c;
+            }
+            return found;
+        }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return new RaycastHit2D(); }
+        /// <summary>Only the zero direction the app casts is followed: the hit is the collider at the origin.</summary>
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
+        {
+            Collider2D found = OverlapPoint(origin);
+            return new RaycastHit2D { collider = found, point = found != null ? origin : Vector2.zero };
+        }
 
         /// <summary>The enabled colliders on active objects; destroyed ones are forgotten.</summary>
         internal static List<Collider2D> Live()
@@ -124,12 +145,14 @@ namespace UnityEngine
             return body != null && body == b.attachedRigidbody;
         }
 
-        /// <summary>The two boxes share some area (touching edges do not count).</summary>
-        internal static bool Overlap(Collider2D a, Collider2D b)
+        /// <summary>The two boxes share some area (touching edges count only when asked).</summary>
+        internal static bool Overlap(Collider2D a, Collider2D b, bool orTouch = false)
         {
             Bounds p = a.bounds;
             Bounds q = b.bounds;
-            return Math.Abs(p.center.x - q.center.x) < p.extents.x + q.extents.x && Math.Abs(p.center.y - q.center.y) < p.extents.y + q.extents.y;
+            float dx = p.extents.x + q.extents.x - Math.Abs(p.center.x - q.center.x);
+            float dy = p.extents.y + q.extents.y - Math.Abs(p.center.y - q.center.y);
+            return orTouch ? dx >= 0f && dy >= 0f : dx > 0f && dy > 0f;
         }
 
         /// <summary>
