@@ -16,6 +16,7 @@ public class PlayLinkSocket
     private readonly uint[] PreviousConsumedMessage = new uint[8];
     private byte LastConsumedMessageIndex;
     private TcpClient m_Client;
+    private int m_BufferedBytes;
     private float m_ElapsedTimeToCheckConnection;
     private uint m_NextMessageId;
 
@@ -132,12 +133,15 @@ public class PlayLinkSocket
         if (m_Client.Available > 0)
         {
             NetworkStream stream = m_Client.GetStream();
-            Array.Clear(m_Buffer, 0, m_Buffer.Length);
-            int nbByte = stream.Read(m_Buffer, 0, m_Buffer.Length);
+            // A message cut by the previous read keeps its first bytes at the buffer's start.
+            Array.Clear(m_Buffer, m_BufferedBytes, m_Buffer.Length - m_BufferedBytes);
+            int nbByte = stream.Read(m_Buffer, m_BufferedBytes, m_Buffer.Length - m_BufferedBytes);
             if (nbByte == 0)
             {
                 return;
             }
+            nbByte += m_BufferedBytes;
+            m_BufferedBytes = 0;
 
             NetworkReader reader = new NetworkReader(m_Buffer);
 
@@ -156,6 +160,8 @@ public class PlayLinkSocket
                     uint length = reader.ReadUInt32();
                     if (length > nbByte - reader.Position)
                     {
+                        m_BufferedBytes = nbByte - ((int)reader.Position - 4);
+                        Buffer.BlockCopy(m_Buffer, nbByte - m_BufferedBytes, m_Buffer, 0, m_BufferedBytes);
                         break;
                     }
 
@@ -252,6 +258,12 @@ public class PlayLinkSocket
             stream.Write(bytesToSend, 0, bytesToSend.Length);
         }
         catch (SocketException)
+        {
+        }
+        catch (IOException)
+        {
+        }
+        catch (InvalidOperationException)
         {
         }
 

@@ -84,4 +84,28 @@ public class PlayLinkSocketTests : IDisposable
         Deliver(Frame(PlayLinkMessageType.GridState, 1, grid), Frame(PlayLinkMessageType.Region, 2, Region(ERegion.Germany)));
         Assert.IsType<PlayLinkMessageRegion>(Assert.Single(m_Received));
     }
+
+    [Fact]
+    public void MessageSplitAcrossTwoReadsIsRaisedWhole()
+    {
+        byte[] frame = Frame(PlayLinkMessageType.Region, 1, Region(ERegion.France));
+        m_Console.Write(frame, 0, 6);
+        Thread.Sleep(50);
+        m_Socket.Update();
+        Deliver(frame.Skip(6).ToArray(), Frame(PlayLinkMessageType.Region, 2, Region(ERegion.Spain)));
+        Assert.Equal(ERegion.France, m_Received.Cast<PlayLinkMessageRegion>().First().Region);
+    }
+
+    [Fact]
+    public void SendAfterTheConsoleDropsThrowsNothing()
+    {
+        m_Console.Socket.LingerState = new LingerOption(true, 0);
+        m_Console.Socket.Close();
+        Thread.Sleep(50);
+        Assert.Null(Record.Exception(() =>
+        {
+            m_Socket.SendMessage(PlayLinkMessageType.NetworkTest);
+            m_Socket.SendMessage(PlayLinkMessageType.NetworkTest);
+        }));
+    }
 }
