@@ -22,16 +22,7 @@ public sealed class App : IDisposable
     public App(string dataPath = null)
     {
         EngineLoop.Reset();
-        // A process boots the app once; the Managers' registry is static, so it is emptied first.
-        foreach (FieldInfo field in typeof(Core.Managers).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-        {
-            if (field.IsLiteral)
-                continue;
-            if (field.FieldType.IsValueType || field.FieldType == typeof(Core.Managers))
-                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-            else
-                field.FieldType.GetMethod("Clear").Invoke(field.GetValue(null), null);
-        }
+        ResetManagers();
         // Static events still hold the previous boot's destroyed objects; a new process has none.
         foreach (Type type in typeof(PlayLinkManager).Assembly.GetTypes())
         {
@@ -44,6 +35,20 @@ public sealed class App : IDisposable
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
         UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot"));
         Assert.True(RunUntil(() => Show().Contains("Title(Clone)")));
+    }
+
+    /// <summary>A process boots the app once; the Managers' registry is static, so it is emptied first.</summary>
+    public static void ResetManagers()
+    {
+        foreach (FieldInfo field in typeof(Core.Managers).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+        {
+            if (field.IsLiteral)
+                continue;
+            if (field.FieldType.IsValueType || field.FieldType == typeof(Core.Managers))
+                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+            else
+                field.FieldType.GetMethod("Clear").Invoke(field.GetValue(null), null);
+        }
     }
 
     /// <summary>The fields every GameState needs besides those a test sets: empty strings and two resource entries.</summary>

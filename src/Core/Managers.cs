@@ -104,6 +104,7 @@ namespace Core
 
             // instantiate nodes based on dependencies
             while (mNodeList.Count > 0) {
+                var count = mNodeList.Count;
                 for (int i = 0; i < mNodeList.Count; i++) {
                     var node = mNodeList[i];
 
@@ -114,6 +115,9 @@ namespace Core
                         break;
                     }
                 }
+                // Managers that depend on each other in a loop can never be instantiated.
+                if (mNodeList.Count == count)
+                    throw new Exception($"Managers {string.Join(", ", mNodeList.ConvertAll(x => x.Owner))} depend on each other!");
             }
         }
         else {
@@ -156,6 +160,7 @@ namespace Core
 
             // instantiate nodes based on dependencies
             while (mNodeList.Count > 0) {
+                var count = mNodeList.Count;
                 for (int i = 0; i < mNodeList.Count; i++) {
                     var node = mNodeList[i];
 
@@ -167,6 +172,8 @@ namespace Core
                         break;
                     }
                 }
+                if (mNodeList.Count == count)
+                    throw new Exception($"Managers {string.Join(", ", mNodeList.ConvertAll(x => x.Owner))} depend on each other!");
                 // Progress is the count before increment, so it reads 0 after the first node; with
                 // 4 nodes it reaches 0.75 and only IsDone marks the end.
                 aAsyncLoad.SetProgress((float)(loadIndex++)/loadCount);
