@@ -300,6 +300,10 @@ public class GameManager : MonoSingleton<GameManager>
 
 	protected override void OnDestroy()
 	{
+		PlayLinkManager.OnDisconnected -= PlayLinkManager_OnDisconnected;
+		PlayLinkManager.OnMessage -= PlayLinkManager_OnMessage;
+		if (MonoSingleton<ScreenManager>.IsInstantiated)
+			MonoSingleton<ScreenManager>.Instance.OnScreenHide -= ScreenManager_OnScreenHide;
 		MonoSingleton<EventManager>.Instance.RemoveListener<bool>(EGlobalEvent.OnEditProfile, OnEditProfileChange);
 		base.OnDestroy();
 	}

@@ -371,6 +371,8 @@ public class TitleScreen : MenuScreen
         // server.
         StartCoroutine(ButtonCooldown(new Button[] { ConnectButton, RefreshButton }, 5f));
         ConnectionLoadingBlocker.SetActive(true);
+        // A later discovery reply would bring the list back and drop the blocker mid-connection.
+        MonoSingleton<PlayLinkManager>.Instance.StopDiscovery();
         // First() expects a selected toggle. AddNewServer selects the first entry it adds.
         ConnectionInfo server = ConnectionList.ActiveToggles().First().GetComponent<ConnectionInfo>();
         MonoSingleton<PlayLinkManager>.Instance.Connect(server.ServerIp, TCP_PORT);
