@@ -32,6 +32,7 @@ public class Fleet
 			FleetIndex = message.FleetIndex;
 
 			this.FleetUnlockRequirement = message.FleetUnlockRequirement;
+			this.SkinUnlockRequirement = message.SkinUnlockRequirement;
 			needUpdate = true;
 		}
 
@@ -60,8 +61,7 @@ public class Fleet
 		}
 		else
 		{
-			// The skin unlock requirement is only updated on a skin-only change; after a fleet
-			// change it keeps its previous value.
+			// A skin-only change updates the skin and its unlock requirement.
 			if(SkinIndex != message.SkinIndex)
 			{
 				SkinIndex = message.SkinIndex;

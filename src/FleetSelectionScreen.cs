@@ -301,7 +301,7 @@ public class FleetSelectionScreen : MenuScreen
 		}
 		Player localPlayer = MonoSingleton<GameManager>.Instance.LocalPlayer;
 		int num = localPlayer.Fleet.FleetIndex;
-		int num2 = localPlayer.Fleet.SkinIndex;
+		int num2 = 0;
 		indexInMenu += ((!increase) ? (-1) : 1);
 		if (indexInMenu > 4)
 		{
@@ -537,8 +537,10 @@ public class FleetSelectionScreen : MenuScreen
 	}
 	public void StopRandomizingSequence(int aFleetIndex, int aSkinIndex)
 	{
-		// Also stops the loading coroutine, so loadingRoutine may stay non-null afterwards.
+		// Also stops the loading coroutine, so its indicator is hidden and cleared here.
 		StopAllCoroutines();
+		Loading.SetActive(false);
+		loadingRoutine = null;
 		Fleet localPlayerFleet = MonoSingleton<GameManager>.Instance.LocalPlayer.Fleet;
 		randomizing = false;
 		random = false;

@@ -80,6 +80,9 @@ public class FleetTests
             Assert.Contains("ConfirmSlider  [slider 0, not interactable]", show);
             app.Do("drag ConfirmSlider SliderEnd");
             Assert.Null(app.Received(PlayLinkMessageType.MenuSelection));
+
+            // A fleet change starts on the new fleet's first skin.
+            Assert.Equal(0, Pick(app, "LeftArrow").SkinIndex);
         }
     }
 
@@ -96,6 +99,11 @@ public class FleetTests
             Assert.Matches("RateOfFire  \\S+\\s+Bar  \\[width 0.7\\]", show);
             Assert.Matches("Power  \\S+\\s+Bar  \\[width 0.5\\]", show);
             Assert.Matches("Accuracy  \\S+\\s+Bar  \\[width 0.3\\]", show);
+
+            // A fleet change onto a locked skin shows that skin's unlock requirement.
+            app.Send("MenuLockState {\"Screen\":\"SelectFleet\",\"Count\":4,\"MenuElements\":[false,false,false,true]}");
+            app.Send(Fleet(3, 2, ",\"SkinUnlockRequirement\":\"Ralrelia\""));
+            Assert.Contains("RewardText  \"" + LocalizationManager.GetTermTranslation("RewardsScreen_Unlocked_HGC") + "\"", app.Show());
         }
     }
 
