@@ -65,9 +65,10 @@ public class ResultScreen : MenuScreen
         StartCoroutine(WaitAndChangeVideo());
 
         // Subscribing covers results that arrive after the screen opens; the immediate check
-        // covers ones that arrived before.
+        // covers ones that arrived before. A repeated init replaces its own handler.
         foreach (Player p in GameManager.Instance.Players)
         {
+            p.ResultStats.OnValueChanged -= ResultStats_OnValueChanged;
             p.ResultStats.OnValueChanged += ResultStats_OnValueChanged;
             if (p.ResultStats.Value != null)
             {

@@ -75,8 +75,7 @@ public class ResultScreenPlayerStats : MonoBehaviour
             if (surrender)
             {
                 m_StatsNameText[0].text = I2.Loc.LocalizationManager.GetTranslation(SHIPS_DESTROYED_LOC_KEY);
-                m_StatsNameText[1].text = I2.Loc.LocalizationManager.GetTranslation(HIT_QUANTITY_LOC_KEY);
-                m_StatsNameText[2].text = I2.Loc.LocalizationManager.GetTranslation(DETECT_QUANTITY_LOC_KEY);
+                m_StatsNameText[2].text = I2.Loc.LocalizationManager.GetTranslation(HIT_QUANTITY_LOC_KEY);
                 m_StatsNameText[3].text = I2.Loc.LocalizationManager.GetTranslation(MISS_QUANTITY_LOC_KEY);
                 m_StatsNameText[4].text = I2.Loc.LocalizationManager.GetTranslation(ACCURACY_LOC_KEY);
             }

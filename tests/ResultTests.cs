@@ -58,9 +58,11 @@ public class ResultTests
             app.Send("ResultStats {\"PlayerId\":1,\"Side\":\"k_Player2\",\"HasWon\":true,\"ShipsDestroyed\":-1,\"HitQuantity\":9}");
             bob = Column(app.Show(), 2);
             Assert.Contains("Winner", bob);
-            Assert.Contains("Label  \"" + Tr("VictoryScreen_NumReveals") + "\"", bob);
             Assert.DoesNotContain("\"9\"", bob);
             Assert.Contains("Value  \"0%\"", bob);
+            // Full stats after it show each label over its own value.
+            app.Send("ResultStats {\"PlayerId\":1,\"Side\":\"k_Player2\",\"HasWon\":false,\"ShipsDestroyed\":2,\"RemainingShips\":0,\"HitQuantity\":9,\"MissQuantity\":11,\"Accuracy\":-1}");
+            Assert.Matches("Label  \"" + Tr("VictoryScreen_NumHits") + "\"\\s+Value  \"9\"", Column(app.Show(), 2));
 
             app.Do("tap PlayAgainButton");
             PlayLinkMessageMenuSelection selection = app.Received<PlayLinkMessageMenuSelection>(PlayLinkMessageType.MenuSelection);
