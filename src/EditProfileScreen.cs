@@ -163,7 +163,7 @@ public class EditProfileScreen : MenuScreen
     public void OnEditProfileOk()
     {
         MonoSingleton<SoundManager>.Instance.Play("General_UI_Sfx_Select_Valid");
-        GameManager.Instance.OnProfileSettingEnd(GetEditProfileActiveToggleIndex(), PlayerName.text, true);
+        GameManager.Instance.OnProfileSettingEnd(GetEditProfileActiveToggleIndex(), nameInputField.text, true);
         MonoSingleton<EventManager>.Instance.Dispatch(EGlobalEvent.OnEditProfile, false);
     }
 

@@ -55,17 +55,17 @@ public class GameModeScreen : MenuScreen
 	}
 	protected override bool OnApplicationBack()
 	{
-		// The versus panel's buttons are disabled before leaving so they cannot be pressed during
-		// the transition.
-		if (PlayerGameModePanel.activeSelf)
-		{
-			PlayerGameModePanel.GetComponent<GameModePanel>().ToggleGameModeButtons(false);
-		}
 		// While the panel back button is visible but locked, the back action is consumed and does
 		// nothing.
 		if (GameModePanelBackButton.gameObject.activeSelf && !GameModePanelBackButton.IsInteractable())
 		{
 			return false;
+		}
+		// The versus panel's buttons are disabled before leaving so they cannot be pressed during
+		// the transition.
+		if (PlayerGameModePanel.activeSelf)
+		{
+			PlayerGameModePanel.GetComponent<GameModePanel>().ToggleGameModeButtons(false);
 		}
 		return base.OnApplicationBack();
 	}

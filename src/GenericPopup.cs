@@ -62,8 +62,12 @@ public class GenericPopup : PopupScreen
     }
     protected override bool OnApplicationBack()
     {
-        // The device back action counts as answering No, so the callback receives false.
-        OnNoClicked();
+        // The device back action counts as answering No, so the callback receives false; like the
+        // back button, only where back is allowed and once the input delay is over.
+        if (BtnBack.gameObject.activeSelf && BtnBack.interactable)
+        {
+            OnNoClicked();
+        }
         return true;
     }
 

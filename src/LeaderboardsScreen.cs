@@ -135,7 +135,7 @@ public class LeaderboardsScreen : MenuScreen
 
         // After a view change the first new row is selected. Rows destroyed by CleanRows are still
         // children until the end of the frame, so the new rows start after them.
-        if (ChangingView && message.Entries.Count > 0 && RowParent.childCount > message.Entries.Count)
+        if (ChangingView && message.Entries.Count > 0 && RowParent.childCount >= message.Entries.Count)
         {
             RowParent.GetChild(RowParent.childCount - message.Entries.Count).GetComponent<Toggle>().isOn = true;
         }

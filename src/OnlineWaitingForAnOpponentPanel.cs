@@ -61,6 +61,12 @@ public class OnlineWaitingForAnOpponentPanel : MonoBehaviour
         AllowInviteInput = true;
     }
 
+    private void OnDisable()
+    {
+        // Hiding the panel stops InviteFriendsDelay, so the invite input is allowed again here.
+        AllowInviteInput = true;
+    }
+
     void Start()
     {
         // Slot 0 is the local player; its avatar is mirrored so both portraits face each other.

@@ -227,7 +227,7 @@ public static class ScreenManagerEx
 
                                 screenManager.ShowGenericPopup(string.Empty, locText,
                                     (bool b) => { MonoSingleton<PlayLinkManager>.Instance.SendPlayLinkMessage(PlayLinkMessageType.MenuSelection, new PlayLinkMessageMenuSelection() { Popup = GamePopup.Confirm, MenuIndex = 0 }); },
-                                    true, false, string.IsNullOrEmpty(message.ConfirmBtnText) ? LocalizationManager.GetTermTranslation("GameScreen_Turn_Ok") : message.ConfirmBtnText, null, false, false, .5f, true, false, false);
+                                    true, false, okText, null, false, false, .5f, true, false, false);
                             }
                             else
                             {
@@ -241,7 +241,7 @@ public static class ScreenManagerEx
 
                                     screenManager.ShowGenericPopup(string.Empty, term,
                                         (bool b) => { MonoSingleton<PlayLinkManager>.Instance.SendPlayLinkMessage(PlayLinkMessageType.MenuSelection, new PlayLinkMessageMenuSelection() { Popup = GamePopup.Confirm, MenuIndex = 0 }); },
-                                        true, false, string.IsNullOrEmpty(message.ConfirmBtnText) ? LocalizationManager.GetTermTranslation("GameScreen_Turn_Ok") : message.ConfirmBtnText, null, false, false, .5f, true, false, false);
+                                        true, false, okText, null, false, false, .5f, true, false, false);
                                 }
                                 else
                                 {
@@ -253,7 +253,7 @@ public static class ScreenManagerEx
 
                                     screenManager.ShowGenericPopup(title, term,
                                         (bool b) => { MonoSingleton<PlayLinkManager>.Instance.SendPlayLinkMessage(PlayLinkMessageType.MenuSelection, new PlayLinkMessageMenuSelection() { Popup = GamePopup.Confirm, MenuIndex = 0 }); },
-                                        true, false, message.ConfirmBtnText, null, false, true, 1.5f, true, false, false);
+                                        true, false, okText, null, false, true, 1.5f, true, false, false);
                                 }
                             }
                         }

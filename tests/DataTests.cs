@@ -177,6 +177,11 @@ public class DataTests
             Assert.Empty(Rows(app.Show()));
             Assert.DoesNotContain("Exception", errors);
             Assert.Contains("Leaderboards(Clone)", app.Show());
+
+            // A view change from the empty list also selects the first new row.
+            app.Do("tap FilterButton");
+            app.Send(Entries("Friend", "NumberOfWins", "Classic", "1|Ann|15", "2|Bob|12", "3|Cid|9"));
+            Assert.Equal(new[] { "on|1|Ann|15", "off|2|Bob|12", "off|3|Cid|9" }, Rows(app.Show()));
         }
     }
 

@@ -98,6 +98,9 @@ public class MenuTests
             PlayLinkMessageMenuSelection mode = Selection(app, "ClashAtSeaButton");
             Assert.Equal("CouchVersusPanel", mode.PanelTypeName);
             Assert.Equal(1, mode.MenuIndex);
+            // Back is refused while the chosen mode is pending, and the mode buttons stay usable.
+            app.Do("back");
+            Assert.Contains("ClassicButton  [button]", app.Show());
 
             Generic(app, "Play", "CampaignPanel");
             Shows(app, "ConfirmSlider");
@@ -141,6 +144,11 @@ public class MenuTests
             app.Send("OnlineStatusUpdate {\"Status\":\"WaitingForFriends\",\"IsPublic\":false}");
             Shows(app, Tr("OnlinePlayScreen_WaitingFriends"));
             Assert.Equal(InControl.InputControlType.Action1, Answer<PlayLinkMessageInput>(app, "InviteButton", PlayLinkMessageType.Input).InputType);
+            // The panel hidden and shown again within the second still takes an invite.
+            Generic(app, "MultiplayerSearchPlayer", "MultiplayerSelectMode");
+            Generic(app, "MultiplayerSearchPlayer", "SearchPlayerPanel");
+            Shows(app, "InviteButton");
+            Answer<PlayLinkMessageInput>(app, "InviteButton", PlayLinkMessageType.Input);
 
             app.Send("PlayerInfo {\"PlayerId\":1,\"PlayerName\":\"Bob\",\"DefaultAvatarIndex\":1,\"OnlineID\":\"bob\"}");
             Shows(app, "Name  \"Bob\"");
