@@ -200,7 +200,9 @@ public class InGamePlaceShipsView : MonoBehaviour
             Y = 0
         });
 
-        bool disableCancelButton = false;
+        // Setting the local flag above may already have started the battle through
+        // HasConfirmedShips_OnValueChanged, when the opponent was ready first.
+        bool disableCancelButton = MonoSingleton<PlacementGridManager>.Instance.OnReadyReceived;
         // Against a local CPU the opponent is not waited for; otherwise battle starts only if both
         // are ready and it has not already been triggered.
         if ((GameManager.Instance.Battle.VsMode.Value == EVsMode.Cpu && GameManager.Instance.Battle.NetworkState.Value == ENetworkGameState.None) || (MonoSingleton<PlacementGridManager>.Instance.BothPlayersReady() && !MonoSingleton<PlacementGridManager>.Instance.OnReadyReceived))

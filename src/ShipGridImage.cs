@@ -250,7 +250,7 @@ public class ShipGridImage : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
         // That lets onOtherShip clear.
         if (overlappingShips.Count > 0)
         {
-            for (int i = 0; i < overlappingShips.Count; i++)
+            for (int i = overlappingShips.Count - 1; i >= 0; i--)
             {
                 ShipGridImage shipGrid = overlappingShips[i];
                 if (!shipGrid.gameObject.activeSelf)
@@ -272,7 +272,7 @@ public class ShipGridImage : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
     /// </summary>
     public virtual void FollowFinger()
     {
-        fingerPos = ToolkitUI.ScreenManagement.ScreenManager.Instance.Camera.ScreenToWorldPoint(Input.touches[followFingerId].position);
+        fingerPos = ToolkitUI.ScreenManagement.ScreenManager.Instance.Camera.ScreenToWorldPoint(Input.touches.First(x => x.fingerId == followFingerId).position);
 
         if (shipPlaced)
         {

@@ -244,6 +244,12 @@ public class ShipPanel : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
         fleet = targetPlayer.FleetData;
         int currentSkinId = targetPlayer.Fleet.SkinIndex;
 
+        // Only the image of the current fleet type stays shown.
+        m_ClassicImage.gameObject.SetActive(false);
+        m_OrcImage.gameObject.SetActive(false);
+        m_TechImage.gameObject.SetActive(false);
+        m_PirateImage.gameObject.SetActive(false);
+
         switch (fleet.FleetType)
         {
             case EFleetType.Classic:

@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>
@@ -140,6 +142,37 @@ public class PlacementTests
             app.Do("tap CancelButton");
             Assert.Equal(EShipType.Cancel, app.Received<PlayLinkMessageShipPosition>(PlayLinkMessageType.SHIP_POS_DIR).Type);
             Assert.Contains("ReadySlider  [slider", app.Show());
+        }
+    }
+
+    [Fact]
+    public void ReadyAfterTheOpponentStartsTheBattleAndLocksCancel()
+    {
+        using (App app = Placement())
+        {
+            app.Send(AllShips(0));
+            Assert.True(app.RunUntil(() => app.Show().Contains("ReadySlider  [slider 0]")));
+            app.Send("ReadyStatusChange {\"Id\":1,\"Ready\":true}");
+            app.Do("drag ReadySlider SliderEnd");
+            Assert.True(PlacementGridManager.Instance.OnReadyReceived);
+            Assert.Contains("CancelButton  [animator Ready=true] [button, not interactable]", app.Show());
+        }
+    }
+
+    [Fact]
+    public void APlacedShipFollowsTheSecondFingerAfterTheFirstLifts()
+    {
+        using (App app = Placement())
+        {
+            app.Do("tap BattleshipPanel");
+            Assert.True(app.RunUntil(() => Row(app.Show(), 4) == ". . . # # # # . . ."));
+            ShipGridImage ship = PlacementGridManager.Instance.GetShipByType(0, EShipType.Battleship);
+            Input.SetTouches(new Touch { fingerId = 1, position = PlacementGridManager.Instance.GridCells[7, 5].transform.position, phase = TouchPhase.Moved });
+            ship.OnBeginDrag(new PointerEventData(EventSystem.current) { pointerId = 1 });
+            app.Do("wait 0.2");
+            ship.OnEndDrag(new PointerEventData(EventSystem.current) { pointerId = 1 });
+            Input.SetTouches();
+            Assert.True(app.RunUntil(() => Row(app.Show(), 7) == ". . . . # # # # . ."), app.Show());
         }
     }
 
