@@ -33,7 +33,7 @@ public class InGameGridView : MonoBehaviour
 
     /// <summary>
     /// These flags let a burst of cell changes in one frame play each result sound once; LateUpdate
-    /// clears them every frame.
+    /// clears them every frame, and each update clears them while the view is inactive.
     /// </summary>
     bool projectileSoundMissPlayed;
     bool projectileSoundHitPlayed;
@@ -176,9 +176,9 @@ public class InGameGridView : MonoBehaviour
                     {
                         EFleetType fleetType;
                         // The hit sound follows the fleet that was struck: the opponent's fleet
-                        // when this grid belongs to the local player id, otherwise the local
-                        // fleet.
-                        if (PlayerId == GameManager.Instance.LocalPlayer.Id)
+                        // when this grid belongs to the local player id (playerGrid false),
+                        // otherwise the local fleet.
+                        if (!playerGrid)
                         {
                             fleetType = GameManager.Instance.OtherPlayer.FleetData.FleetType;
                         }
@@ -194,6 +194,10 @@ public class InGameGridView : MonoBehaviour
                     break;
             }
         }
+
+        // LateUpdate does not run while the view is inactive, so the flags are cleared here then.
+        if (!gameObject.activeInHierarchy)
+            LateUpdate();
     }
     
     void CreateGridCells ()

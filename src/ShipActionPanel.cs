@@ -162,8 +162,7 @@ public class ShipActionPanel : MonoBehaviour
         {
             MonoSingleton<GameManager>.Instance.OtherPlayer.Fleet.OnFleetInformationChanged -= Fleet_OnFleetInformationChanged;
         }
-        if (type != EShipType.Commander)
-            playerView.UnregisterShipPanel(type);
+        playerView.UnregisterShipPanel(type);
     }
 
     private void Update()
@@ -348,9 +347,13 @@ public class ShipActionPanel : MonoBehaviour
 
         if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Classic)
         {
-            // Classic mode swaps the generic image for the background matching the fleet type; a
-            // fleet type not listed gives no images and sets no sprite.
+            // Classic mode swaps the generic image for the background matching the fleet type, and
+            // only that one stays shown; a fleet type not listed gives no images and sets no sprite.
             Visual.gameObject.SetActive(false);
+            classicClassicVisual.gameObject.SetActive(false);
+            classicOrcVisual.gameObject.SetActive(false);
+            classicTechVisual.gameObject.SetActive(false);
+            classicPirateVisual.gameObject.SetActive(false);
 
             List<Image> classicImages = new List<Image>();
             //on set la bonne image de fond
@@ -477,7 +480,8 @@ public class ShipActionPanel : MonoBehaviour
         if(aType == type && !playerView.IsLocalPlayer)
         {
             // Forces a closed enemy panel into the disabled look once that ship is on the board;
-            // the closed flag itself is not cleared.
+            // the closed flag is cleared so Update does not close it again.
+            closed = false;
             DisablePanel(true);
         }
     }

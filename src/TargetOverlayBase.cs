@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using ToolkitEvent;
 using ToolkitUI.ScreenManagement;
 using ToolkitAudio;
@@ -111,9 +112,9 @@ public class TargetOverlayBase : MonoBehaviour, IBeginDragHandler, IDragHandler,
     protected virtual void FollowFinger()
     {
         newPosition = transform.position;
-        // followFingerId is the pointer id from the drag event, used as an index into
-        // Input.touches. This only matches while pointer ids line up with touch order.
-        fingerPos = ScreenManager.Instance.Camera.ScreenToWorldPoint(Input.touches[followFingerId].position);
+        // followFingerId is the pointer id from the drag event: the touch with that finger id, or
+        // the mouse when no finger is down.
+        fingerPos = ScreenManager.Instance.Camera.ScreenToWorldPoint(Input.touchCount > 0 ? (Vector3)Input.touches.First(x => x.fingerId == followFingerId).position : Input.mousePosition);
     }
 
     /// <summary>

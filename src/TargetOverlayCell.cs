@@ -112,9 +112,9 @@ public class TargetOverlayCell : MonoBehaviour
         valid = aValid;
         this.direction = aDirection;
 
-        // The first state set also seeds the restore values, so a cell that starts off the grid
-        // still has a state to return to.
-        if (!initialized)
+        // The first state set, and any set while the cell is off the grid, also seeds the restore
+        // values, so the cell returns to the state last set.
+        if (!initialized || !inGrid)
         {
             initialized = true;
             previousState = currentState;

@@ -24,7 +24,8 @@ public class TargetOverlayPattern : TargetOverlayBase
         direction = aDirection;
 
         // Rows run from 0 down to VerticalRange.x and then from 1 up to VerticalRange.y. Within
-        // each row, negative columns are visited first and then 0 to HorizontalRange.y.
+        // each row, negative columns are visited first and then 0 to HorizontalRange.y; row 0
+        // starts at column 1, as the anchor cell is already made.
         for (int i = 0; i >= zone.VerticalRange.x; i--)
         {
             if (zone.HorizontalRange.x < 0)
@@ -41,7 +42,7 @@ public class TargetOverlayPattern : TargetOverlayBase
                 }
             }
             
-            for (int k = 0; k <= zone.HorizontalRange.y; k++)
+            for (int k = i == 0 ? 1 : 0; k <= zone.HorizontalRange.y; k++)
             {
                 if (!zone.IreleventCells.Contains(new Vector2(k, i)))
                 {

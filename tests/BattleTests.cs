@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>
@@ -181,9 +182,55 @@ public class BattleTests
             // The cross's two cells left of and above the corner cell fall off the grid.
             app.Do("drag TargetOverlayPattern EnemyGrid/Cells/GridCell[0]");
             Assert.Equal(2, OverlayCells(app, (int)ETargetIndicatorState.Invisible));
-            Assert.Equal(4, OverlayCells(app, (int)ETargetIndicatorState.Static));
+            Assert.Equal(3, OverlayCells(app, (int)ETargetIndicatorState.Static));
+            // A state set while off the grid is the one shown back on it.
+            foreach (TargetOverlayCell cell in UnityEngine.Object.FindObjectOfType<TargetOverlayPattern>().GetComponentsInChildren<TargetOverlayCell>())
+                cell.SetAnimatorState(ETargetIndicatorState.Unknowned, true, EDirection.DOWN);
             app.Do("drag TargetOverlayPattern EnemyGrid/Cells/GridCell[55]");
             Assert.Equal(0, OverlayCells(app, (int)ETargetIndicatorState.Invisible));
+            Assert.Equal(5, OverlayCells(app, (int)ETargetIndicatorState.Unknowned));
+        }
+    }
+
+    [Fact]
+    public void TheOverlayFollowsASecondFingerOrTheMouse()
+    {
+        using (App app = Battle("ClashAtSea"))
+        {
+            app.Do("tap Player1ShipPanel/BattleshipPanel/RedAction");
+            TargetOverlayPattern overlay = UnityEngine.Object.FindObjectOfType<TargetOverlayPattern>();
+            InGameGridView enemy = GameManager.Instance.BattleView.EnemyGrid;
+            Input.SetTouches(new Touch { fingerId = 1, position = Cell(enemy, 7, 2).transform.position, phase = TouchPhase.Moved });
+            overlay.OnBeginDrag(new PointerEventData(EventSystem.current) { pointerId = 1 });
+            Assert.True(app.RunUntil(() => (overlay.X, overlay.Y) == (7, 2)));
+            overlay.OnPointerUp(new PointerEventData(EventSystem.current) { pointerId = 1 });
+
+            Input.SetTouches();
+            Input.PressMouseButton(0, Cell(enemy, 3, 6).transform.position);
+            overlay.OnBeginDrag(new PointerEventData(EventSystem.current) { pointerId = -1 });
+            Assert.True(app.RunUntil(() => (overlay.X, overlay.Y) == (3, 6)));
+            overlay.OnPointerUp(new PointerEventData(EventSystem.current) { pointerId = -1 });
+        }
+    }
+
+    [Fact]
+    public void ACampaignEnemyShipPlacedLaterKeepsItsPanelDisabled()
+    {
+        const string ships = "{\"Type\":\"AircraftCarrier\",\"Direction\":\"RIGHT\",\"X\":0,\"Y\":0},{\"Type\":\"Battleship\",\"Direction\":\"RIGHT\",\"X\":2,\"Y\":0}," +
+                             "{\"Type\":\"Submarine\",\"Direction\":\"RIGHT\",\"X\":6,\"Y\":0},{\"Type\":\"PatrolBoat\",\"Direction\":\"RIGHT\",\"X\":8,\"Y\":0}";
+        using (App app = App.Linked())
+        {
+            app.Send("GameState {\"Screen\":\"CouchPlacement\",\"TurnState\":\"PlaceShip\",\"PlayerCount\":2,\"GameMode\":\"ClashAtSea\",\"BattleType\":\"Campaign\"," + Ressources + Strings + "}");
+            Assert.True(app.RunUntil(() => app.Show().Contains("RandomizeButton"), 8f));
+            app.Send("AllShips {\"PlayerId\":1,\"Count\":4,\"Ships\":[" + ships + "]}");
+            app.Do("wait 0.6");
+            // On the opponent's turn its panels show: the missing destroyer's is closed.
+            app.Send(GameState("ClashAtSea", "Player2", ",\"BattleType\":\"Campaign\""));
+            Assert.True(app.RunUntil(() => app.Show().Contains("Player2ShipPanel") && Line(app.Show(), "Player2ShipPanel", "DestroyerPanel") == "DestroyerPanel  [animator state=3]", 8f), app.Show());
+
+            app.Send("AllShips {\"PlayerId\":1,\"Count\":5,\"Ships\":[" + ships + ",{\"Type\":\"Destroyer\",\"Direction\":\"RIGHT\",\"X\":4,\"Y\":0}]}");
+            app.Do("wait 0.8");
+            Assert.Equal("DestroyerPanel  [animator state=4]", Line(app.Show(), "Player2ShipPanel", "DestroyerPanel"));
         }
     }
 
