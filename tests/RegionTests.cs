@@ -5,7 +5,9 @@ using System.Linq;
 using Allalor.Igloo.SaveGame.Security;
 using Allalor.Igloo.SaveGame.Serialization;
 using GarraRel.Save;
+using ToolkitAudio;
 using UnityEngine;
+using UnityEngine.Audio;
 using Xunit;
 
 public class RegionTests
@@ -47,6 +49,71 @@ public class RegionTests
             app.Do("tap StartButton");
             string screen = app.Show();
             Assert.Contains("sound: General_UI_Sfx_Select_Valid (volume 1, Sfx)", screen);
+        }
+    }
+
+    [Fact]
+    public void SoundDiffuserDropsAStoppedSoundsFadeFreesSubLayerSourcesToTheirPoolAndForgetsDestroyedOnes()
+    {
+        using (App app = new App())
+        {
+            SoundDiffuser diffuser = new GameObject().AddComponent<SoundDiffuser>();
+            diffuser.Init("Test", 1, false, null, new AudioMixerGroup[1]);
+            SoundInfo loop = new SoundInfo { m_Clip = new AudioClip(), m_Volume = 1, m_IsLooping = true };
+
+            diffuser.Play(loop);
+            diffuser.SetVolume(loop, 0, 1);
+            diffuser.Stop(loop);
+            AudioSource main = diffuser.Play(loop);
+            app.Do("wait 0.5");
+            Assert.Equal(1, main.volume);
+
+            diffuser.Stop(loop);
+            diffuser.Play(loop, true);
+            diffuser.Stop(loop);
+            AudioSource subLayer = diffuser.Play(loop, true);
+            Assert.NotNull(subLayer);
+
+            UnityEngine.Object.Destroy(subLayer);
+            app.Do("wait 0.1");
+            Assert.False(diffuser.IsPlaying());
+        }
+    }
+
+    [Fact]
+    public void EventsKeepAListenerAddedAfterTheLastWasRemovedAndOutliveNestedAndThrowingListeners()
+    {
+        using (App app = new App())
+        {
+            ToolkitEvent.EventManager events = MonoSingleton<ToolkitEvent.EventManager>.Instance;
+            List<string> heard = new List<string>();
+            Action first = () => heard.Add("first");
+            events.AddListener(EGlobalEvent.OnCredits, first);
+            events.RemoveListener(EGlobalEvent.OnCredits, first);
+            events.AddListener(EGlobalEvent.OnCredits, () => heard.Add("second"));
+            app.Do("wait 0.1");
+            events.Dispatch(EGlobalEvent.OnCredits);
+            Assert.Equal(new[] { "second" }, heard);
+
+            // The first time, a listener removes the next one and dispatches again with async set.
+            ToolkitEvent.CustomEvent nested = new ToolkitEvent.CustomEvent();
+            bool once = true;
+            Action b = () => heard.Add("b");
+            nested.AddListener((Action)(() => { if (once) { once = false; nested.RemoveListener(b); nested.Dispatch(true); } }));
+            nested.AddListener(b);
+            nested.AddListener((Action)(() => heard.Add("c")));
+            nested.Dispatch(false);
+            heard.Clear();
+            nested.Dispatch(false);
+            Assert.Equal(new[] { "c" }, heard);
+
+            // The first time, a listener throws.
+            once = true;
+            ToolkitEvent.CustomEvent failing = new ToolkitEvent.CustomEvent();
+            failing.AddListener((Action)(() => { if (once) { once = false; throw new InvalidOperationException(); } heard.Add("d"); }));
+            Assert.ThrowsAny<Exception>(() => failing.Dispatch(false));
+            failing.Dispatch(false);
+            Assert.Equal(new[] { "c", "d" }, heard);
         }
     }
 

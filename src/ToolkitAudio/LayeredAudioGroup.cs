@@ -45,6 +45,7 @@ namespace ToolkitAudio
         {
             Stop();
             mSoundInfoList.Clear();
+            mAudioMixerGroupList.Clear();
         }
 
         public void Stop()

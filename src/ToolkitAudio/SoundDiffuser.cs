@@ -87,9 +87,12 @@ namespace ToolkitAudio
 
 		private void FreeAudioSource(AudioSource aSource)
 		{
+			mPlayingSoundSettings.RemoveAll(aSettings => aSettings.mAudioSource == aSource);
+
 			if(aSource == null)
 			{
 				UnregisterAudioSource(aSource);
+				mPlayingAudioSource.Remove(aSource);
 				return;
 			}
 
@@ -113,6 +116,11 @@ namespace ToolkitAudio
 				}
 
 				aSource.clip = null;
+			}
+
+			if(GetAudioSources(lClip) == null)
+			{
+				mPlayingMainSounds.Remove(lClip);
 			}
 		}
 

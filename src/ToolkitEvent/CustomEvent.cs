@@ -156,26 +156,33 @@ namespace ToolkitEvent
         {
             if (mInsideDispatch == false || async == true)
             {
+                bool lWasInsideDispatch = mInsideDispatch;
                 mInsideDispatch = true;
 
                 int lCount = mListeners.Count;
 
-                for (int i = 0; i < lCount; ++i)
+                try
                 {
-                    Listener lCurrentListener = mListeners[i];
-                    if (lCurrentListener.IsNull() == false)
+                    for (int i = 0; i < lCount; ++i)
                     {
-                        lCurrentListener.Dispatch(aParams);
-                    }
-                    else
-                    {
-                        mDeletedListener.Add(lCurrentListener);
+                        Listener lCurrentListener = mListeners[i];
+                        if (lCurrentListener.IsNull() == false)
+                        {
+                            lCurrentListener.Dispatch(aParams);
+                        }
+                        else
+                        {
+                            mDeletedListener.Add(lCurrentListener);
+                        }
                     }
                 }
+                finally
+                {
+                    // Also on a throwing listener; a nested async Dispatch leaves the flag, and the removals, to the outer one
+                    mInsideDispatch = lWasInsideDispatch;
+                }
 
-                mInsideDispatch = false;     // This is why nested Dispatch of the same Dispatcher is not allowed
-
-                if (mDeletedListener.Count > 0)
+                if (!mInsideDispatch && mDeletedListener.Count > 0)
                 {
                     foreach (Listener lListener in mDeletedListener)
                     {

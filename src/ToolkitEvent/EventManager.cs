@@ -150,12 +150,15 @@ namespace ToolkitEvent
                 // event is dispatching.
                 for (int i = 0; i < mEventToDelete.Count; i++)
                 {
-                    // A key may be listed twice, or may already have been removed, so it is
-                    // checked again.
+                    // A key may be listed twice, may already have been removed, or may have had a
+                    // listener added since it was listed, so it is checked again.
                     if (mEvents.ContainsKey(mEventToDelete[i]))
                     {
                         mEvents[mEventToDelete[i]].CleanListener();
-                        mEvents.Remove(mEventToDelete[i]);
+                        if (mEvents[mEventToDelete[i]].Count <= 0)
+                        {
+                            mEvents.Remove(mEventToDelete[i]);
+                        }
                     }
                 }
                 mEventToDelete.Clear();
@@ -163,8 +166,8 @@ namespace ToolkitEvent
         }
 
         /// <summary>
-        /// Marks the event for removal only; an AddListener before the next Update does not unmark
-        /// it, so that listener is removed along with the entry.
+        /// Marks the event for removal only; the next Update keeps the entry if a listener was
+        /// added meanwhile.
         /// </summary>
         private void CheckRef(EGlobalEvent aEvent)
         {
