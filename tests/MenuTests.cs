@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using I2.Loc;
@@ -184,6 +185,7 @@ public class MenuTests
 
             State(app, Menu + "\"Popup\":\"Info\",\"InfoPopupLocKey\":\"Popup_RoomFull_Text\"");
             Shows(app, Tr("Popup_RoomFull_Text"));
+            Assert.Same(ScreenManager.Instance.GetScreen<GenericPopup>(EScreen.GenericPopup), ScreenManager.Instance.GetScreen<GenericPopup>(EScreen.InfoPopup));
             State(app, Menu + "\"Popup\":\"None\"");
             Assert.True(app.RunUntil(() => !app.Show().Contains("GenericPopup(Clone)")));
 
@@ -191,6 +193,32 @@ public class MenuTests
             Shows(app, "2 - Popup: UseControllerPopup(Clone)");
             State(app, Menu + "\"NeedUseControllerPopup\":false");
             Assert.True(app.RunUntil(() => !app.Show().Contains("UseControllerPopup(Clone)")));
+        }
+    }
+
+    [Fact]
+    public void InstantShowsOfAScreenInOneFrameMakeOneAndAGroupShowsEveryScreenAskedForInIt()
+    {
+        using (App app = App.Linked())
+        {
+            State(app, "\"Screen\":\"MainMenu\",\"PanelTypeName\":\"\",\"PlayerCount\":1");
+            Shows(app, "0 - Screen: MainMenu(Clone)");
+            ScreenManager screens = ScreenManager.Instance;
+            List<EScreen> shown = new List<EScreen>();
+            screens.OnScreenShow += screen => shown.Add(screen.ScreenId);
+            screens.ShowInstant(EScreen.HotSpotInfo);
+            screens.ShowInstant(EScreen.HotSpotInfo);
+            app.Do("wait 0.2");
+            Assert.Single(screens.GetAllScreenFromLayer(EScreenLayers.Popup));
+
+            // An instant show in a group is not waited for; a show asked for once the others are created is.
+            screens.BeginScreenGroup();
+            screens.ShowInstant(EScreen.UseControllerPopup);
+            screens.Show(EScreen.SettingsPopup);
+            app.Do("wait 0.2");
+            screens.Show(EScreen.DifficultyPopup);
+            screens.EndScreenGroup();
+            Assert.True(app.RunUntil(() => shown.Contains(EScreen.SettingsPopup) && shown.Contains(EScreen.DifficultyPopup)));
         }
     }
 

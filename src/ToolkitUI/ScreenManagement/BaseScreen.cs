@@ -42,9 +42,10 @@ namespace ToolkitUI.ScreenManagement
 	    bool IBaseScreen.IsInitialized => mIsInitialized;
 
         /// <summary>
-        /// Decided by whether an AnimatedScreenTransition was found during Init; false before Init.
+        /// Decided by whether an AnimatedScreenTransition was found during Init and its animator
+        /// has a controller; false before Init.
         /// </summary>
-        public bool CanUseTransition => mScreenTransition != null;
+        public bool CanUseTransition => mScreenTransition != null && mScreenTransition.m_Animator.runtimeAnimatorController != null;
 
         /// <summary>
         /// Reports false when no CanvasGroup exists, which only holds before Init.
@@ -160,8 +161,7 @@ namespace ToolkitUI.ScreenManagement
             if (CanUseTransition)
             {
                 OnBeforeShow();
-                // Stays true until Activate runs; if the controller is missing it is never
-                // cleared.
+                // Stays true until Activate runs.
                 mIsTransitionning = true;
                 mScreenTransition.PlayScreenAnimationIn();
             }

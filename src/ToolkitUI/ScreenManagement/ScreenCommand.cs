@@ -59,6 +59,7 @@ namespace ToolkitUI.ScreenManagement
         {
             if (!mScreenNeeded.Contains(aScreenId)) {
                 mScreenNeeded.Add(aScreenId);
+                mIsReady = false;
             }
         }
 

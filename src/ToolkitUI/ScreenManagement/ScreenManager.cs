@@ -194,7 +194,7 @@ namespace ToolkitUI.ScreenManagement
             bool isNoBtnNeeded = true, string btnYesText = null, string btnNoText = null, bool isBackBtnNeeded = true,
             bool needTitle = true, float delay = 0.5f, bool campaignPopup = false, bool doNotHide = false, bool forceEraseCampaignString = false)
         {
-            if (!ValidateBeforeShow(EScreen.GenericPopup)) return false;
+            if (!ValidateBeforeShow(EScreen.GenericPopup, false)) return false;
 
             // The argument order is positional and has to match what
             // GenericPopup.SetGenericPopupData reads.
@@ -220,7 +220,7 @@ namespace ToolkitUI.ScreenManagement
 
         public bool ShowInstant(EScreen aScreenId, EScreenHistory aScreenHistory = EScreenHistory.None)
         {
-            if (!ValidateBeforeShow(aScreenId)) return false;
+            if (!ValidateBeforeShow(aScreenId, false)) return false;
 
             StartCoroutine(InternalShowInstant(aScreenId, null, aScreenHistory));
 
@@ -245,7 +245,7 @@ namespace ToolkitUI.ScreenManagement
 
         public bool ShowInstantWithParameter(EScreen aScreenId, object aParam, EScreenHistory aScreenHistory = EScreenHistory.None)
         {
-            if (!ValidateBeforeShow(aScreenId)) return false;
+            if (!ValidateBeforeShow(aScreenId, false)) return false;
 
             StartCoroutine(InternalShowInstant(aScreenId, aParam, aScreenHistory));
 
@@ -324,6 +324,8 @@ namespace ToolkitUI.ScreenManagement
 
                 if ((screen as IBaseScreen).HideRequested())
                 {
+                    (screen as IActivatable).PreDeactivate();
+
                     // Calls the hide path directly, skipping the command queue, so no grouping or
                     // transition ordering applies.
                     OnCommandHide(screen);
@@ -408,11 +410,10 @@ namespace ToolkitUI.ScreenManagement
         /// </summary>
         public T GetScreen<T>(EScreen aScreenId) where T : BaseScreen
         {
-            // HaveScreen can map several ids to GenericPopup, yet the lookup below uses aScreenId
-            // itself. Those aliased ids therefore throw KeyNotFoundException.
+            // HaveScreen can map several ids to GenericPopup, so those aliased ids get that popup.
             if (HaveScreen(aScreenId))
             {
-                return mScreenList[aScreenId] as T;
+                return (mScreenList.ContainsKey(aScreenId) ? mScreenList[aScreenId] : mScreenList[EScreen.GenericPopup]) as T;
             }
 
             return null;
@@ -491,7 +492,7 @@ namespace ToolkitUI.ScreenManagement
             return true;
         }
 
-        bool ValidateBeforeShow(EScreen aScreenId)
+        bool ValidateBeforeShow(EScreen aScreenId, bool aIsQueued = true)
         {
             ScreenData data = m_ScreenMap[aScreenId];
             ScreenLayer layer = mLayerList[data.m_DefaultLayer];
@@ -510,8 +511,8 @@ namespace ToolkitUI.ScreenManagement
             }
 
             // In group mode a placeholder Show command is queued now, in call order. The screen
-            // instance is filled in later by InternalShow.
-            if (mCommandControl.IsGrouping)
+            // instance is filled in later by InternalShow; instant shows skip the queue.
+            if (aIsQueued && mCommandControl.IsGrouping)
             {
                 mCommandControl.PendingCommand(ScreenCommand.EScreenCommand.Show, aScreenId, null);
             }
@@ -569,9 +570,9 @@ namespace ToolkitUI.ScreenManagement
 
         IEnumerator InternalShowInstant(EScreen aScreenId, object aParam, EScreenHistory aScreenHistory)
         {
-            // Unlike InternalShow, there is no second check after the yield. If the same id is
-            // created concurrently, Dictionary.Add throws on the duplicate key.
-            if (!mScreenList.ContainsKey(aScreenId))
+            // Unlike InternalShow, there is no second check after the yield, so a show of an id
+            // already being created is skipped here.
+            if (!mScreenList.ContainsKey(aScreenId) && !m_ScreensBeingCreated.Contains(aScreenId))
             {
                 m_ScreensBeingCreated.Add(aScreenId);
                 CoroutineWithData<BaseScreen> coroutine = new CoroutineWithData<BaseScreen>(this, CreateScreen(aScreenId), null);
