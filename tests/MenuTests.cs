@@ -119,9 +119,13 @@ public class MenuTests
             PlayLinkMessageMenuSelection second = Selection(app, "MissionToggle[1]");
             Assert.True(second.DoNotSubmit);
             Assert.Equal(1, second.MenuIndex);
+            int releases = 0;
+            UnityEngine.Object.FindObjectOfType<GarraRel.UI.SmartSlider>().onPointerUp += slider => releases++;
             PlayLinkMessageMenuSelection start = Selection(app, "drag ConfirmSlider SliderEnd");
             Assert.False(start.DoNotSubmit);
             Assert.Equal(1, start.MenuIndex);
+            // The slider stays at its end, and the completed drag still ends the press.
+            Assert.Equal(1, releases);
 
             // A locked mission is highlighted but can't be started.
             PlayLinkMessageMenuSelection locked = Selection(app, "MissionToggle[7]");

@@ -25,15 +25,18 @@ namespace GarraRel.UI
             base.OnPointerUp(eventData);
 
             // Releasing at 95% or more counts as completion. Unless reverting is enabled, the
-            // method returns here and the handle stays where it was released.
+            // handle then stays where it was released; the release is counted either way.
             if(value >= 0.95f)
             {
                 OnDraggedToCompletion?.Invoke(this);
                 
-               if(m_RevertPositionAfterCompletion == false) { return; }
+               m_IsRevertingPosition = m_RevertPositionAfterCompletion;
+            }
+            else
+            {
+                m_IsRevertingPosition = true;
             }
             
-            m_IsRevertingPosition = true;
             touchCount--;
 
             // touchCount tracks overlapping presses. onPointerDown fires on the first press, and
