@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Allalor.Igloo.SaveGame;
 using Allalor.Igloo.SaveGame.Security;
 using Allalor.Igloo.SaveGame.Serialization;
 using GarraRel.Save;
@@ -194,6 +195,24 @@ public class RegionTests
             saves.Load();
             Assert.Equal(5, loaded.Count);
             Assert.Equal(saved, File.ReadAllBytes(file));
+
+            // A load listener's failure is no read failure: it is passed on and the save read is kept.
+            MonoSingleton<ToolkitEvent.EventManager>.Instance.AddListener<UserSave>(EGlobalEvent.OnSaveGameLoad, save => throw new InvalidOperationException());
+            Assert.Throws<SerializationException>(() => saves.Load());
+            Assert.Same(loaded[5], saves.SaveGame);
+        }
+    }
+
+    [Fact]
+    public void StorageFileMovesIntoANewFolderAndARenameKeepsTheFolder()
+    {
+        using (App app = new App())
+        {
+            StorageFile storage = new StorageFile("Save", "GameData.foo", 0, (f, r, v) => { }, (f, w) => { }, null) { Encrypted = false };
+            storage.Save();
+            storage.Move("Save/Old", "GameData.foo");
+            storage.Rename("Backup.foo");
+            Assert.True(File.Exists(Path.Combine(app.DataPath, "Save", "Old", "Backup.foo")));
         }
     }
 
@@ -235,6 +254,37 @@ public class RegionTests
             aBinWriter.Write(Name);
             aBinWriter.Write(Wins);
         }
+    }
+
+    /// <summary>A kind of Profile, written through the Profile serializer.</summary>
+    public class Captain : Profile { }
+
+    /// <summary>Reads a Profile with the serializer of ISerializable values, given the version it was written with.</summary>
+    class ProfileSerialisation : Serialization
+    {
+        public static Profile Read(BinaryReader aBinReader, int aVersion)
+        {
+            Profile profile;
+            ((ISerializableTypeClass<Profile>)new SerializeSerialisationType<Profile> { Version = aVersion }).FromBinaryStream(aBinReader, out profile);
+            return profile;
+        }
+    }
+
+    [Fact]
+    public void SerializationKeepsTheWrittenTypeAndReadsAValueWithItsGivenVersion()
+    {
+        MemoryStream stream = new MemoryStream();
+        BinaryWriter writer = new BinaryWriter(stream);
+        SerializerClass<Profile>.Write(writer, new Captain { Name = "Cid" });
+        new Profile { Name = "Bob", Wins = 4 }.WriteBinary(writer);
+
+        stream.Position = 0;
+        BinaryReader reader = new BinaryReader(stream);
+        Profile captain;
+        SerializerClass<Profile>.Read(reader, out captain);
+        Assert.IsType<Captain>(captain);
+        Profile bob = ProfileSerialisation.Read(reader, 2);
+        Assert.Equal(("Bob", 4), (bob.Name, bob.Wins));
     }
 
     [Fact]

@@ -30,6 +30,7 @@ namespace GarraRel.Save
 	    UserSave mSaveData;
 
 	    bool mIsDirty;
+	    bool mIsRead;
         
 #region savegame function
 	    public string Path => m_SavePath;
@@ -73,11 +74,12 @@ namespace GarraRel.Save
 	    public void Load()
 	    {
 	        // Any read failure replaces the save with a fresh UserSave and writes it over the old
-	        // file.
+	        // file; a load listener's exception, thrown once the file was read, is passed on.
+	        mIsRead = false;
 	        try {
 	            mSaveGame.Load();
 	        }
-	        catch (Exception) {
+	        catch (Exception) when (!mIsRead) {
 	            mSaveData = new UserSave();
 	            
 	            mSaveGame.Save();
@@ -103,6 +105,7 @@ namespace GarraRel.Save
 	    
 	    void OnLoad(StorageFile aStorageFile, BinaryReader aBinReader, Int32 aVersion) {
 	        SerializerClass<UserSave>.Read(aBinReader, out mSaveData);
+	        mIsRead = true;
             
             MonoSingleton<ToolkitEvent.EventManager>.Instance.Dispatch(EGlobalEvent.OnSaveGameLoad, mSaveData);
 	    }

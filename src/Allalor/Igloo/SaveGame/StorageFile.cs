@@ -244,7 +244,11 @@ namespace Allalor.Igloo.SaveGame
 			// If no file exists yet, only the paths change, so a later Save() writes to the new
 			// location.
 			if (Exists())
+			{
+				if (!IO.Directory.Exists(newFullPath))
+					IO.Directory.CreateDirectory(newFullPath);
 				IO.File.Move(FullPathFile, newFullPathFile);
+			}
 
 			m_SubPath = newSubPath;
 			m_FileName = aNewFileName;
@@ -260,9 +264,8 @@ namespace Allalor.Igloo.SaveGame
 		/// <param name="aNewFileName">New file name.</param>
 		public void Rename(string aNewFileName)
 		{
-			// An empty sub-path puts the file directly in persistentDataPath rather than keeping
-			// the current sub-path.
-			this.Move(string.Empty, aNewFileName);
+			// The file keeps its current sub-path.
+			this.Move(this.SubPath, aNewFileName);
 		}
 
 		/// <summary>

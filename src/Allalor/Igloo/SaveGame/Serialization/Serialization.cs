@@ -247,7 +247,7 @@ namespace Allalor.Igloo.SaveGame.Serialization
             ISerializable<T> ISerializableTypeClass<T>.FromBinaryStream(BinaryReader aBinReader, out T aValueRead)
             {
                 aValueRead = new T();
-                return aValueRead.ReadBinary(aBinReader, 0);
+                return aValueRead.ReadBinary(aBinReader, Version);
             }
 
             void ISerializableTypeClass<T>.ToBinaryStream(BinaryWriter aBinWriter, T aValueWrite)

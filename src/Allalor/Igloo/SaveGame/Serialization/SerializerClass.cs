@@ -37,7 +37,7 @@ namespace Allalor.Igloo.SaveGame.Serialization
 
         internal static void WriteTypeHeader(BinaryWriter aBinWriter, T aValue)
         {
-            aBinWriter.Write(typeof(T).AssemblyQualifiedName);
+            aBinWriter.Write(aValue.GetType().AssemblyQualifiedName);
             SerializerValue<int>.Write(aBinWriter, aValue.CurVersion);
         }
 
