@@ -7,9 +7,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+
     public sealed class AnimatorControllerParameter
     {
         public string name { get; set; }
+        public AnimatorControllerParameterType type { get; set; }
     }
 
     public struct AnimatorStateInfo
@@ -46,7 +49,8 @@ namespace UnityEngine
         void SetValue(string name, object value)
         {
             if (!mValues.ContainsKey(name))
-                mParameters.Add(new AnimatorControllerParameter { name = name });
+                mParameters.Add(new AnimatorControllerParameter { name = name, type = mTriggers.Contains(name) ? AnimatorControllerParameterType.Trigger
+                    : value is int ? AnimatorControllerParameterType.Int : AnimatorControllerParameterType.Bool });
             mValues[name] = value;
             OnParameterSet(name, value);
         }

@@ -72,16 +72,16 @@ namespace GarraRel.Utility
             {
                 UnityEngine.Debug.LogFormat("Starting process: {0} {1}", process.StartInfo.FileName, process.StartInfo.Arguments);
 
+                // The error stream is read as it comes while the output is read here, so neither
+                // pipe fills up; WaitForExit also waits for the last error line.
+                process.ErrorDataReceived += (sender, e) => { if (e.Data != null) std_error += e.Data + "\r\n"; };
                 process.Start();
+                process.BeginErrorReadLine();
 
-                while (process.StandardOutput.Peek() > -1)
+                string line;
+                while ((line = process.StandardOutput.ReadLine()) != null)
                 {
-                    std_out += process.StandardOutput.ReadLine() + "\r\n";
-                }
-
-                while (process.StandardError.Peek() > -1)
-                {
-                    std_error += process.StandardError.ReadLine() + "\r\n";
+                    std_out += line + "\r\n";
                 }
 
                 process.WaitForExit();

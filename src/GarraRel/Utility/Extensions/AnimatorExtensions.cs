@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace GarraRel.Utility.Extensions
@@ -6,10 +7,10 @@ namespace GarraRel.Utility.Extensions
     public static class AnimatorExtensions
     {
         /// <summary>
-        /// Parameter names are cached per Animator on the first query and reused for every later
-        /// query on that Animator.
+        /// Trigger names are cached per Animator on the first query and reused for every later
+        /// query on that Animator; an entry goes once its Animator is no longer referenced.
         /// </summary>
-        private static readonly Dictionary<Animator, HashSet<string>> s_AnimatorTriggerNames = new Dictionary<Animator, HashSet<string>>();
+        private static readonly ConditionalWeakTable<Animator, HashSet<string>> s_AnimatorTriggerNames = new ConditionalWeakTable<Animator, HashSet<string>>();
 
         public static bool HasTrigger(this Animator aAnimator, string aName)
         {
@@ -24,7 +25,10 @@ namespace GarraRel.Utility.Extensions
                 triggerNames = new HashSet<string>();
                 for (int i = 0; i < aAnimator.parameterCount; i++)
                 {
-                    triggerNames.Add(aAnimator.GetParameter(i).name);
+                    if (aAnimator.GetParameter(i).type == AnimatorControllerParameterType.Trigger)
+                    {
+                        triggerNames.Add(aAnimator.GetParameter(i).name);
+                    }
                 }
                 s_AnimatorTriggerNames.Add(aAnimator, triggerNames);
             }

@@ -49,7 +49,7 @@ namespace GarraRel.Utility.Extensions
         /// </summary>
         /// <typeparam name="T"></typeparam>
         /// <param name="aList">The collection calling the extension method.</param>
-        /// <param name="aSize">The desired size of the collection. Will remove/add items as necessary to meet the desired size.</param>
+        /// <param name="aSize">The desired size of the collection. Will remove/add items as necessary to meet the desired size; an array, whose length is fixed, must already have it.</param>
         /// <param name="aDefaultValue">The value that will be used to populate the collection items.</param>
         public static void Initialize<T>(this IList<T> aList, int aSize, T aDefaultValue)
         {
@@ -61,7 +61,10 @@ namespace GarraRel.Utility.Extensions
             if (aList is Array)
             {
                 var array = (T[])aList;
-                Array.Resize(ref array, aSize);
+                if (aSize != array.Length)
+                {
+                    throw new ArgumentException("An array cannot be resized.", "aSize");
+                }
                 for (int i = 0; i < aSize; i++)
                 {
                     array[i] = aDefaultValue;
@@ -456,7 +459,7 @@ namespace GarraRel.Utility.Extensions
                 return string.Empty;
             }
 
-            string output = aList[0].ToString();
+            string output = Convert.ToString(aList[0]);
             for (int i = 1; i < aList.Count; ++i)
             {
                 // The separator goes before each later item, so none trails.

@@ -151,7 +151,7 @@ namespace Utility.Common.Pool
             while (mPoolQueue.Count > 0)
             {
                 Poolable toDestroy = mPoolQueue.Dequeue();
-                if (toDestroy.gameObject != null)
+                if (toDestroy != null)
                 {
                     toDestroy.OnReleasePool();
                     GameObject.Destroy(toDestroy.gameObject);

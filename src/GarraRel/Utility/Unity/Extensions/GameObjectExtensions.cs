@@ -9,10 +9,9 @@ namespace GarraRel.Utility.Unity.Extensions
         public static T GetOrAddComponent<T>(this GameObject aGameObject) where T : Behaviour
         {
             T component = aGameObject.GetComponent<T>();
-            // ReferenceEquals checks for a true null reference, not Unity's destroyed-object
-            // equality, so a component destroyed this frame is returned as found instead of being
-            // added again.
-            if(object.ReferenceEquals(component, null))
+            // Unity's null test, so a destroyed component or the editor's placeholder for a
+            // missing one is replaced by a new component.
+            if(component == null)
             {
                 component = aGameObject.AddComponent<T>();
             }
@@ -22,7 +21,7 @@ namespace GarraRel.Utility.Unity.Extensions
         public static T GetOrAddComponent<T>(this Behaviour aComponent) where T : Behaviour
         {
             T component = aComponent.GetComponent<T>();
-            if (object.ReferenceEquals(component, null))
+            if (component == null)
             {
                 component = aComponent.gameObject.AddComponent<T>();
             }
@@ -49,13 +48,14 @@ namespace GarraRel.Utility.Unity.Extensions
 
         /// <summary>
         /// GetComponentsInChildren puts the object's own transform first, so removing index 0 drops
-        /// it. The list is depth first through the whole hierarchy, not only direct children.
+        /// it; an inactive object, with inactive ones excluded, gives an empty list. The list is depth
+        /// first through the whole hierarchy, not only direct children.
         /// </summary>
         public static IList<Transform> GetChildren(this GameObject aGameObject, bool aIncludeSelf = false, bool aIncludeInactive = false)
         {
             List<Transform> aChildren = new List<Transform>();
             aGameObject.GetComponentsInChildren<Transform>(aIncludeInactive, aChildren);
-            if (!aIncludeSelf)
+            if (!aIncludeSelf && aChildren.Count > 0)
             {
                 aChildren.RemoveAt(0);
             }
