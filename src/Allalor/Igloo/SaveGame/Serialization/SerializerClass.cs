@@ -32,7 +32,7 @@ namespace Allalor.Igloo.SaveGame.Serialization
             if (aCurrentType == null || !typeof(T).IsAssignableFrom(aCurrentType))
                 throw new SerializationException(string.Format("Type {0} is not compatible with {1}", aCurrentType, typeof(T).Name));
             aValue = (T)Activator.CreateInstance(aCurrentType);
-            return (T)aValue.ReadBinary(aBinReader, aVersion);
+            return aValue.ReadBinary(aBinReader, aVersion);
         }
 
         internal static void WriteTypeHeader(BinaryWriter aBinWriter, T aValue)

@@ -28,7 +28,7 @@ namespace Allalor.Igloo.SaveGame.Serialization
         internal static T ReadData(BinaryReader aBinReader, int version, out T aValue)
         {
             aValue = default(T);
-            return (T)aValue.ReadBinary(aBinReader, version);
+            return aValue.ReadBinary(aBinReader, version);
         }
 
         internal static void WriteTypeHeader(BinaryWriter aBinWriter, int aVersion)
