@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -67,8 +66,7 @@ namespace Core
         if (mDependenciesList.ContainsKey(aType)) {
             var dependencyNode = mDependenciesList[aType];
 
-            MemberInfo info = aType;
-            var attributes = info.GetCustomAttributes(true);
+            var attributes = aType.GetCustomAttributes(true);
             foreach (var attribute in attributes) {
                 if (attribute is DependencyAttribute) {
                     var dependencyList = ((DependencyAttribute)attribute).Dependencies;
@@ -78,8 +76,7 @@ namespace Core
                             mDependenciesList[dependency].SetChild(aType);
                         }
                         else {
-                            var message = $"Manager {dependency} not found and {aType} need that!";
-                            throw new Exception(message);
+                            throw new Exception($"Manager {dependency} not found and {aType} need that!");
                         }
                     }
                 }
