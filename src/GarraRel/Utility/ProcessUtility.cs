@@ -48,9 +48,9 @@ namespace GarraRel.Utility
         /// Blocks the calling thread until the process exits. Output and error streams are
         /// redirected by CreateProcess.
         /// </summary>
-        public static ProcessResult RunBlockingProcess(string fileName, string arguments, string workingDorectoryPath = null)
+        public static ProcessResult RunBlockingProcess(string fileName, string arguments, string workingDirectoryPath = null)
         {
-            var process = CreateProcess(fileName, arguments, workingDorectoryPath);
+            var process = CreateProcess(fileName, arguments, workingDirectoryPath);
             return RunBlockingProcess(process);
         }
 
@@ -110,10 +110,10 @@ namespace GarraRel.Utility
         /// Formats the arguments into CommandArgumentsHeaderFormat and runs them through
         /// CommandFile.
         /// </summary>
-        public static ProcessResult RunCommandLineBlockingProcess(string commandLineArguments, string workingDorectoryPath = null)
+        public static ProcessResult RunCommandLineBlockingProcess(string commandLineArguments, string workingDirectoryPath = null)
         {
             string containerCommand = string.Format(CommandArgumentsHeaderFormat, commandLineArguments);
-            return RunBlockingProcess(CommandFile, containerCommand, workingDorectoryPath);
+            return RunBlockingProcess(CommandFile, containerCommand, workingDirectoryPath);
         }
 
         public static Process CreateProcess(string fileName, string arguments, string workingDirectoryPath = null)
