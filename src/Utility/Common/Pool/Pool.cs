@@ -16,7 +16,7 @@ namespace Utility.Common.Pool
         private Queue<Poolable> mPoolQueue;
 
         private GameObject mPoolContainer;  // contains a structure folder to encapsulate poolables in hierarchy
-        private T mPrefab;                  // main prefab fof objects in this pool
+        private T mPrefab;                  // main prefab for objects in this pool
         private string mName;
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace Utility.Common.Pool
             // root must carry T for GetComponent to find it.
             if (mPrefab)
             {
-                go = GameObject.Instantiate(mPrefab.gameObject) as GameObject;
+                go = GameObject.Instantiate(mPrefab.gameObject);
                 pObj = go.GetComponent<T>();
             }
             else
