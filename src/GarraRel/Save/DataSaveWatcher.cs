@@ -27,17 +27,17 @@ namespace GarraRel.Save
             InGame,
         }
 
-        Dictionary<string, object> mDict;
+        Dictionary<string, object> mSavedValues;
 	    
-	    List<string> mList;
+	    List<string> mWatchList;
         string mTitle;
 	    
 	    protected DataSaveWatcher(string aTitle) {
 	        mTitle = aTitle;
-	        mDict = new Dictionary<string, object>();
-	        mList = new List<string>();
+	        mSavedValues = new Dictionary<string, object>();
+	        mWatchList = new List<string>();
 	        
-	        mList.Add(aTitle);
+	        mWatchList.Add(aTitle);
 	    }
 
 	    public virtual void Watcher(ETypeWatcher aType)
@@ -46,13 +46,13 @@ namespace GarraRel.Save
 	    }
 
 	    public List<string> GetWatchList() {
-	        return mList;
+	        return mWatchList;
 	    }
 
         [Conditional("SAVEGAME_WATCHER")]
 	    protected void Clear() {
-	        mList.Clear();
-	        mList.Add(mTitle);
+	        mWatchList.Clear();
+	        mWatchList.Add(mTitle);
 	    }
 
         [Conditional("SAVEGAME_WATCHER")]
@@ -65,16 +65,16 @@ namespace GarraRel.Save
         [Conditional("SAVEGAME_WATCHER")]
         protected void WatchFields<T>(string aName, T aValue, ETypeWatcher aType) {
             if (aType == ETypeWatcher.Saved) {
-                if (mDict.ContainsKey(aName)) {
-                    mDict[aName] = aValue;
+                if (mSavedValues.ContainsKey(aName)) {
+                    mSavedValues[aName] = aValue;
                 }
                 else {
-                    mDict.Add(aName, aValue);
+                    mSavedValues.Add(aName, aValue);
                 }
             }
             
-            if (mDict.ContainsKey(aName)) {
-                mList.Add(string.Format("{0} = ({1}) {2}", aName, mDict[aName], aValue));
+            if (mSavedValues.ContainsKey(aName)) {
+                mWatchList.Add(string.Format("{0} = ({1}) {2}", aName, mSavedValues[aName], aValue));
             }
         }
     }
