@@ -14,7 +14,7 @@ namespace GarraRel
 		/// A stack, not a queue: pending commands run newest first, so ChangeState(A) then
 		/// PushState(B) applies the push before the change.
 		/// </summary>
-		private Stack<CommandStruct> m_CommandQueue;
+		private Stack<CommandStruct> m_CommandStack;
 		/// <summary>
 		/// Active state ids, bottom first; the last entry is the top state.
 		/// </summary>
@@ -28,7 +28,7 @@ namespace GarraRel
 
 		public StateMachine()
 		{
-			m_CommandQueue     = new Stack<CommandStruct>();
+			m_CommandStack     = new Stack<CommandStruct>();
 			m_StateMap         = new Dictionary<int, StateObject>();
 			mCurrentStates  = new List<int>();
 		}
@@ -41,8 +41,8 @@ namespace GarraRel
 			PopAllStates( true );
 			InternalUpdateCommands();
 
-			if( m_CommandQueue != null ) {
-				m_CommandQueue.Clear();
+			if( m_CommandStack != null ) {
+				m_CommandStack.Clear();
 			}
 
 			if( mCurrentStates != null ) {
@@ -99,13 +99,13 @@ namespace GarraRel
 		{
 			if( IsAdded( aState ) ) {
 				if( aFlushCommand ) {
-					m_CommandQueue.Clear();
+					m_CommandStack.Clear();
 				}
 
 				CommandStruct command = new CommandStruct();
 				command.StateCommand    = EStateCommand.ChangeState;
 				command.StateId         = Convert.ToInt32( aState );
-				m_CommandQueue.Push( command );
+				m_CommandStack.Push( command );
 			}
 		}
 
@@ -116,11 +116,11 @@ namespace GarraRel
 		public void OverrideState( Enum aState )
 		{
 			if( IsAdded( aState ) ) {
-				m_CommandQueue.Clear();
+				m_CommandStack.Clear();
 				CommandStruct command = new CommandStruct();
 				command.StateCommand = EStateCommand.Override;
 				command.StateId      = Convert.ToInt32( aState );
-				m_CommandQueue.Push( command );
+				m_CommandStack.Push( command );
 			}
 		}
 
@@ -128,25 +128,25 @@ namespace GarraRel
 		{
 			if( IsAdded( aState ) ) {
 				if( aFlushCommand ) {
-					m_CommandQueue.Clear();
+					m_CommandStack.Clear();
 				}
 
 				CommandStruct command = new CommandStruct();
 				command.StateCommand    = EStateCommand.PushState;
 				command.StateId         = Convert.ToInt32( aState );
-				m_CommandQueue.Push( command );
+				m_CommandStack.Push( command );
 			}
 		}
 
 		public void PopState( bool aFlushCommand = false )
 		{
 			if( aFlushCommand ) {
-				m_CommandQueue.Clear();
+				m_CommandStack.Clear();
 			}
 			CommandStruct command = new CommandStruct();
 			command.StateCommand    = EStateCommand.PopState;
 			command.StateId         = 0;
-			m_CommandQueue.Push( command );
+			m_CommandStack.Push( command );
 		}
 
 		/// <summary>
@@ -155,26 +155,26 @@ namespace GarraRel
 		public void PopStates( int aCount, bool aFlushCommand = false )
 		{
 			if( aFlushCommand ) {
-				m_CommandQueue.Clear();
+				m_CommandStack.Clear();
 			}
 			CommandStruct command = new CommandStruct();
 			command.StateCommand    = EStateCommand.PopState;
 			command.StateId         = 0;
 			for( int i = 0; i < aCount; i++ ) {
-				m_CommandQueue.Push( command );
+				m_CommandStack.Push( command );
 			}
 		}
 
 		public void PopAllStates( bool aFlushCommand = false )
 		{
 			if( aFlushCommand ) {
-				m_CommandQueue.Clear();
+				m_CommandStack.Clear();
 			}
 
 			CommandStruct command = new CommandStruct();
 			command.StateCommand    = EStateCommand.PopAllState;
 			command.StateId         = 0;
-			m_CommandQueue.Push( command );
+			m_CommandStack.Push( command );
 		}
 
 		public void Update()
@@ -201,8 +201,8 @@ namespace GarraRel
 		/// </summary>
 		private void InternalUpdateCommands()
 		{
-			while( m_CommandQueue.Count > 0 ) {
-				CommandStruct command = m_CommandQueue.Pop();
+			while( m_CommandStack.Count > 0 ) {
+				CommandStruct command = m_CommandStack.Pop();
 				switch( command.StateCommand ) {
 					case EStateCommand.PushState:
 						InternalPushState( command.StateId );
