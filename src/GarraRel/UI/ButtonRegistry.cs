@@ -45,19 +45,19 @@ namespace GarraRel.UI
             // checks for existence of the button
             if (mButtonList.Remove(aButton))
             {
-                var aButtonId = default(TKey);
-                foreach (var aButtonItemPair in mButtonMap)
+                var buttonId = default(TKey);
+                foreach (var buttonItemPair in mButtonMap)
                 {
-                    if (aButtonItemPair.Value == aButton)
+                    if (buttonItemPair.Value == aButton)
                     {
-                        aButtonId = aButtonItemPair.Key;
+                        buttonId = buttonItemPair.Key;
                         break;
                     }
                 }
 
-                if (!object.Equals(aButtonId, default(TKey)))
+                if (!object.Equals(buttonId, default(TKey)))
                 {
-                    mButtonMap.Remove( aButtonId);
+                    mButtonMap.Remove( buttonId);
                 }
             }
         }
@@ -67,10 +67,10 @@ namespace GarraRel.UI
         /// </summary>
         public void Unregister(TKey aButtonId)
         {
-            Button aButton;
-            if (mButtonMap.TryGetValue( aButtonId, out aButton))
+            Button button;
+            if (mButtonMap.TryGetValue( aButtonId, out button))
             {
-                mButtonList.Remove(aButton);
+                mButtonList.Remove(button);
                 mButtonMap.Remove( aButtonId);
 
             }
@@ -86,20 +86,20 @@ namespace GarraRel.UI
         /// </summary>
         public T GetButton<T>(TKey aButtonId) where T : Button
         {
-            Button aRequestedButton;
-            if (mButtonMap.TryGetValue(aButtonId, out aRequestedButton))
+            Button requestedButton;
+            if (mButtonMap.TryGetValue(aButtonId, out requestedButton))
             {
-                return aRequestedButton as T;
+                return requestedButton as T;
             }
             return null;
         }
 
         public Button[] GetButtons()
         {
-            Button[] aButtons = new Button[mButtonList.Count];
-            mButtonList.CopyTo(aButtons);
+            Button[] buttons = new Button[mButtonList.Count];
+            mButtonList.CopyTo(buttons);
 
-            return aButtons;
+            return buttons;
         }
     }
 }

@@ -53,13 +53,13 @@ namespace GarraRel.Utility.Unity.Extensions
         /// </summary>
         public static IList<Transform> GetChildren(this GameObject aGameObject, bool aIncludeSelf = false, bool aIncludeInactive = false)
         {
-            List<Transform> aChildren = new List<Transform>();
-            aGameObject.GetComponentsInChildren<Transform>(aIncludeInactive, aChildren);
-            if (!aIncludeSelf && aChildren.Count > 0)
+            List<Transform> children = new List<Transform>();
+            aGameObject.GetComponentsInChildren<Transform>(aIncludeInactive, children);
+            if (!aIncludeSelf && children.Count > 0)
             {
-                aChildren.RemoveAt(0);
+                children.RemoveAt(0);
             }
-            return aChildren;
+            return children;
         }
 
         public static IList<Transform> GetChildren(this Transform aTransform, bool aIncludeSelf = false, bool aIncludeInactive = false)
@@ -95,15 +95,15 @@ namespace GarraRel.Utility.Unity.Extensions
         /// </summary>
         public static Transform GetFirstChild(this Transform aTransform, string aName)
         {
-            foreach (Transform aChild in aTransform)
+            foreach (Transform child in aTransform)
             {
-                if (aChild.gameObject.name == aName)
+                if (child.gameObject.name == aName)
                 {
-                    return aChild;
+                    return child;
                 }
                 else
                 {
-                    Transform result = GetFirstChild(aChild, aName);
+                    Transform result = GetFirstChild(child, aName);
                     if (result != null)
                     {
                         return result;
@@ -125,9 +125,9 @@ namespace GarraRel.Utility.Unity.Extensions
         /// </summary>
         public static void DestroyChildren(this Transform aTransform)
         {
-            foreach (Transform aChild in aTransform)
+            foreach (Transform child in aTransform)
             {
-                Object.Destroy(aChild.gameObject);
+                Object.Destroy(child.gameObject);
             }
         }
 
@@ -142,12 +142,12 @@ namespace GarraRel.Utility.Unity.Extensions
         /// </summary>
         public static void DestroyChildren<T>(this Transform aTransform)
         {
-            foreach (Transform aChild in aTransform)
+            foreach (Transform child in aTransform)
             {
-                T aComponent = aChild.GetComponent<T>();
-                if (aComponent != null)
+                T component = child.GetComponent<T>();
+                if (component != null)
                 {
-                    Object.Destroy(aChild.gameObject);
+                    Object.Destroy(child.gameObject);
                 }
             }
         }
@@ -162,12 +162,12 @@ namespace GarraRel.Utility.Unity.Extensions
         /// </summary>
         public static void SetLayer(this Transform aTransform, int aLayer)
         {
-            IList<Transform> aChildren = aTransform.GetChildren(true);
-            int aCount = aChildren.Count;
+            IList<Transform> children = aTransform.GetChildren(true);
+            int count = children.Count;
 
-            for (int i = 0; i < aCount; i++)
+            for (int i = 0; i < count; i++)
             {
-                aChildren[i].gameObject.layer = aLayer;
+                children[i].gameObject.layer = aLayer;
             }
         }
 
@@ -181,12 +181,12 @@ namespace GarraRel.Utility.Unity.Extensions
         /// </summary>
         public static void SetSortingLayer(this Transform aTransform, int aLayerId)
         {
-            IList<Renderer> aChildren = aTransform.GetComponentsInChildren<Renderer>();
-            int aCount = aChildren.Count;
+            IList<Renderer> renderers = aTransform.GetComponentsInChildren<Renderer>();
+            int count = renderers.Count;
             
-            for (int i = 0; i < aCount; i++)
+            for (int i = 0; i < count; i++)
             {
-                aChildren[i].sortingLayerID = aLayerId;
+                renderers[i].sortingLayerID = aLayerId;
             }
         }
 
