@@ -75,44 +75,44 @@ namespace GarraRel.Utility.Unity.Extensions
 		{
 			bool bChanged = false;
 
-			int aVX = (aVector.x > 0f) ? 1 : -1;
-			int aVY = (aVector.y > 0f) ? 1 : -1;
-			int aVZ = (aVector.z > 0f) ? 1 : -1;
+			int signX = (aVector.x > 0f) ? 1 : -1;
+			int signY = (aVector.y > 0f) ? 1 : -1;
+			int signZ = (aVector.z > 0f) ? 1 : -1;
 
-			float aX = aVX > 0 ? aVector.x : aVector.x * -1f;
-			float aY = aVY > 0 ? aVector.y : aVector.y * -1f;
-			float aZ = aVZ > 0 ? aVector.z : aVector.z * -1f;
+			float absX = signX > 0 ? aVector.x : aVector.x * -1f;
+			float absY = signY > 0 ? aVector.y : aVector.y * -1f;
+			float absZ = signZ > 0 ? aVector.z : aVector.z * -1f;
 
-			if (aX < aMin.x)
+			if (absX < aMin.x)
 			{
-				aVector.x = aMin.x * aVX;
+				aVector.x = aMin.x * signX;
 				bChanged = true;
 			}
-			else if (aX > aMax.x)
+			else if (absX > aMax.x)
 			{
-				aVector.x = aMax.x * aVX;
-				bChanged = true;
-			}
-
-			if (aY < aMin.y)
-			{
-				aVector.y = aMin.y * aVY;
-				bChanged = true;
-			}
-			else if (aY > aMax.y)
-			{
-				aVector.y = aMax.y * aVY;
+				aVector.x = aMax.x * signX;
 				bChanged = true;
 			}
 
-			if (aZ < aMin.z)
+			if (absY < aMin.y)
 			{
-				aVector.z = aMin.z * aVZ;
+				aVector.y = aMin.y * signY;
 				bChanged = true;
 			}
-			else if (aZ > aMax.z)
+			else if (absY > aMax.y)
 			{
-				aVector.z = aMax.z * aVZ;
+				aVector.y = aMax.y * signY;
+				bChanged = true;
+			}
+
+			if (absZ < aMin.z)
+			{
+				aVector.z = aMin.z * signZ;
+				bChanged = true;
+			}
+			else if (absZ > aMax.z)
+			{
+				aVector.z = aMax.z * signZ;
 				bChanged = true;
 			}
 
