@@ -222,10 +222,10 @@ namespace GarraRel.Utility.Extensions
 
             for (int i = 0; i < aList.Count; ++i)
             {
-                TResult tmp = aSelector(aList[i]);
-                if (tmp != null)
+                TResult result = aSelector(aList[i]);
+                if (result != null)
                 {
-                    output.Add(tmp);
+                    output.Add(result);
                 }
             }
             return output;
