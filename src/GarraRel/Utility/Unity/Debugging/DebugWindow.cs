@@ -51,9 +51,9 @@ namespace GarraRel.Utility.Unity.Debugging
             // Buttons are placed right to left with 2 pixels overlap of their width. With a 300
             // wide window the close button sits at x 257, and each 80 wide button moves 78 further
             // left: 179, 101.
-            float fP = aWindowRect.width;
-            fP -= (windowStyle.fixedWidth - 2);
-            Rect buttonRect = new Rect(fP, 2, windowStyle.fixedWidth, windowStyle.fixedHeight);
+            float buttonX = aWindowRect.width;
+            buttonX -= (windowStyle.fixedWidth - 2);
+            Rect buttonRect = new Rect(buttonX, 2, windowStyle.fixedWidth, windowStyle.fixedHeight);
             if (GUI.Button(buttonRect, "X", windowStyle))
             {
                 // Passes false so the caller can hide the window; the content is not drawn that
@@ -66,8 +66,8 @@ namespace GarraRel.Utility.Unity.Debugging
                 windowStyle = new GUIStyle(windowStyle ) { fixedWidth = 80 };
                 foreach (var button in aWindowButtons)
                 {
-                    fP -= (windowStyle.fixedWidth - 2);
-                    buttonRect = new Rect(fP, 2, windowStyle.fixedWidth, windowStyle.fixedHeight);
+                    buttonX -= (windowStyle.fixedWidth - 2);
+                    buttonRect = new Rect(buttonX, 2, windowStyle.fixedWidth, windowStyle.fixedHeight);
                     if (GUI.Button(buttonRect, button.Key, windowStyle))
                     {
                         button.Value.Invoke();
