@@ -91,12 +91,12 @@ public class FleetSelectionScreen : MenuScreen
 		{
 			// Any network state other than offline single player is treated as the multiplayer
 			// variant of this screen.
-			return (MonoSingleton<GameManager>.Instance.Battle.NetworkState.Value != ENetworkGameState.OfflineSinglePlayer) ? GameScreen.MultiplayerSelectFleet : GameScreen.SelectFleet;
+			return MonoSingleton<GameManager>.Instance.Battle.NetworkState.Value != ENetworkGameState.OfflineSinglePlayer ? GameScreen.MultiplayerSelectFleet : GameScreen.SelectFleet;
 		}
 	}
 	private IEnumerator Start()
 	{
-		network = (ENetworkGameState)MonoSingleton<GameManager>.Instance.Battle.NetworkState;
+		network = MonoSingleton<GameManager>.Instance.Battle.NetworkState;
 		// Both confirmations are cleared on entry so a previous round's ready state cannot lock
 		// the cancel button.
 		MonoSingleton<GameManager>.Instance.LocalPlayer.HasConfirmedFleet.Value = false;
@@ -139,12 +139,12 @@ public class FleetSelectionScreen : MenuScreen
 			MonoSingleton<GameManager>.Instance.Players[MonoSingleton<GameManager>.Instance.PlayerId].Fleet.OnFleetInformationChanged += Fleet_OnFleetInformationChanged;
 		}
 		// Offline, the second player picking a fleet gets no back panel.
-		if ((int)MonoSingleton<GameManager>.Instance.PlayerId == 1 && MonoSingleton<GameManager>.Instance.Battle.NetworkState.Value == ENetworkGameState.OfflineSinglePlayer)
+		if (MonoSingleton<GameManager>.Instance.PlayerId == 1 && MonoSingleton<GameManager>.Instance.Battle.NetworkState.Value == ENetworkGameState.OfflineSinglePlayer)
 		{
 			PanelBack.SetActive(false);
 		}
 		StartCoroutine(WaitAndChangeVideo());
-		indexInMenu = (MonoSingleton<GameManager>.Instance.CurrentFleet.FleetIndex < 2) ? MonoSingleton<GameManager>.Instance.CurrentFleet.FleetIndex : (MonoSingleton<GameManager>.Instance.CurrentFleet.FleetIndex + 1);
+		indexInMenu = MonoSingleton<GameManager>.Instance.CurrentFleet.FleetIndex < 2 ? MonoSingleton<GameManager>.Instance.CurrentFleet.FleetIndex : (MonoSingleton<GameManager>.Instance.CurrentFleet.FleetIndex + 1);
 		m_ConfirmSlider.OnDraggedToCompletion += ConfirmSlider_OnDraggedToCompletion;
 		m_ConfirmSlider.onPointerDown += M_ConfirmSlider_onPointerDown;
 		m_ConfirmSlider.onPointerUp += M_ConfirmSlider_onPointerUp;
@@ -251,7 +251,7 @@ public class FleetSelectionScreen : MenuScreen
 		}
 		else
 		{
-			MonoSingleton<GameManager>.Instance.Players[(playerId != 0) ? 0 : 1].HasConfirmedFleet.OnValueChanged -= HasConfirmedFleet_OnValueChanged;
+			MonoSingleton<GameManager>.Instance.Players[playerId != 0 ? 0 : 1].HasConfirmedFleet.OnValueChanged -= HasConfirmedFleet_OnValueChanged;
 			Debug.Log(string.Format("Network state is {0}", network));
 			Debug.Log(string.Format("Removing callback of player{0}", playerId));
 			MonoSingleton<GameManager>.Instance.Players[playerId].Fleet.OnFleetInformationChanged -= Fleet_OnFleetInformationChanged;
@@ -259,8 +259,8 @@ public class FleetSelectionScreen : MenuScreen
 	}
 	private void Update()
 	{
-		int num = 0;
-		float num2 = 0f;
+		int swipeDirection = 0;
+		float swipeDelta = 0f;
 		if (Input.touchCount > 0)
 		{
 			Touch touch = Input.touches[0];
@@ -277,15 +277,15 @@ public class FleetSelectionScreen : MenuScreen
 			{
 				// Only the x delta counts; a swipe must exceed 100 pixels horizontally, and is
 				// ignored while randomizing, ready or holding the slider.
-				num2 = touch.position.x - touchOrigin.x;
+				swipeDelta = touch.position.x - touchOrigin.x;
 				// Resets the origin so one touch produces at most one swipe.
 				touchOrigin.x = -1f;
-				num = ((!(num2 > 0f)) ? (-1) : 1);
+				swipeDirection = swipeDelta > 0f ? 1 : -1;
 			}
 		}
-		if (num != 0 && Math.Abs(num2) > 100f && !randomizing && !ready && !sliderPressed)
+		if (swipeDirection != 0 && Math.Abs(swipeDelta) > 100f && !randomizing && !ready && !sliderPressed)
 		{
-			OnChangeFleetIndex(num > 0);
+			OnChangeFleetIndex(swipeDirection > 0);
 		}
 	}
 	/// <summary>
@@ -300,9 +300,9 @@ public class FleetSelectionScreen : MenuScreen
 			loadingRoutine = StartCoroutine(DisplayLoading());
 		}
 		Player localPlayer = MonoSingleton<GameManager>.Instance.LocalPlayer;
-		int num = localPlayer.Fleet.FleetIndex;
-		int num2 = 0;
-		indexInMenu += ((!increase) ? (-1) : 1);
+		int fleetIndex = localPlayer.Fleet.FleetIndex;
+		int skinIndex = 0;
+		indexInMenu += increase ? 1 : -1;
 		if (indexInMenu > 4)
 		{
 			indexInMenu = 0;
@@ -315,12 +315,12 @@ public class FleetSelectionScreen : MenuScreen
 		// correct neighbour.
 		if (indexInMenu == 2)
 		{
-			previousIndex = num;
-			num2 = 0;
+			previousIndex = fleetIndex;
+			skinIndex = 0;
 			m_FleetImage.texture = RandomFleetTexture;
 			SkinPanel.SetActive(false);
 			StatsPanel.SetActive(false);
-			FleetName.text = LocalizationManager.GetTermTranslation("Menu_SelectFleet_RandomFleet");
+			FleetName.text = LocalizationManager.GetTermTranslation(RandomLoc);
 			SetRewardPanel(false, RewardCategory.Freebies);
 			random = true;
 		}
@@ -334,11 +334,11 @@ public class FleetSelectionScreen : MenuScreen
 				{
 					if (increase)
 					{
-						num++;
+						fleetIndex++;
 					}
 					else
 					{
-						num = previousIndex;
+						fleetIndex = previousIndex;
 						Fleet_OnFleetInformationChanged(MonoSingleton<GameManager>.Instance.CurrentFleet);
 					}
 				}
@@ -346,11 +346,11 @@ public class FleetSelectionScreen : MenuScreen
 				{
 					if (!increase)
 					{
-						num--;
+						fleetIndex--;
 					}
 					else
 					{
-						num = previousIndex;
+						fleetIndex = previousIndex;
 						Fleet_OnFleetInformationChanged(MonoSingleton<GameManager>.Instance.CurrentFleet);
 					}
 				}
@@ -358,29 +358,29 @@ public class FleetSelectionScreen : MenuScreen
 			else
 			{
 				// Outside Random the fleet index simply moves with the menu index.
-				num += ((!increase) ? (-1) : 1);
+				fleetIndex += increase ? 1 : -1;
 			}
 			random = false;
 			StatsPanel.SetActive(MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.ClashAtSea);
 		}
 		// Wraps the fleet index into 0..3.
-		if (num >= 4)
+		if (fleetIndex >= k_FleetTypes)
 		{
-			num = 0;
+			fleetIndex = 0;
 		}
-		else if (num < 0)
+		else if (fleetIndex < 0)
 		{
-			num = 3;
+			fleetIndex = 3;
 		}
-		MonoSingleton<SoundManager>.Instance.Play((!increase) ? "Battle_Cube_Sfx_Ship_Rotate_02" : "Battle_Cube_Sfx_Ship_Rotate_01");
+		MonoSingleton<SoundManager>.Instance.Play(increase ? "Battle_Cube_Sfx_Ship_Rotate_01" : "Battle_Cube_Sfx_Ship_Rotate_02");
 		SkinIndex = 0;
 		// Only a message is sent here; the shown fleet updates when the fleet-changed callback
 		// fires.
 		MonoSingleton<PlayLinkManager>.Instance.SendPlayLinkMessage(PlayLinkMessageType.UpdateFleetSelection, new PlayLinkMessageFleetSelection
 		{
 			PlayerId = localPlayer.Id,
-			FleetIndex = num,
-			SkinIndex = num2,
+			FleetIndex = fleetIndex,
+			SkinIndex = skinIndex,
 			IsRandom = random
 		});
 	}
@@ -457,21 +457,20 @@ public class FleetSelectionScreen : MenuScreen
 		RewardPanel.SetActive(active);
 		if (active)
 		{
-			RewardCategory rewardCategory = reward;
-			if (rewardCategory != RewardCategory.Ralrelia)
+			if (reward != RewardCategory.Ralrelia)
 			{
-				if (rewardCategory == RewardCategory.Uplay)
+				if (reward == RewardCategory.Uplay)
 				{
 					ImageRalrelia.SetActive(false);
 					ImageVallara.SetActive(true);
-					RewardText.text = LocalizationManager.GetTermTranslation("RewardsScreen_Unlocked_Uplay");
+					RewardText.text = LocalizationManager.GetTermTranslation(VallaraRewardLoc);
 				}
 			}
 			else
 			{
 				ImageRalrelia.SetActive(true);
 				ImageVallara.SetActive(false);
-				RewardText.text = LocalizationManager.GetTermTranslation("RewardsScreen_Unlocked_HGC");
+				RewardText.text = LocalizationManager.GetTermTranslation(RalreliaRewardLoc);
 			}
 		}
 		else
