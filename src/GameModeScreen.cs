@@ -73,12 +73,11 @@ public class GameModeScreen : MenuScreen
 	{
 		// With more than one player the non-PvP buttons start disabled; later count changes
 		// re-evaluate them.
-		if ((int)MonoSingleton<GameManager>.Instance.PlayerCount > 1)
+		if (MonoSingleton<GameManager>.Instance.PlayerCount > 1)
 		{
-			Button[] nonPvpButton = NonPvpButton;
-			for (int i = 0; i < nonPvpButton.Length; i++)
+			for (int i = 0; i < NonPvpButton.Length; i++)
 			{
-				nonPvpButton[i].interactable = false;
+				NonPvpButton[i].interactable = false;
 			}
 		}
 		MonoSingleton<GameManager>.Instance.PlayerCount.OnValueChanged += PlayerCount_OnValueChanged;
@@ -91,10 +90,9 @@ public class GameModeScreen : MenuScreen
 	{
 		if (property.Value != property.Previous)
 		{
-			Button[] nonPvpButton = NonPvpButton;
-			for (int i = 0; i < nonPvpButton.Length; i++)
+			for (int i = 0; i < NonPvpButton.Length; i++)
 			{
-				nonPvpButton[i].interactable = MonoSingleton<GameManager>.Instance.PlayerCount.Value <= 1;
+				NonPvpButton[i].interactable = MonoSingleton<GameManager>.Instance.PlayerCount.Value <= 1;
 			}
 		}
 	}
@@ -102,10 +100,7 @@ public class GameModeScreen : MenuScreen
 	{
 		base.OnPanelDeselected();
 		// Tells listeners the mission panel closed; OnPanelSelected dispatches true.
-		MonoSingleton<EventManager>.Instance.DispatchAsync(EGlobalEvent.OnMissionPanel, new object[]
-		{
-			false
-		});
+		MonoSingleton<EventManager>.Instance.DispatchAsync(EGlobalEvent.OnMissionPanel, false);
 		TutorialPanel.SetActive(false);
 		CampaignPanel.SetActive(false);
 		PlayerGameModePanel.SetActive(false);
@@ -117,33 +112,27 @@ public class GameModeScreen : MenuScreen
 		base.OnPanelSelected(panelTypeName);
 		switch (panelTypeName)
 		{
-		case "TutorialPanel":
+		case TutorialPanelTypeName:
 			TutorialPanel.SetActive(true);
 			CampaignPanel.SetActive(false);
 			PlayerGameModePanel.SetActive(false);
 			break;
-		case "CampaignPanel":
+		case CampaignPanelTypeName:
 			TutorialPanel.SetActive(false);
 			CampaignPanel.SetActive(true);
 			PlayerGameModePanel.SetActive(false);
 			break;
-		case "CouchVersusPanel":
+		case PlayerGameModePanelTypeName:
 			TutorialPanel.SetActive(false);
 			CampaignPanel.SetActive(false);
 			PlayerGameModePanel.SetActive(true);
 			break;
 		default:
-			Debug.LogErrorFormat("Unknown panel name: {0}", new object[]
-			{
-				panelTypeName
-			});
+			Debug.LogErrorFormat("Unknown panel name: {0}", panelTypeName);
 			break;
 		}
 		panelOpen = true;
-		MonoSingleton<EventManager>.Instance.DispatchAsync(EGlobalEvent.OnMissionPanel, new object[]
-		{
-			true
-		});
+		MonoSingleton<EventManager>.Instance.DispatchAsync(EGlobalEvent.OnMissionPanel, true);
 	}
 	public override void OnButtonClicked(int menuIndex)
 	{
@@ -153,7 +142,7 @@ public class GameModeScreen : MenuScreen
 	}
 	public void OnPlayerGameModePanelClicked(int menuIndex)
 	{
-		OnPanelClicked("CouchVersusPanel", menuIndex);
+		OnPanelClicked(PlayerGameModePanelTypeName, menuIndex);
 		GameModePanelBackButton.interactable = false;
 		MonoSingleton<SoundManager>.Instance.Play("General_UI_Sfx_Select_Valid");
 	}
@@ -179,7 +168,7 @@ public class GameModeScreen : MenuScreen
 			// two players are present.
 			if (i != 3)
 			{
-				Buttons[i].interactable = (MonoSingleton<GameManager>.Instance.PlayerCount.Value < 2);
+				Buttons[i].interactable = MonoSingleton<GameManager>.Instance.PlayerCount.Value < 2;
 			}
 			else
 			{
