@@ -22,19 +22,19 @@ public class ConnectedDeviceHudScreen : BaseScreen
         // Cached here because HideHUD may run later in this same Awake and needs it.
         canvas = GetComponentInChildren<Canvas>();
 
-        var GameModeScreen = MonoSingleton<ScreenManager>.Instance.GetScreen<GameModeScreen>(EScreen.GameModeMenu);
-        var CreditScreen = MonoSingleton<ScreenManager>.Instance.GetScreen<CreditScreen>(EScreen.Credit);
+        var gameModeScreen = MonoSingleton<ScreenManager>.Instance.GetScreen<GameModeScreen>(EScreen.GameModeMenu);
+        var creditScreen = MonoSingleton<ScreenManager>.Instance.GetScreen<CreditScreen>(EScreen.Credit);
         // Covers menus already open before this screen existed, whose open events were sent before
         // the listeners in Start were added.
-        if (GameModeScreen)
+        if (gameModeScreen)
         {
-            if (GameModeScreen.PanelOpen)
+            if (gameModeScreen.PanelOpen)
                 HideHUD();
         }
         else
         {
             // Credits is checked only when no game mode screen is found.
-            if(CreditScreen)
+            if(creditScreen)
             {
                 HideHUD();
             }
