@@ -1037,7 +1037,7 @@ public class GameManager : MonoSingleton<GameManager>
 	private void OnResultStatsMessage(PlayLinkMessageResultStats message)
 	{
 		// Only ids 0 and 1 are accepted.
-		if (message.PlayerId < 0 || (int) message.PlayerId >= 2)
+		if (message.PlayerId < 0 || message.PlayerId >= 2)
 		{
 			Debug.LogErrorFormat("[GameManager] Invalid player ID: {0}", message.PlayerId);
 			return;
