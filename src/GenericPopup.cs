@@ -49,11 +49,11 @@ public class GenericPopup : PopupScreen
 
     protected override void OnInit(object parameter)
     {
-        object[] array = (object[])parameter;
+        object[] popupData = (object[])parameter;
 
         PNLPopupGO.SetActive(true);
         // Index 9 of the parameter array must hold a boxed float input delay, or the cast throws.
-        StartCoroutine(DelaiStartInput((float)array[9]));
+        StartCoroutine(DelaiStartInput((float)popupData[9]));
 
         // Passes this popup instead of the original parameter array to the base initialiser.
         base.OnInit(this);
@@ -132,66 +132,66 @@ public class GenericPopup : PopupScreen
     {
         // Indices 0 to 8 are optional by array length, but indices 10 to 12 are read
         // unconditionally, so callers must pass at least 13 entries.
-        object[] array = (object[])parameter;
+        object[] popupData = (object[])parameter;
 
-        if (Title != null && array.Length > 0)
+        if (Title != null && popupData.Length > 0)
         {
-            Title.text = (string)array[0];
+            Title.text = (string)popupData[0];
         }
-        if (TextContent != null && array.Length > 1)
+        if (TextContent != null && popupData.Length > 1)
         {
-            TextContent.text = (string)array[1];
+            TextContent.text = (string)popupData[1];
         }
 
         // A null callback keeps any callback set earlier on this instance.
-        if (array.Length > 2 && array[2] != null)
+        if (popupData.Length > 2 && popupData[2] != null)
         {
-            callback = (Action<bool>)array[2];
+            callback = (Action<bool>)popupData[2];
         }
 
-        if (array.Length > 3)
+        if (popupData.Length > 3)
         {
-            BtnYes.gameObject.SetActive((bool)array[3]);
+            BtnYes.gameObject.SetActive((bool)popupData[3]);
         }
 
-        if (array.Length > 4)
+        if (popupData.Length > 4)
         {
-            BtnNo.gameObject.SetActive((bool)array[4]);
+            BtnNo.gameObject.SetActive((bool)popupData[4]);
         }
 
         // Labels are written only for buttons left active, so the show flags at indices 3 and 4
         // must be applied first.
-        if (BtnYes.gameObject.activeSelf && array.Length > 5)
+        if (BtnYes.gameObject.activeSelf && popupData.Length > 5)
         {
             // The placeholder "??" is replaced by the literal "OK" label.
-            if ((string)array[5] == "??")
+            if ((string)popupData[5] == "??")
             {
                 YesText.text = "OK";
             }
             else
             {
-                YesText.text = (string)array[5];
+                YesText.text = (string)popupData[5];
             }
         }
-        if (BtnNo.gameObject.activeSelf && array.Length > 6)
+        if (BtnNo.gameObject.activeSelf && popupData.Length > 6)
         {
-            NoText.text = (string)array[6];
+            NoText.text = (string)popupData[6];
         }
 
-        if (array.Length > 7)
+        if (popupData.Length > 7)
         {
-            BtnBack.gameObject.SetActive((bool)array[7]);
+            BtnBack.gameObject.SetActive((bool)popupData[7]);
         }
 
-        if (array.Length > 8)
+        if (popupData.Length > 8)
         {
-            Title.gameObject.SetActive((bool)array[8]);
+            Title.gameObject.SetActive((bool)popupData[8]);
         }
 
-        campaignPopup = (bool)array[10];
+        campaignPopup = (bool)popupData[10];
 
-        doNotHide = (bool)array[11];
+        doNotHide = (bool)popupData[11];
 
-        forceEraseCurrentCampaignString = (bool)array[12];
+        forceEraseCurrentCampaignString = (bool)popupData[12];
     }
 }
