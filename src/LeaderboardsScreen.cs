@@ -70,7 +70,7 @@ public class LeaderboardsScreen : MenuScreen
         PlayLinkManager.Instance.SendPlayLinkMessage(PlayLinkMessageType.Input, new PlayLinkMessageInput
         {
             InputType = InControl.InputControlType.Action3
-        }); ;
+        });
         ChangingView = true;
     }
 
@@ -125,10 +125,10 @@ public class LeaderboardsScreen : MenuScreen
             // Copies the loop counter so each listener keeps its own row index rather than the
             // final value of indexer.
             int i = indexer;
-            Toggle t = row.GetComponent<Toggle>();
-            t.group = RowToggleGroup;
-            t.onValueChanged.AddListener((bool b) => {
-                ToggleValueChanged(b, i);
+            Toggle toggle = row.GetComponent<Toggle>();
+            toggle.group = RowToggleGroup;
+            toggle.onValueChanged.AddListener((bool isOn) => {
+                ToggleValueChanged(isOn, i);
             });
             indexer++;
         }
@@ -198,12 +198,12 @@ public class LeaderboardsScreen : MenuScreen
         SpawnTrigger = false;
     }
 
-    void ToggleValueChanged(bool arg0, int index)
+    void ToggleValueChanged(bool isOn, int index)
     {
         // LastSelected is recorded on every change, including deselection and spawn-time
         // selection, so the next rebuild reselects the last touched row.
         LastSelected = index;
-        if (arg0 && !SpawnTrigger)
+        if (isOn && !SpawnTrigger)
         {
             PlayLinkManager.Instance.SendPlayLinkMessage(PlayLinkMessageType.MenuSelection, new PlayLinkMessageMenuSelection
             {
