@@ -40,13 +40,13 @@ public class MultipleToggleGroup : MonoBehaviour
             toggles.Add(toggle);
 
             //Get the reference to the grid cell component
-            GridCellViewBase x = toggle.GetComponentInParent<GridCellViewBase>();
+            GridCellViewBase cellView = toggle.GetComponentInParent<GridCellViewBase>();
 
             //If onToggleChange is not null
             if (onToggleChange != null)
             {
                 //Invoke the onToggleChange with the grid cell view coordinates and the toggle state
-                onToggleChange(new Vector2(x.X, x.Y), toggle.isOn);
+                onToggleChange(new Vector2(cellView.X, cellView.Y), toggle.isOn);
             }
 
             //Return true because the toggle was successfully added to the toggles list
@@ -66,7 +66,7 @@ public class MultipleToggleGroup : MonoBehaviour
         if (toggles.Remove(toggle))
         {
             //Get the reference to the grid cell component
-            GridCellViewBase x = toggle.GetComponentInParent<GridCellViewBase>();
+            GridCellViewBase cellView = toggle.GetComponentInParent<GridCellViewBase>();
 
             //If the dontDispatch bool is false
             if (!dontDispatch)
@@ -75,7 +75,7 @@ public class MultipleToggleGroup : MonoBehaviour
                 if (onToggleChange != null)
                 {
                     //Invoke the onToggleChange with the grid cell view coordinates and the toggle state
-                    onToggleChange(new Vector2(x.X, x.Y), toggle.isOn);
+                    onToggleChange(new Vector2(cellView.X, cellView.Y), toggle.isOn);
                 }
             }
             //Return true because the toggle was successfully removed from the list

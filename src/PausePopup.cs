@@ -29,8 +29,8 @@ public class PausePopup : PopupScreen
     {
         base.OnInit(aParameter);
 
-        ENetworkGameState netWorkState = MonoSingleton<GameManager>.Instance.Battle.NetworkState.Value;
-        if (netWorkState == ENetworkGameState.OFFLINE)
+        ENetworkGameState networkState = MonoSingleton<GameManager>.Instance.Battle.NetworkState.Value;
+        if (networkState == ENetworkGameState.OFFLINE)
         {
             QuitTmp.text = LocalizationManager.GetTermTranslation("GameScreen_Menu_Pause_QuitToMainMenu");
             

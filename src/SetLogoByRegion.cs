@@ -17,41 +17,41 @@ public class SetLogoByRegion : MonoBehaviour
     {
         // Maps the current I2 language name to a logo region. Case labels must match the language
         // names exactly.
-        ERegion CurrentRegion = ERegion.Default;
+        ERegion region = ERegion.Default;
         switch (LocalizationManager.CurrentLanguage)
         {
             case "English":
 
                 // English is split into two regions by the GameManager flag.
-                CurrentRegion = MonoSingleton<GameManager>.Instance.IsSCEE ? ERegion.UnitedKingdom : ERegion.UnitedStates;
+                region = MonoSingleton<GameManager>.Instance.IsSCEE ? ERegion.UnitedKingdom : ERegion.UnitedStates;
 
                 break;
             case "French":
-                CurrentRegion = ERegion.France;
+                region = ERegion.France;
                 break;
             case "Spanish":
-                CurrentRegion = ERegion.Spain;
+                region = ERegion.Spain;
                 break;
             case "Italian":
-                CurrentRegion = ERegion.Italy;
+                region = ERegion.Italy;
                 break;
             case "German":
-                CurrentRegion = ERegion.Germany;
+                region = ERegion.Germany;
                 break;
             case "Russian":
-                CurrentRegion = ERegion.Russia;
+                region = ERegion.Russia;
                 break;
             case "Dutch":
-                CurrentRegion = ERegion.Netherlands;
+                region = ERegion.Netherlands;
                 break;
             // Any language not listed falls back to the UnitedStates logo.
             default:
-                CurrentRegion = ERegion.UnitedStates;
+                region = ERegion.UnitedStates;
                 break;
         }
 
-        LogoInfo _LogoData = MonoSingleton<ScreenManager>.Instance.GetLogoInfoByRegion(CurrentRegion);
-        m_LogoImage.sprite = _LogoData.m_Logo;
+        LogoInfo logoInfo = MonoSingleton<ScreenManager>.Instance.GetLogoInfoByRegion(region);
+        m_LogoImage.sprite = logoInfo.m_Logo;
         // The register image is always hidden, whatever the region.
         m_RegisterImage.SetActive(false);
     }

@@ -113,13 +113,13 @@ public class StatisticsScreen : MenuScreen
     /// <summary>
     /// Change the game mode
     /// </summary>
-    /// <param name="IsRightArrow"></param>
-    public void ChangePage(bool IsRightArrow)
+    /// <param name="isRightArrow"></param>
+    public void ChangePage(bool isRightArrow)
     {
         // Right arrow maps to Action2 and left arrow to Action1, so the game mode change is sent
         // as the matching controller input.
         MonoSingleton<SoundManager>.Instance.Play("General_UI_Sfx_Select_Valid");
-        MonoSingleton<PlayLinkManager>.Instance.SendPlayLinkMessage(PlayLinkMessageType.RequestNewGameMode, new PlayLinkMessageInput() { InputType = IsRightArrow ? InControl.InputControlType.Action2 : InControl.InputControlType.Action1 });
+        MonoSingleton<PlayLinkManager>.Instance.SendPlayLinkMessage(PlayLinkMessageType.RequestNewGameMode, new PlayLinkMessageInput() { InputType = isRightArrow ? InControl.InputControlType.Action2 : InControl.InputControlType.Action1 });
     }
 
     /// <summary>

@@ -424,8 +424,8 @@ public class TitleScreen : MenuScreen
             newBtn.ServerIp = serverIp;
             Toggle toggle = newBtn.GetComponent<Toggle>();
             toggle.group = ConnectionList;
-            toggle.onValueChanged.AddListener(x => {
-                if (x)
+            toggle.onValueChanged.AddListener(isOn => {
+                if (isOn)
                     MonoSingleton<SoundManager>.Instance.Play("General_UI_Sfx_Select_Valid");
             });
             // Only the first server added is selected automatically, so the user's later choice is

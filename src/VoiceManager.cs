@@ -10,11 +10,11 @@ public class VoiceManager : MonoSingleton<VoiceManager>
 
     private void ActivateVoiceAndroid()
     {
-        AndroidJavaClass jc = new AndroidJavaClass("com.plugin.speech.pluginlibrary.TestPlugin");
+        AndroidJavaClass speechPlugin = new AndroidJavaClass("com.plugin.speech.pluginlibrary.TestPlugin");
 
-        jc.CallStatic("setReturnObject", new object[] { "VoiceManager" });
-        jc.CallStatic("setMaxResults", new object[] { 3 });
-        jc.CallStatic("changeQuestion", new object[] { "Fire at? (e.g. A3, C6, D10)" });
-        jc.CallStatic("promptSpeechInput");
+        speechPlugin.CallStatic("setReturnObject", new object[] { "VoiceManager" });
+        speechPlugin.CallStatic("setMaxResults", new object[] { 3 });
+        speechPlugin.CallStatic("changeQuestion", new object[] { "Fire at? (e.g. A3, C6, D10)" });
+        speechPlugin.CallStatic("promptSpeechInput");
     }
 }
