@@ -63,7 +63,7 @@ public class LocUtils
                 timer = String.Format("{0}h", time.Hours.ToString("0"));
             }
         }
-        else if (time.Minutes > 0f)
+        else if (time.Minutes > 0)
         {
             timer = String.Format("{0}m {1}s", time.Minutes.ToString("0"), time.Seconds.ToString("0"));
         }

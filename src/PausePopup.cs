@@ -35,7 +35,7 @@ public class PausePopup : PopupScreen
             QuitTmp.text = LocalizationManager.GetTermTranslation("GameScreen_Menu_Pause_QuitToMainMenu");
             
             // Offline, the P1-only buttons appear for a solo game or for player 0.
-            if ((int)MonoSingleton<GameManager>.Instance.PlayerCount == 1 || (int)MonoSingleton<GameManager>.Instance.PlayerId == 0)
+            if ((int)MonoSingleton<GameManager>.Instance.PlayerCount == 1 || MonoSingleton<GameManager>.Instance.PlayerId == 0)
             {
                 foreach (GameObject item in P1OnlyBtn)
                 {

@@ -16,11 +16,9 @@ public class PlayLinkMessageConsummation : PlayLinkMessage
 	
 	public static PlayLinkMessageConsummation Deserialize(NetworkReader reader)
 	{
-		PlayLinkMessageConsummation message = new PlayLinkMessageConsummation
+		return new PlayLinkMessageConsummation
 		{
 			ConsummationMessageId = reader.ReadUInt32()
 		};
-
-		return message;
 	}
 }

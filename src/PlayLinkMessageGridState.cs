@@ -124,8 +124,7 @@ public class PlayLinkMessageGridState : PlayLinkMessage
 	/// </summary>
 	private int GenerateGridCheckSum()
 	{
-		int sum = GridCells.Sum(state => (state.X + state.Y) * (byte)state.CellState);
-		return sum;
+		return GridCells.Sum(state => (state.X + state.Y) * (byte)state.CellState);
 	}
 }
 

@@ -115,7 +115,7 @@ public static class ScreenManagerEx
         {
             // Campaign confirm popups are compared by their translated text as well, so a new
             // campaign message can open while a different one is on screen.
-            bool haveScreen = (((EScreen)popupType) == (EScreen)EScreen.CampaignConfirm)
+            bool haveScreen = (((EScreen)popupType) == EScreen.CampaignConfirm)
                 ? screenManager.HaveScreen((EScreen)popupType, LocalizationManager.GetTermTranslation(message.InfoPopupLocKey)) || screenManager.IsScreenBeingCreated((EScreen)popupType)
                 : screenManager.HaveScreen((EScreen)popupType) || screenManager.IsScreenBeingCreated((EScreen)popupType);
 
@@ -183,7 +183,7 @@ public static class ScreenManagerEx
 
                         // The translated term is split at the first closing bold tag; the part
                         // before it becomes the popup title.
-                        var tagIndex = new string[1] { "</b>" };
+                        var boldCloseTag = new string[1] { "</b>" };
 
                         // Work around: Is a campaign tutorial link? Replace locText by playLink version if the replace locText exists.
                         string locText = message.InfoPopupLocKey;
@@ -231,7 +231,7 @@ public static class ScreenManagerEx
                             }
                             else
                             {
-                                var words = term.Split(tagIndex, 2, StringSplitOptions.None);
+                                var words = term.Split(boldCloseTag, 2, StringSplitOptions.None);
 
                                 // Length 1 means the text contains no "</b>", so there is no title
                                 // and the full text is used as the body.
@@ -360,36 +360,36 @@ public static class ScreenManagerEx
         // errors.
         switch (gameScreenType)
         {
-            case GameScreen.MainMenu: return (EScreen?)EScreen.MainMenu;
+            case GameScreen.MainMenu: return EScreen.MainMenu;
             case GameScreen.SelectFleet:
-            case GameScreen.MultiplayerSelectFleet: return (EScreen?)EScreen.FleetSelection;
+            case GameScreen.MultiplayerSelectFleet: return EScreen.FleetSelection;
             case GameScreen.CouchBattle:
             case GameScreen.ClassicBattle:
-            case GameScreen.CouchPlacement: return (EScreen?)EScreen.InGame;
-            case GameScreen.CouchResult: return (EScreen?)EScreen.GameResult;
+            case GameScreen.CouchPlacement: return EScreen.InGame;
+            case GameScreen.CouchResult: return EScreen.GameResult;
             case GameScreen.Splash:
             case GameScreen.Loading:
             case GameScreen.SaveWarning:
             case GameScreen.EpilepsyWarningScreen:
             // Splash, warning and link screens all map to the loading screen.
-            case GameScreen.PlayLink: return (EScreen?)EScreen.Loading;
+            case GameScreen.PlayLink: return EScreen.Loading;
 
             case GameScreen.Generic:
             {
                 // The generic sub-type is only read when the main type is Generic.
                 switch (genericGameScreenType)
                 {
-                    case GameGenericScreen.PlaySelectMode: return (EScreen?)EScreen.LocalOnlineMenu;
-                    case GameGenericScreen.Play: return (EScreen?)EScreen.GameModeMenu;
-                    case GameGenericScreen.Rewards: return (EScreen?)EScreen.Rewards;
+                    case GameGenericScreen.PlaySelectMode: return EScreen.LocalOnlineMenu;
+                    case GameGenericScreen.Play: return EScreen.GameModeMenu;
+                    case GameGenericScreen.Rewards: return EScreen.Rewards;
                     case GameGenericScreen.MultiplayerSelectPublicPrivate:
-                    case GameGenericScreen.MultiplayerSearchPlayer: return (EScreen?)EScreen.MultiplayerSelectPublicPrivate;
-                    case GameGenericScreen.Profile: return (EScreen?)EScreen.Profile;
-                    case GameGenericScreen.Leaderboards: return (EScreen?)EScreen.Leaderboards;
-                    case GameGenericScreen.Statistics: return (EScreen?)EScreen.Statistics;
-                    case GameGenericScreen.Options: return (EScreen?)EScreen.Options;
-                    case GameGenericScreen.Settings: return (EScreen?)EScreen.Settings;
-                    case GameGenericScreen.Credits: return (EScreen?)EScreen.Credit;
+                    case GameGenericScreen.MultiplayerSearchPlayer: return EScreen.MultiplayerSelectPublicPrivate;
+                    case GameGenericScreen.Profile: return EScreen.Profile;
+                    case GameGenericScreen.Leaderboards: return EScreen.Leaderboards;
+                    case GameGenericScreen.Statistics: return EScreen.Statistics;
+                    case GameGenericScreen.Options: return EScreen.Options;
+                    case GameGenericScreen.Settings: return EScreen.Settings;
+                    case GameGenericScreen.Credits: return EScreen.Credit;
                     default:
                         Debug.LogErrorFormat("[GameScreenToAppScreen] Unsupported generic screen type: {0}", genericGameScreenType);
                         return null;
@@ -413,17 +413,17 @@ public static class ScreenManagerEx
         // popups.
         switch (gamePopupType)
         {
-            case GamePopup.Difficulty: return (EScreen?)EScreen.DifficultyPopup;
-            case GamePopup.TurnBegin: return (EScreen?)EScreen.YourTurnPopup;
-            case GamePopup.Pause: return (EScreen?)EScreen.PausePopup;
-            case GamePopup.DoNotDisplayOnPlayLink: return (EScreen?)EScreen.DoNotDisplayOnPlayLink;
-            case GamePopup.InGameConfirm: return (EScreen?)EScreen.InGameConfirm;
-            case GamePopup.UplayRegister: return (EScreen?)EScreen.UplayRegister;
-            case GamePopup.UplayWelcomeBack: return (EScreen?)EScreen.UplayWelcomeBack;
-            case GamePopup.Info: return (EScreen?)EScreen.InfoPopup;
-            case GamePopup.Confirm: return (EScreen?)EScreen.CampaignConfirm;
-            case GamePopup.PauseSettings: return (EScreen?)EScreen.SettingsPopup;
-            case GamePopup.HotSpotInfo: return (EScreen?)EScreen.HotSpotInfo;
+            case GamePopup.Difficulty: return EScreen.DifficultyPopup;
+            case GamePopup.TurnBegin: return EScreen.YourTurnPopup;
+            case GamePopup.Pause: return EScreen.PausePopup;
+            case GamePopup.DoNotDisplayOnPlayLink: return EScreen.DoNotDisplayOnPlayLink;
+            case GamePopup.InGameConfirm: return EScreen.InGameConfirm;
+            case GamePopup.UplayRegister: return EScreen.UplayRegister;
+            case GamePopup.UplayWelcomeBack: return EScreen.UplayWelcomeBack;
+            case GamePopup.Info: return EScreen.InfoPopup;
+            case GamePopup.Confirm: return EScreen.CampaignConfirm;
+            case GamePopup.PauseSettings: return EScreen.SettingsPopup;
+            case GamePopup.HotSpotInfo: return EScreen.HotSpotInfo;
             default: return null;
         }
     }
