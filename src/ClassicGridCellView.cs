@@ -44,7 +44,7 @@ public class ClassicGridCellView : GridCellViewBase
                     EventManager.Instance.DispatchAsync( EGlobalEvent.OnClassicCellSelected );
 
                     // Send the message
-                    PlayLinkManager.Instance.SendPlayLinkMessage( PlayLinkMessageType.shootAtGridCell,
+                    PlayLinkManager.Instance.SendPlayLinkMessage( PlayLinkMessageType.ShootAtGridCell,
 
                     new PlayLinkMessageShootAtGridCell()
                     {

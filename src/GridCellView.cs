@@ -16,7 +16,7 @@ public class GridCellView : MonoBehaviour
     {
         Button.onClick.AddListener(() =>
         {
-            PlayLinkManager.Instance.SendPlayLinkMessage(PlayLinkMessageType.shootAtGridCell, new
+            PlayLinkManager.Instance.SendPlayLinkMessage(PlayLinkMessageType.ShootAtGridCell, new
             PlayLinkMessageShootAtGridCell()
             {
                 X = X,

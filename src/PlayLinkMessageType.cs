@@ -1,7 +1,6 @@
 /// <summary>
 /// Message tags of the PlayLink protocol. A tag travels as one byte, and 0 is never used because a
-/// zero tag ends the parsing of a received buffer. Two names that stand for the same message share
-/// one value.
+/// zero tag ends the parsing of a received buffer.
 /// </summary>
 public enum PlayLinkMessageType
 {
@@ -10,7 +9,6 @@ public enum PlayLinkMessageType
     VersionValidation = 2,
     Connection = 3,
     MessageConsummation = 4,
-    Consumation = MessageConsummation,
 
     // Console state
     PlayerInfo = 5,
@@ -59,6 +57,5 @@ public enum PlayLinkMessageType
     Target = 46,
     UseAbility = 47,
     EndTurn = 48,
-    ShootAtGridCell = 49,
-    shootAtGridCell = ShootAtGridCell
+    ShootAtGridCell = 49
 }

@@ -224,7 +224,7 @@ public class PlayLinkSocket
                 }
                 finally
                 {
-                    SendMessage(PlayLinkMessageType.Consumation, new PlayLinkMessageConsummation { ConsummationMessageId = lProcessedMessageId });
+                    SendMessage(PlayLinkMessageType.MessageConsummation, new PlayLinkMessageConsummation { ConsummationMessageId = lProcessedMessageId });
 
                     PreviousConsumedMessage[LastConsumedMessageIndex] = lProcessedMessageId;
                     ++LastConsumedMessageIndex;
