@@ -38,26 +38,26 @@ public class PlayLinkSocket
     private void CreateDeserializationMap()
     {
         Assembly assembly = Assembly.GetExecutingAssembly();
-        Type t_messageBase = typeof(PlayLinkMessage);
+        Type messageBaseType = typeof(PlayLinkMessage);
         Type[] assemblyTypes = assembly.GetTypes();
-        foreach (Type t in assemblyTypes)
+        foreach (Type type in assemblyTypes)
         {
-            if (t.IsAbstract || !t_messageBase.IsAssignableFrom(t)) continue;
+            if (type.IsAbstract || !messageBaseType.IsAssignableFrom(type)) continue;
 
-            MethodInfo deserializeMethodInfo = t.GetMethod("Deserialize");
+            MethodInfo deserializeMethodInfo = type.GetMethod("Deserialize");
             if (deserializeMethodInfo == null)
             {
 #if !CONSOLE_LOGGING
-                Debug.LogError(string.Format("[PlayLinkSocket::CreateDeserializationMap] Unable to find Deserialize() in type: {0}", t.Name));
+                Debug.LogError(string.Format("[PlayLinkSocket::CreateDeserializationMap] Unable to find Deserialize() in type: {0}", type.Name));
 #endif
                 continue;
             }
 
-            PlayLinkMessageAttribute attribute = t.GetCustomAttribute<PlayLinkMessageAttribute>();
+            PlayLinkMessageAttribute attribute = type.GetCustomAttribute<PlayLinkMessageAttribute>();
             if (attribute == null)
             {
 #if !CONSOLE_LOGGING
-                Debug.LogError(string.Format("[PlayLinkSocket::CreateDeserializationMap] Unable to find [PlayLinkMessageAttribute] in type: {0}", t.Name));
+                Debug.LogError(string.Format("[PlayLinkSocket::CreateDeserializationMap] Unable to find [PlayLinkMessageAttribute] in type: {0}", type.Name));
 #endif
                 continue;
             }
