@@ -95,7 +95,7 @@ public class MissionSelectionScreen : MenuScreen
         confirmSlider.interactable = !missionToggles[currentIndex].Locked;
     }
 
-    private void ConfirmSlider_OnDraggedToCompletion(SmartSlider obj)
+    private void ConfirmSlider_OnDraggedToCompletion(SmartSlider slider)
     {
         GameManager.Instance.MissionIndex = currentIndex;
         PlayLinkManager.Instance.SendPlayLinkMessage(PlayLinkMessageType.MenuSelection, new PlayLinkMessageMenuSelection()
