@@ -6,7 +6,5 @@ public enum EPlayerTurn
 {
     None = 0,
     Player1 = 1,
-    Player2 = 2,
-
-    NONE = None
+    Player2 = 2
 }

@@ -765,7 +765,7 @@ public class GameManager : MonoSingleton<GameManager>
 				Players[i].Resources[(int) EResourceTypes.White] = message.Ressources[i].WhiteRessources;
 				Players[i].Resources[(int) EResourceTypes.Red] = message.Ressources[i].RedRessources;
 			}
-			if (Battle.PlayerTurn != EPlayerTurn.NONE && Battle.TurnState != ETurnState.CampaignPlaceShip)
+			if (Battle.PlayerTurn != EPlayerTurn.None && Battle.TurnState != ETurnState.CampaignPlaceShip)
 			{
 				MonoSingleton<EventManager>.Instance.DispatchAsync(EGlobalEvent.OnEndTurnStatus, message.CanEndTurn);
 			}
