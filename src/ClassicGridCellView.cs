@@ -35,7 +35,7 @@ public class ClassicGridCellView : GridCellViewBase
                 // PlayerId is zero-based while PlayerTurn is one-based, hence the +1; only
                 // untouched fog can be shot.
                 if( !hasFiredDuringTurn && State == ECellState.FOG && GameManager.Instance.PlayerId + 1 == (byte)GameManager.Instance.Battle.PlayerTurn.Value
-                    && (ETurnState)GameManager.Instance.Battle.TurnState == ETurnState.ReadyToFire )
+                    && GameManager.Instance.Battle.TurnState == ETurnState.ReadyToFire )
                 {
                     this.m_TargetIcon.gameObject.SetActive( true );
                     this.m_TargetIcon.SetAnimatorState( ETargetIndicatorState.Static, true, EDirection.LEFT );

@@ -246,7 +246,7 @@ public class PlacementGridManager : MonoSingleton<PlacementGridManager>
 
         enemyShipReceived = true;
 
-        if ((EBattle)GameManager.Instance.Battle.BattleType == EBattle.Campaign)
+        if (GameManager.Instance.Battle.BattleType == EBattle.Campaign)
 	        EventManager.Instance.DispatchAsync(EGlobalEvent.OnCampaignEnemyShipPlaced, type);
     }
 
@@ -333,7 +333,7 @@ public class PlacementGridManager : MonoSingleton<PlacementGridManager>
             // Fog cells keep their current state.
             if (message.GridCells[i].CellState != ECellState.FOG)
             {
-                GridCells[(int)message.GridCells[i].Y, (int)message.GridCells[i].X].SetCampaignCellState(message.GridCells[i].CellState);
+                GridCells[message.GridCells[i].Y, message.GridCells[i].X].SetCampaignCellState(message.GridCells[i].CellState);
             }
 	    }
     }

@@ -31,17 +31,17 @@ public class TimerView : MonoBehaviour
 	{
 		// In campaign battles, a zero that arrives before any time has been shown keeps the text
 		// blank.
-		if (MonoSingleton<GameManager>.Instance.Battle != null && ((EBattle)MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign) && TimerText.text == string.Empty && timeLeft == 0)
+		if (MonoSingleton<GameManager>.Instance.Battle != null && MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign && TimerText.text == string.Empty && timeLeft == 0)
 			return;
 
 		// Negative input clamps to 0:00.
-		int Minutes = Mathf.Max((int)(timeLeft / 60), 0);
-		int Seconds = Mathf.Max(timeLeft % 60, 0);
+		int minutes = Mathf.Max(timeLeft / 60, 0);
+		int seconds = Mathf.Max(timeLeft % 60, 0);
 
-		TimerText.text = string.Format(TIMER_FORMAT, Minutes, Seconds);
+		TimerText.text = string.Format(TIMER_FORMAT, minutes, seconds);
 
 		// Turns red from 0:10 down; the flag makes each animator change happen only once.
-		if (Minutes == 0 && Seconds < 11)
+		if (minutes == 0 && seconds < 11)
 		{
 			if (!blinking)
 			{

@@ -52,10 +52,10 @@ public class YourTurnPopup : PopupScreen
     {
         base.OnInit(aParameter);
 
-        GameManager battleManager = MonoSingleton<GameManager>.Instance;
+        GameManager gameManager = MonoSingleton<GameManager>.Instance;
 
         // First Section
-        Player Player = battleManager.Battle.PlayerTurn.Value == EPlayerTurn.Player1 ? battleManager.Players[0] : battleManager.Players[1];
+        Player player = gameManager.Battle.PlayerTurn.Value == EPlayerTurn.Player1 ? gameManager.Players[0] : gameManager.Players[1];
         // The colour scheme follows the local player, not the player whose turn it is.
         if(GameManager.Instance.LocalPlayer.Id == 0)
         {
@@ -70,14 +70,14 @@ public class YourTurnPopup : PopupScreen
 
         // Online, the local player's own turn shows their OnlineID; every other case shows the
         // name.
-        m_PlayerNameText.text = (string)((ENetworkGameState)MonoSingleton<GameManager>.Instance.Battle.NetworkState != ENetworkGameState.OFFLINE && Player.Id == battleManager.PlayerId ? Player.OnlineID : Player.Name);
+        m_PlayerNameText.text = MonoSingleton<GameManager>.Instance.Battle.NetworkState != ENetworkGameState.OFFLINE && player.Id == gameManager.PlayerId ? player.OnlineID : player.Name;
 
         Color c = m_PlayerAvatarImage.color;
         // Forces the avatar fully opaque in case the prefab's alpha was lowered.
         c.a = 1f;
         m_PlayerAvatarImage.color = c;
 
-        m_PlayerAvatarImage.texture = Player.Avatar.Value;
+        m_PlayerAvatarImage.texture = player.Avatar.Value;
 
         for (int i = 0; i < PlayerImages.Length; i++)
         {
@@ -85,14 +85,14 @@ public class YourTurnPopup : PopupScreen
         }
 
         // Second Section
-        m_EnergyPanelGameObject.SetActive(battleManager.Battle.TurnState.Value != ETurnState.PlaceShip &&
+        m_EnergyPanelGameObject.SetActive(gameManager.Battle.TurnState.Value != ETurnState.PlaceShip &&
 
-            ((EGameMode)MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Normal) &&
-            battleManager.Battle.TurnState.Value != ETurnState.CampaignPlaceShip);
+            MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Normal &&
+            gameManager.Battle.TurnState.Value != ETurnState.CampaignPlaceShip);
 
         // Only for campaign / normal
-        if ((EBattle)MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign ||
-            (EGameMode)MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Normal)
+        if (MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign ||
+            MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Normal)
         {
             // Here the parameter must be a boxed int turn count; turn 3 shows "+3" for both
             // resources.
