@@ -179,12 +179,12 @@ public class ShipActionPanel : MonoBehaviour
                     // otherwise, and the per-frame update goes no further.
                     if (playerView.Player.Id + 1 == (byte)MonoSingleton<GameManager>.Instance.Battle.PlayerTurn.Value)
                     {
-                        animator.SetInteger("state", 3);
+                        animator.SetInteger("state", (int)EShipPanelState.Closed);
                         currentAnimatorState = EShipPanelState.Closed;
                     }
                     else
                     {
-                        animator.SetInteger("state", 6);
+                        animator.SetInteger("state", (int)EShipPanelState.ClosedDisabled);
                         currentAnimatorState = EShipPanelState.ClosedDisabled;
                     }
                     return;
@@ -218,12 +218,12 @@ public class ShipActionPanel : MonoBehaviour
             {
                 if (playerView.Player.Id + 1 == (byte)MonoSingleton<GameManager>.Instance.Battle.PlayerTurn.Value)
                 {
-                    animator.SetInteger("state", 3);
+                    animator.SetInteger("state", (int)EShipPanelState.Closed);
                     currentAnimatorState = EShipPanelState.Closed;
                 }
                 else
                 {
-                    animator.SetInteger("state", 6);
+                    animator.SetInteger("state", (int)EShipPanelState.ClosedDisabled);
                     currentAnimatorState = EShipPanelState.ClosedDisabled;
                 }
                 return;
@@ -233,7 +233,7 @@ public class ShipActionPanel : MonoBehaviour
 
     public void ClosePanel()
     {
-        animator.SetInteger("state", 3);
+        animator.SetInteger("state", (int)EShipPanelState.Closed);
         currentAnimatorState = EShipPanelState.Closed;
         // Clearing selected lets Update take over the closed animation on the next frame.
         closed = true;
@@ -248,12 +248,12 @@ public class ShipActionPanel : MonoBehaviour
         {
             if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Classic)
             {
-                animator.SetInteger("state", 2);
+                animator.SetInteger("state", (int)EShipPanelState.Disabled);
                 currentAnimatorState = EShipPanelState.Disabled;
             }
             else
             {
-                animator.SetInteger("state", 4);
+                animator.SetInteger("state", (int)EShipPanelState.ClassicDisabled);
                 currentAnimatorState = EShipPanelState.ClassicDisabled;
             }
             selected = false;
@@ -267,19 +267,19 @@ public class ShipActionPanel : MonoBehaviour
         {
             if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Classic)
             {
-                animator.SetInteger("state", 0);
+                animator.SetInteger("state", (int)EShipPanelState.Idle);
                 currentAnimatorState = EShipPanelState.Idle;
             }
             else
             {
-                animator.SetInteger("state", 5);
+                animator.SetInteger("state", (int)EShipPanelState.Classic);
                 currentAnimatorState = EShipPanelState.Classic;
             }
             selected = true;
         }
         else
         {
-            animator.SetInteger("state", 3);
+            animator.SetInteger("state", (int)EShipPanelState.Closed);
             currentAnimatorState = EShipPanelState.Closed;
         }
     }
@@ -289,7 +289,7 @@ public class ShipActionPanel : MonoBehaviour
         // Outside Classic mode, or when closed, this call changes nothing.
         if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Classic && !closed)
         {
-            animator.SetInteger("state", 1);
+            animator.SetInteger("state", (int)EShipPanelState.Unselected);
             currentAnimatorState = EShipPanelState.Unselected;
             selected = false;
         }
