@@ -45,7 +45,7 @@ public class InGameMessageDisplay : MonoBehaviour
 
     IEnumerator MessageDelay () 
     {
-        yield return new WaitForSeconds(3f);
+        yield return new WaitForSeconds(InGameMessageManager.MAX_MESSAGE_LENGHT);
         HideMessage();
     }
 }
