@@ -42,8 +42,7 @@ public class HelpPopup : PopupScreen
         // Classic mode has a single help page, so paging is disabled.
         if (GameManager.Instance.Battle.GameMode.Value == EGameMode.Classic) return;
 
-        int currentRotationDirection = increment ? 1 : -1;
-        currentIndex += currentRotationDirection;
+        currentIndex += increment ? 1 : -1;
 
         // Wraps around both ways; stepping back from page 0 of 3 gives page 2.
         if (currentIndex < 0)

@@ -141,8 +141,7 @@ public class InGameBattleView : MonoBehaviour
         // local/opponent meaning.
         if (MonoSingleton<GameManager>.Instance.PlayerId == 1)
         {
-            PlayerInGameView temp = null;
-            temp = m_Player1View;
+            PlayerInGameView temp = m_Player1View;
             m_Player1View = m_Player2View;
             m_Player2View = temp;
             GameObject tempGO = m_Player1ShipPanel;
@@ -536,7 +535,7 @@ public class InGameBattleView : MonoBehaviour
 
     /// <summary>
     /// Any mandatory markers are cleared first. When path overlays exist, they are destroyed and an
-    /// empty path with Fire false is sent, so the companion app drops its copy. Cell toggles are
+    /// empty path with Fire false is sent, so the console drops its copy. Cell toggles are
     /// reset only when there were no overlays.
     /// </summary>
     void RemoveAllTargets()
@@ -645,8 +644,7 @@ public class InGameBattleView : MonoBehaviour
         }
         else
         {
-            // Removing an overlay sends nothing to the companion app. Only additions resend the
-            // path.
+            // Removing an overlay sends nothing to the console. Only additions resend the path.
             if (targets.Contains(target))
             {
                 targets.Remove(target);
@@ -803,8 +801,7 @@ public class InGameBattleView : MonoBehaviour
 
     void OnEndTurnStatusReceived(bool canEndTurn)
     {
-        // Only campaign tutorials let the companion app control the slider, and only on the local
-        // turn.
+        // Only campaign tutorials let the console control the slider, and only on the local turn.
         if(MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign && MonoSingleton<GameManager>.Instance.IsTutorial)
         {
             if ((MonoSingleton<GameManager>.Instance.PlayerId + 1) == (int)MonoSingleton<GameManager>.Instance.Battle.PlayerTurn.Value)

@@ -106,8 +106,8 @@ public class InGameGridView : MonoBehaviour
         {
             // Picks the same grid that Start subscribed to, so the handler is removed from the
             // right BattleGrid.
-            var state = game.Battle.Grids[playerGrid ? PlayerId : game.PlayerId];
-            state.OnCellsUpdated -= InGameGridView_OnCellsUpdated;
+            var grid = game.Battle.Grids[playerGrid ? PlayerId : game.PlayerId];
+            grid.OnCellsUpdated -= InGameGridView_OnCellsUpdated;
         }
         
         MonoSingleton<EventManager>.Instance.RemoveListener<ShipActionToggle>( EGlobalEvent.OnShipActionChanged, OnShipActionChange );

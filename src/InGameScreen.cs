@@ -194,12 +194,12 @@ public class InGameScreen : MenuScreen
 
     public void OnEmoteButtonClicked()
     {
-        var toggl = InGameMessagePanel.TogglePanel();
+        var panelOpen = InGameMessagePanel.TogglePanel();
 
         // PlayerId is zero-based while the turn enum compares as byte, so player 0 matches a turn
         // value of 1; the target panel shows only when the messaging panel closed and it is the
         // local player's turn.
-        if (!toggl && (GameManager.Instance.PlayerId + 1) == (byte)GameManager.Instance.Battle.PlayerTurn.Value)
+        if (!panelOpen && (GameManager.Instance.PlayerId + 1) == (byte)GameManager.Instance.Battle.PlayerTurn.Value)
         {
 	        m_BattleView.SetTargetPanel(true);
         }
@@ -209,7 +209,7 @@ public class InGameScreen : MenuScreen
         }
 
         // Sets the same state as the branch above.
-        m_BattleView.SetTargetPanel(!toggl && (GameManager.Instance.PlayerId + 1) == (byte)GameManager.Instance.Battle.PlayerTurn.Value);
+        m_BattleView.SetTargetPanel(!panelOpen && (GameManager.Instance.PlayerId + 1) == (byte)GameManager.Instance.Battle.PlayerTurn.Value);
 
         SoundManager.Instance.Play("General_UI_Sfx_Select_Valid");
     }

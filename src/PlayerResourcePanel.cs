@@ -28,8 +28,8 @@ public class PlayerResourcePanel : MonoBehaviour {
         m_FirstDigitText.text = (value % 10).ToString();
         // Integer division already truncates, e.g. 37 gives 3 tens and 7 units. Only two digits
         // are shown, so 123 shows "12" and "3".
-        var sec = Mathf.FloorToInt(value / 10);
-        m_SecondDigitText.text = sec == 0 ? string.Empty : sec.ToString();
+        var tens = Mathf.FloorToInt(value / 10);
+        m_SecondDigitText.text = tens == 0 ? string.Empty : tens.ToString();
         // Plays the difference, e.g. 7 to 4 shows "-3".
         if (last != value) {
             PlayAddedResourcesAnimation(Mathf.Abs(last - value), value > last);

@@ -179,8 +179,8 @@ public class ShipGridImage : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
 
         // Outside the placement turn states the ship no longer reacts to raycasts or triggers and
         // cannot be dragged.
-        ETurnState val = MonoSingleton<GameManager>.Instance.Battle.TurnState;
-        if (val != ETurnState.PlaceShip && val != ETurnState.CampaignPlaceShip)
+        ETurnState turnState = MonoSingleton<GameManager>.Instance.Battle.TurnState;
+        if (turnState != ETurnState.PlaceShip && turnState != ETurnState.CampaignPlaceShip)
         {
             SetColliders(active: false);
             draggable = false;
@@ -231,8 +231,8 @@ public class ShipGridImage : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
         }
 
         // This runs every frame because the turn state can leave placement while the ship exists.
-        ETurnState val = MonoSingleton<GameManager>.Instance.Battle.TurnState;
-        if (val != ETurnState.PlaceShip && val != ETurnState.CampaignPlaceShip)
+        ETurnState turnState = MonoSingleton<GameManager>.Instance.Battle.TurnState;
+        if (turnState != ETurnState.PlaceShip && turnState != ETurnState.CampaignPlaceShip)
         {
             SetColliders(active: false);
             draggable = false;
@@ -278,10 +278,10 @@ public class ShipGridImage : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
         {
             // Picks the first column position at or past the finger's x, or the last column if the
             // finger is beyond the grid. Rows scan downward because their y values decrease.
-            currentXGridIndex = MonoSingleton<PlacementGridManager>.Instance.GridXPositions.IndexOf(MonoSingleton<PlacementGridManager>.Instance.GridXPositions.SkipWhile((float x) => x < fingerPos.x).Take(1)
+            currentXGridIndex = MonoSingleton<PlacementGridManager>.Instance.GridXPositions.IndexOf(MonoSingleton<PlacementGridManager>.Instance.GridXPositions.SkipWhile(x => x < fingerPos.x).Take(1)
                 .DefaultIfEmpty(MonoSingleton<PlacementGridManager>.Instance.GridXPositions.Last())
                 .Last());
-            currentYGridIndex = MonoSingleton<PlacementGridManager>.Instance.GridYPositions.IndexOf(MonoSingleton<PlacementGridManager>.Instance.GridYPositions.SkipWhile((float y) => y > fingerPos.y).Take(1)
+            currentYGridIndex = MonoSingleton<PlacementGridManager>.Instance.GridYPositions.IndexOf(MonoSingleton<PlacementGridManager>.Instance.GridYPositions.SkipWhile(y => y > fingerPos.y).Take(1)
                 .DefaultIfEmpty(MonoSingleton<PlacementGridManager>.Instance.GridYPositions.Last())
                 .Last());
             ClampToGridBorders();
@@ -475,9 +475,9 @@ public class ShipGridImage : MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
     public void RotateShip(EDirection direction)
     {
         this.direction = direction;
-        Vector3 _rotation = transform.eulerAngles;
-        _rotation.z = directionToEuler[this.direction];
-        transform.eulerAngles = _rotation;
+        Vector3 rotation = transform.eulerAngles;
+        rotation.z = directionToEuler[this.direction];
+        transform.eulerAngles = rotation;
         CalculateClampByRotation();
         ClampToGridBorders();
     }

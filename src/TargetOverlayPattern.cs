@@ -134,8 +134,6 @@ public class TargetOverlayPattern : TargetOverlayBase
 
         SnapToGrid();
 
-        GridCellViewBase cell = battleView.EnemyGrid.GetCell(new Vector2(currentXGridIndex, currentYGridIndex));
-
         // The validity event fires only when the state flips.
         if (!IsValid())
         {
