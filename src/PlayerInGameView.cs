@@ -158,8 +158,8 @@ public class PlayerInGameView : MonoBehaviour {
         }
     }
 
-    private void OnTurnBeginReceived(EPlayerTurn playerId) {
-        var isActive = Player.Id + 1 == (byte)playerId;
+    private void OnTurnBeginReceived(EPlayerTurn playerTurn) {
+        var isActive = Player.Id + 1 == (byte)playerTurn;
         m_SeparatorLight.SetActive(isActive);
         if (isActive) 
             metalPanel.SetTrigger("Normal");

@@ -295,14 +295,14 @@ public class ShipActionPanel : MonoBehaviour
         }
     }
 
-    private void OnTurnBeginReceived(EPlayerTurn playerId)
+    private void OnTurnBeginReceived(EPlayerTurn playerTurn)
     {
 
         if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Classic)
         {
             // Turn changes only drive panels in Classic mode; other modes rely on selection events
             // and Update.
-            if ((byte)playerId == PlayerView.Player.Id + 1)
+            if ((byte)playerTurn == PlayerView.Player.Id + 1)
             {
                 SelectPanel();
             }

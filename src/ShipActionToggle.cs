@@ -343,7 +343,7 @@ public class ShipActionToggle : MonoBehaviour
             DisableToggle();
     }
 
-    private void OnTurnBeginReceived(EPlayerTurn playerId)
+    private void OnTurnBeginReceived(EPlayerTurn playerTurn)
     {
         // A selection never carries over into a new turn.
         if (toggle.isOn)
