@@ -92,10 +92,7 @@ namespace ToolkitAudio
             SoundManager.SetVolume(mSoundInfoList[aIndex].name, aVolume, false, aTime);
         }
 
-        /// <summary>
-        /// The third argument is named delay here but is passed as the time of the index overload.
-        /// </summary>
-        public void SetVolume(string aSoundName, float aVolume, float aDelay = 0f)
+        public void SetVolume(string aSoundName, float aVolume, float aTime = 0f)
         {
             int lSoundIndex = GetSoundIndex(aSoundName);
 
@@ -104,7 +101,7 @@ namespace ToolkitAudio
                 return;
             }
 
-            SetVolume(lSoundIndex, aVolume, aDelay);
+            SetVolume(lSoundIndex, aVolume, aTime);
         }
 
         /// <summary>
