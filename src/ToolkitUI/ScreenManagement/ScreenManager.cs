@@ -660,7 +660,7 @@ namespace ToolkitUI.ScreenManagement
                 // When the highest occupied layer blocks input, everything under it is made
                 // non-interactable again. This covers screens added below a modal layer.
                 ScreenLayer topMostUsedLayer = mTopToBottomScreenCollection.GetTopMostUsedLayer();
-                if ((topMostUsedLayer != null))
+                if (topMostUsedLayer != null)
                 {
                     if (topMostUsedLayer.LayerData.m_BlockInput)
                     {
