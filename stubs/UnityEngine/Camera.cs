@@ -8,7 +8,7 @@ namespace UnityEngine
         /// <summary>The viewport rectangle, in screen fractions.</summary>
         public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
 
-        public float aspect { get { return (float)Screen.width * m_Rect.width / (Screen.height * m_Rect.height); } }
+        public float aspect { get { return Screen.width * m_Rect.width / (Screen.height * m_Rect.height); } }
 
         /// <summary>Screen pixels are taken as world units: the camera sits at the origin, unscaled.</summary>
         public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }

@@ -193,8 +193,7 @@ namespace UnityEngine
         {
             if (value == null)
                 return null;
-            Object unityObject = value as Object;
-            if (unityObject != null || value is Object)
+            if (value is Object)
             {
                 object mapped;
                 return map.TryGetValue(value, out mapped) ? mapped : value;
