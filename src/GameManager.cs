@@ -41,17 +41,17 @@ public class GameManager : MonoSingleton<GameManager>
 	};
 	public static readonly Dictionary<EFleetType, string[]> hitSoundDict = new Dictionary<EFleetType, string[]>()
 	{
-		{EFleetType.CLASSIC, new string[] {"Battle_Cube_Sfx_Hit_Classic_01", "Battle_Cube_Sfx_Hit_Classic_02", "Battle_Cube_Sfx_Hit_Classic_03", "Battle_Cube_Sfx_Hit_Classic_04", "Battle_Cube_Sfx_Hit_Classic_05"}},
-		{EFleetType.ORC, new string[] {"Battle_Cube_Sfx_Hit_Orc_01", "Battle_Cube_Sfx_Hit_Orc_02", "Battle_Cube_Sfx_Hit_Orc_03", "Battle_Cube_Sfx_Hit_Orc_04", "Battle_Cube_Sfx_Hit_Orc_05"}},
-		{EFleetType.PIRATE, new string[] {"Battle_Cube_Sfx_Hit_Pirate_01", "Battle_Cube_Sfx_Hit_Pirate_02", "Battle_Cube_Sfx_Hit_Pirate_03", "Battle_Cube_Sfx_Hit_Pirate_04", "Battle_Cube_Sfx_Hit_Pirate_05"}},
-		{EFleetType.TECH, new string[] {"Battle_Cube_Sfx_Hit_Tech_01", "Battle_Cube_Sfx_Hit_Tech_02", "Battle_Cube_Sfx_Hit_Tech_03", "Battle_Cube_Sfx_Hit_Tech_04", "Battle_Cube_Sfx_Hit_Tech_05"}},
+		{EFleetType.Classic, new string[] {"Battle_Cube_Sfx_Hit_Classic_01", "Battle_Cube_Sfx_Hit_Classic_02", "Battle_Cube_Sfx_Hit_Classic_03", "Battle_Cube_Sfx_Hit_Classic_04", "Battle_Cube_Sfx_Hit_Classic_05"}},
+		{EFleetType.Orc, new string[] {"Battle_Cube_Sfx_Hit_Orc_01", "Battle_Cube_Sfx_Hit_Orc_02", "Battle_Cube_Sfx_Hit_Orc_03", "Battle_Cube_Sfx_Hit_Orc_04", "Battle_Cube_Sfx_Hit_Orc_05"}},
+		{EFleetType.Pirate, new string[] {"Battle_Cube_Sfx_Hit_Pirate_01", "Battle_Cube_Sfx_Hit_Pirate_02", "Battle_Cube_Sfx_Hit_Pirate_03", "Battle_Cube_Sfx_Hit_Pirate_04", "Battle_Cube_Sfx_Hit_Pirate_05"}},
+		{EFleetType.Tech, new string[] {"Battle_Cube_Sfx_Hit_Tech_01", "Battle_Cube_Sfx_Hit_Tech_02", "Battle_Cube_Sfx_Hit_Tech_03", "Battle_Cube_Sfx_Hit_Tech_04", "Battle_Cube_Sfx_Hit_Tech_05"}},
 	};
 	public static readonly Dictionary<EFleetType, string[]> fireBtnSoundDict = new Dictionary<EFleetType, string[]>()
 	{
-		{EFleetType.CLASSIC, new string[] {"Battle_Viewport_Sfx_Ability_Common_Fire_Classic_01", "Battle_Viewport_Sfx_Ability_Common_Fire_Classic_02", "Battle_Viewport_Sfx_Ability_Common_Fire_Classic_03", "Battle_Viewport_Sfx_Ability_Common_Fire_Classic_04", "Battle_Viewport_Sfx_Ability_Common_Fire_Classic_05"}},
-		{EFleetType.ORC, new string[] {"Battle_Viewport_Sfx_Ability_Common_Fire_Orc_01", "Battle_Viewport_Sfx_Ability_Common_Fire_Orc_02", "Battle_Viewport_Sfx_Ability_Common_Fire_Orc_03", "Battle_Viewport_Sfx_Ability_Common_Fire_Orc_04", "Battle_Viewport_Sfx_Ability_Common_Fire_Orc_05"}},
-		{EFleetType.PIRATE, new string[] {"Battle_Viewport_Sfx_Ability_Common_Fire_Pirate_01", "Battle_Viewport_Sfx_Ability_Common_Fire_Pirate_02", "Battle_Viewport_Sfx_Ability_Common_Fire_Pirate_03", "Battle_Viewport_Sfx_Ability_Common_Fire_Pirate_04", "Battle_Viewport_Sfx_Ability_Common_Fire_Pirate_05"}},
-		{EFleetType.TECH, new string[] {"Battle_Viewport_Sfx_Ability_Common_Fire_Tech_01", "Battle_Viewport_Sfx_Ability_Common_Fire_Tech_02", "Battle_Viewport_Sfx_Ability_Common_Fire_Tech_03", "Battle_Viewport_Sfx_Ability_Common_Fire_Tech_04", "Battle_Viewport_Sfx_Ability_Common_Fire_Tech_05"}},
+		{EFleetType.Classic, new string[] {"Battle_Viewport_Sfx_Ability_Common_Fire_Classic_01", "Battle_Viewport_Sfx_Ability_Common_Fire_Classic_02", "Battle_Viewport_Sfx_Ability_Common_Fire_Classic_03", "Battle_Viewport_Sfx_Ability_Common_Fire_Classic_04", "Battle_Viewport_Sfx_Ability_Common_Fire_Classic_05"}},
+		{EFleetType.Orc, new string[] {"Battle_Viewport_Sfx_Ability_Common_Fire_Orc_01", "Battle_Viewport_Sfx_Ability_Common_Fire_Orc_02", "Battle_Viewport_Sfx_Ability_Common_Fire_Orc_03", "Battle_Viewport_Sfx_Ability_Common_Fire_Orc_04", "Battle_Viewport_Sfx_Ability_Common_Fire_Orc_05"}},
+		{EFleetType.Pirate, new string[] {"Battle_Viewport_Sfx_Ability_Common_Fire_Pirate_01", "Battle_Viewport_Sfx_Ability_Common_Fire_Pirate_02", "Battle_Viewport_Sfx_Ability_Common_Fire_Pirate_03", "Battle_Viewport_Sfx_Ability_Common_Fire_Pirate_04", "Battle_Viewport_Sfx_Ability_Common_Fire_Pirate_05"}},
+		{EFleetType.Tech, new string[] {"Battle_Viewport_Sfx_Ability_Common_Fire_Tech_01", "Battle_Viewport_Sfx_Ability_Common_Fire_Tech_02", "Battle_Viewport_Sfx_Ability_Common_Fire_Tech_03", "Battle_Viewport_Sfx_Ability_Common_Fire_Tech_04", "Battle_Viewport_Sfx_Ability_Common_Fire_Tech_05"}},
 	};
 
 	public const int INVALID_PLAYER_ID = -1;
