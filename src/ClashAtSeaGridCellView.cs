@@ -127,7 +127,7 @@ public class ClashAtSeaGridCellView : GridCellViewBase
 
         // Outside SinglePlayerClash only one shot per turn is allowed, checked through
         // ClassicHasFiredThisTurn.
-        if( GameManager.Instance.Battle.GameMode == EGameMode.SinglePlayerClash )
+        if( GameManager.Instance.Battle.GameMode == EGameMode.ClashAtSea )
         {
             // We're using abilities.
             if( battleView.CurrentAction != null && 
@@ -208,7 +208,7 @@ public class ClashAtSeaGridCellView : GridCellViewBase
 
     private bool ValidateTarget()
     {
-        if( GameManager.Instance.Battle.GameMode == EGameMode.SinglePlayerClash )
+        if( GameManager.Instance.Battle.GameMode == EGameMode.ClashAtSea )
         {
             // White actions can only hit untouched fog; other colours may also target revealed or
             // mined cells.

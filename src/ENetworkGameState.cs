@@ -1,6 +1,6 @@
 /// <summary>
-/// Network side of the current game, sent as one byte. None is 0, the state of a fresh battle.
-/// OFFLINE and Idle are other names for OfflineSinglePlayer, the game played on the console alone.
+/// Network side of the current game, sent as one byte. None is 0, the state of a fresh battle;
+/// OfflineSinglePlayer is the game played on the console alone.
 /// </summary>
 public enum ENetworkGameState
 {
@@ -8,8 +8,5 @@ public enum ENetworkGameState
     Host = 1,
     Remote = 2,
     OfflineSinglePlayer = 3,
-    Done = 4,
-
-    OFFLINE = OfflineSinglePlayer,
-    Idle = OfflineSinglePlayer
+    Done = 4
 }

@@ -1,10 +1,8 @@
 /// <summary>
-/// Opponent of the battle, sent as one byte. VsComputer is another name for Cpu.
+/// Opponent of the battle, sent as one byte.
 /// </summary>
 public enum EVsMode
 {
     VsPlayer = 0,
-    Cpu = 1,
-
-    VsComputer = Cpu
+    Cpu = 1
 }

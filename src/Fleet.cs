@@ -39,7 +39,7 @@ public class Fleet
         
 		if(needUpdate)
 		{
-			if(MonoSingleton<GameManager>.Instance.Battle.VsMode != EVsMode.VsComputer)
+			if(MonoSingleton<GameManager>.Instance.Battle.VsMode != EVsMode.Cpu)
 			{
 				FleetSelectionScreen fleetSelectionScreen = ToolkitUI.ScreenManagement.ScreenManager.Instance.GetScreen<FleetSelectionScreen>(EScreen.FleetSelection);
 

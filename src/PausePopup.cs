@@ -30,7 +30,7 @@ public class PausePopup : PopupScreen
         base.OnInit(aParameter);
 
         ENetworkGameState networkState = MonoSingleton<GameManager>.Instance.Battle.NetworkState.Value;
-        if (networkState == ENetworkGameState.OFFLINE)
+        if (networkState == ENetworkGameState.OfflineSinglePlayer)
         {
             QuitTmp.text = LocalizationManager.GetTermTranslation("GameScreen_Menu_Pause_QuitToMainMenu");
             

@@ -78,7 +78,7 @@ public class PlayerInGameView : MonoBehaviour {
 
         // Outside Idle network state the local player shows the online id; everyone else shows the
         // player name.
-        m_PlayerNameText.text = gm.Battle.NetworkState != ENetworkGameState.Idle && IsLocalPlayer ? Player.OnlineID : Player.Name;
+        m_PlayerNameText.text = gm.Battle.NetworkState != ENetworkGameState.OfflineSinglePlayer && IsLocalPlayer ? Player.OnlineID : Player.Name;
 
         ViewReady = true;
 
@@ -177,7 +177,7 @@ public class PlayerInGameView : MonoBehaviour {
     /// </summary>
     private void OnPlayerInfoReceived(int playerId) {
         if (playerId == Player.Id) {
-            m_PlayerNameText.text = GameManager.Instance.Battle.NetworkState != ENetworkGameState.Idle && IsLocalPlayer ? Player.OnlineID : Player.Name;
+            m_PlayerNameText.text = GameManager.Instance.Battle.NetworkState != ENetworkGameState.OfflineSinglePlayer && IsLocalPlayer ? Player.OnlineID : Player.Name;
             UpdateAvatar(Player.Avatar.Value);
         }
     }

@@ -274,7 +274,7 @@ public static class ScreenManagerEx
                                 {
                                     // Campaign and VS battles pass the income from the message to
                                     // the popup; other modes show it without a parameter.
-                                    if (GameManager.Instance.Battle.BattleType == EBattle.Campaign || GameManager.Instance.Battle.GameMode == EGameMode.VS)
+                                    if (GameManager.Instance.Battle.BattleType == EBattle.Campaign || GameManager.Instance.Battle.GameMode == EGameMode.ClashAtSea)
                                         screenManager.ShowWithParameter(EScreen.YourTurnPopup, message.Income);
                                     else
                                         screenManager.Show((EScreen)popupType);
@@ -287,7 +287,7 @@ public static class ScreenManagerEx
                                 if (GameManager.Instance.Battle.PlayerTurn.Value == EPlayerTurn.Player1)
                                 {
                                     // In a Remote game the turn is checked only against Player1.
-                                    if (GameManager.Instance.Battle.BattleType == EBattle.Campaign || GameManager.Instance.Battle.GameMode == EGameMode.VS)
+                                    if (GameManager.Instance.Battle.BattleType == EBattle.Campaign || GameManager.Instance.Battle.GameMode == EGameMode.ClashAtSea)
                                         screenManager.ShowWithParameter(EScreen.YourTurnPopup, message.Income);
                                     else
                                         screenManager.Show((EScreen)popupType);

@@ -79,7 +79,7 @@ public class ShipActionToggle : MonoBehaviour
 
     private void Awake()
     {
-        if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Online || MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign)
+        if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.ClashAtSea || MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign)
         {
             animator = GetComponent<Animator>();
 
@@ -91,7 +91,7 @@ public class ShipActionToggle : MonoBehaviour
 
     private void Start()
     {
-        if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Online || MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign)
+        if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.ClashAtSea || MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign)
         {
             MonoSingleton<EventManager>.Instance.AddListener(EGlobalEvent.OnForceSelectCommanderRedAction, ForceSelectCommanderRedAction);
             battleView = MonoSingleton<ScreenManager>.Instance.GetScreen<InGameScreen>(EScreen.InGame).Battle;
@@ -124,7 +124,7 @@ public class ShipActionToggle : MonoBehaviour
 
     private void OnEnable()
     {
-        if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Online || MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign)
+        if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.ClashAtSea || MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign)
         {
             if (playerView != null)
             {
@@ -138,7 +138,7 @@ public class ShipActionToggle : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Online || MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign)
+        if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.ClashAtSea || MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign)
         {
             MonoSingleton<EventManager>.Instance.RemoveListener<EPlayerTurn>(EGlobalEvent.OnTurnBegin, OnTurnBeginReceived);
             MonoSingleton<EventManager>.Instance.RemoveListener(EGlobalEvent.OnForceSelectCommanderRedAction, ForceSelectCommanderRedAction);
@@ -154,7 +154,7 @@ public class ShipActionToggle : MonoBehaviour
     {
         if (available)
         {
-            if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Online || MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign)
+            if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.ClashAtSea || MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign)
             {
                 ToggleStateTurnCheck();
             }
@@ -203,7 +203,7 @@ public class ShipActionToggle : MonoBehaviour
 
     private void OnValueChanged(bool selected)
     {
-        if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Online || MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign)
+        if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.ClashAtSea || MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign)
         {
             //If selected value on toggle wasn't changed or the action is null (which it shouldn't be normally) do not do anything
             if (selected == previousValue || action == null)
@@ -315,7 +315,7 @@ public class ShipActionToggle : MonoBehaviour
     {
         // In campaign mode the animator must be active, since layer and trigger calls need an
         // enabled animator; online mode skips that check.
-        if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Online || (MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign && animator.isActiveAndEnabled))
+        if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.ClashAtSea || (MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign && animator.isActiveAndEnabled))
         {
             animator.SetLayerWeight(1, 0);
             animator.SetTrigger("Normal");
@@ -327,7 +327,7 @@ public class ShipActionToggle : MonoBehaviour
 
     private void DisableToggle()
     {
-        if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Online || (MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign && animator.isActiveAndEnabled))
+        if (MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.ClashAtSea || (MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign && animator.isActiveAndEnabled))
         {
             animator.SetLayerWeight(1, 1);
             disabled = true;

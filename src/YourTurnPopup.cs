@@ -70,7 +70,7 @@ public class YourTurnPopup : PopupScreen
 
         // Online, the local player's own turn shows their OnlineID; every other case shows the
         // name.
-        m_PlayerNameText.text = MonoSingleton<GameManager>.Instance.Battle.NetworkState != ENetworkGameState.OFFLINE && player.Id == gameManager.PlayerId ? player.OnlineID : player.Name;
+        m_PlayerNameText.text = MonoSingleton<GameManager>.Instance.Battle.NetworkState != ENetworkGameState.OfflineSinglePlayer && player.Id == gameManager.PlayerId ? player.OnlineID : player.Name;
 
         Color c = m_PlayerAvatarImage.color;
         // Forces the avatar fully opaque in case the prefab's alpha was lowered.
@@ -87,12 +87,12 @@ public class YourTurnPopup : PopupScreen
         // Second Section
         m_EnergyPanelGameObject.SetActive(gameManager.Battle.TurnState.Value != ETurnState.PlaceShip &&
 
-            MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Normal &&
+            MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.ClashAtSea &&
             gameManager.Battle.TurnState.Value != ETurnState.CampaignPlaceShip);
 
         // Only for campaign / normal
         if (MonoSingleton<GameManager>.Instance.Battle.BattleType == EBattle.Campaign ||
-            MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.Normal)
+            MonoSingleton<GameManager>.Instance.Battle.GameMode == EGameMode.ClashAtSea)
         {
             // Here the parameter must be a boxed int turn count; turn 3 shows "+3" for both
             // resources.
